@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+using SOLNOTEC.Support;
+using SOLNOTEC.SDK.Extension;
+
+using SDK = Crestron.SimplSharp;
+
+
+namespace SOLNOTEC.SDK.Device
+{
+    public partial class CPLLCSDKDeviceShower : ICPLLCDevice, ICPLLCDeviceExtension, System.IDisposable
+    {
+        #region Public properties to SIMPL Interface
+
+        public IEnumerable<CPLLCSDKExtensionUIButton> Buttons
+        {
+            get
+            {
+                yield return stop;
+                yield return run;
+
+                foreach (var b in customButtons)
+                    yield return b;
+            }
+        }
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+
+namespace SOLNOTEC.Support
+{
+	public delegate void SOLNOTECAnalogChanged(UInt16 analog);
+}

@@ -1,0 +1,10 @@
+namespace SOLNOTEC.Support
+{
+	public enum SOLNOTECFileChange : int
+	{
+    Created,
+    Changed,
+    Deleted,
+    Renamed
+	}
+}
