@@ -98,7 +98,7 @@ namespace SOLNOTEC.License
 		public static string siteName(string key)
 		{
 			if (onConsole != null) onConsole("siteName");
-			return entryName(SOLNOTECLicense.cSitePackageSku, key);
+			return entryName(SOLNOTECLicensePaths.cSiteSku, key);
 		}
 
 		// Writes an empty flag file into a folder; logs and swallows errors.
@@ -203,7 +203,7 @@ namespace SOLNOTEC.License
 			try
 			{
 				if (SOLNOTECFile.Exists(folder, sku)) return true;
-				if (SOLNOTECFile.Exists(folder, SOLNOTECLicense.cGlobalSku)) return true;
+				if (SOLNOTECFile.Exists(folder, SOLNOTECLicensePaths.cAll)) return true;
 			}
 			catch (Exception ex) { if (onException != null) onException("flagExists()", ex); }
 			return false;
