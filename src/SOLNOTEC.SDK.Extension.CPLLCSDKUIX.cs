@@ -117,7 +117,7 @@ namespace SOLNOTEC.SDK.Extension
 
         public static string uiControlGroupEnd(int indent = 12) => new string(' ', indent) + @"</group>";
 
-        public static string uiBeginOfLine(string element, int indent) => string.Format(@"{0}<{1}", new string(' ', indent), element);
+        public static string uiBeginOfLine(string element, int indent) => string.Format(@"{0}<{1} ", new string(' ', indent), element);
 
         public static string uiBeginOfLine(int indent) => new string(' ', indent) ?? string.Empty;
 

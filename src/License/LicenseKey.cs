@@ -1,8 +1,12 @@
 using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using SOLNOTEC.Support;
 using Crestron.SimplSharp;
+
+[assembly: InternalsVisibleTo("SOLNOTEC.SDK.Fenverel.LinkIT.Tests")]
 
 namespace SOLNOTEC.License
 {
@@ -63,6 +67,114 @@ namespace SOLNOTEC.License
 				sb.Append('-');
 			}
 			return sb.ToString();
+		}
+	}
+
+	/// <summary>The driver's licence state: a key from the configuration or from a key file, checked against this processor's MAC.</summary>
+	public class LicenseKey : IDisposable
+	{
+		/// <summary>Raised on every change of isLicensed (also from the timer thread).</summary>
+		public Action onLicensed;
+
+		const string cEntries = @"\Licens\Entries";
+		const string cActive = @"\Licens\Active";
+		const string cInvalid = "Invalid key";
+
+		readonly object _lock = new object();
+		readonly string sku = string.Empty;
+		readonly int seconds;
+		string id = string.Empty;
+		string typedKey = string.Empty;
+		SOLNOTECTimer timer;
+		volatile bool licensed;
+
+		/// <summary>Product SKU = assembly name; the key files are evaluated again every <paramref name="seconds"/>. Starts unlicensed.</summary>
+		public LicenseKey(Assembly assembly, int seconds)
+		{
+			this.seconds = seconds;
+			try
+			{
+				sku = assembly.GetName().Name;
+			}
+			catch (Exception) { }
+		}
+
+		/// <summary>True only while a key from outside matches this processor.</summary>
+		public bool isLicensed { get { return licensed; } }
+
+		/// <summary>Sets the id used in the key file names, evaluates the key files and starts the re-evaluation timer.</summary>
+		public void setID(string id)
+		{
+			lock (_lock)
+			{
+				this.id = id ?? string.Empty;
+				if (timer == null) timer = new SOLNOTECTimer(evaluate, seconds, true);
+			}
+			evaluate();
+		}
+
+		/// <summary>A key was entered in the configuration: it is kept in memory and the state evaluated.</summary>
+		public void Changed(string key)
+		{
+			lock (_lock) typedKey = SOLNOTECLicenseFiles.fileKey(key);
+			evaluate();
+		}
+
+		/// <summary>The configuration has no key: only the key files decide.</summary>
+		public void ignoreLicense()
+		{
+			lock (_lock) typedKey = string.Empty;
+			evaluate();
+		}
+
+		/// <summary>Stops the timer.</summary>
+		public void Dispose()
+		{
+			lock (_lock)
+			{
+				timer?.Dispose();
+				timer = null;
+			}
+		}
+
+		// True only when the key is the one derived from this MAC for the product or the site SKU; never for an empty MAC.
+		internal bool matches(string key, string mac)
+		{
+			string k = SOLNOTECLicenseFiles.fileKey(key);
+			if (string.IsNullOrEmpty(mac) || k.Length == 0 || k == cInvalid) return false;
+			return same(k, SOLNOTECLicenseKey.getKey(sku, mac)) | same(k, SOLNOTECLicenseKey.getKey(SOLNOTECLicensePaths.cSiteSku, mac));
+		}
+
+		static bool same(string a, string b)
+		{
+			return b.Length > 0 && CryptographicOperations.FixedTimeEquals(Encoding.ASCII.GetBytes(a), Encoding.ASCII.GetBytes(b));
+		}
+
+		bool ours(SkuKey e)
+		{
+			return e.isEntry && (e.sku == sku || e.sku == SOLNOTECLicensePaths.cSiteSku);
+		}
+
+		// Licenses only on a matching typed key or key file (Entries or Active); nothing is written; any error fails closed.
+		void evaluate()
+		{
+			lock (_lock)
+			{
+				bool state = false;
+				try
+				{
+					string mac = SOLNOTECLicenseKey.MAC();
+					state = matches(typedKey, mac);
+					foreach (string folder in new[] { cEntries, cActive })
+						foreach (SkuKey e in SOLNOTECLicenseFiles.list(folder))
+							if (ours(e) && matches(e.key, mac)) state = true;
+				}
+				catch (Exception) { state = false; }
+
+				if (state == licensed) return;
+				licensed = state;
+				onLicensed?.Invoke();
+			}
 		}
 	}
 }

@@ -80,9 +80,12 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         }
 
         public static DataDrivenConfigurationControllerArgs FromResources(DriverControllerCreationArgs args, DriverImplementationResources resources, string controllerId) =>
-            new DataDrivenConfigurationControllerArgs(controllerId);
+            new DataDrivenConfigurationControllerArgs(controllerId) { DataDirectory = args?.DriverDataDirectoryPath };
 
         public string ControllerId { get; }
+
+        // The driver's data folder (DriverControllerCreationArgs.DriverDataDirectoryPath), kept by FromResources.
+        public string DataDirectory { get; set; }
 
         public ConfigurationDefinition Definition { get; set; } = new ConfigurationDefinition();
     }

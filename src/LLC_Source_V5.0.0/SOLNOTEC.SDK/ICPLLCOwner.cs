@@ -39,8 +39,5 @@ namespace SOLNOTEC.SDK
     /// <summary>An entity data-type definition registered on the owner.</summary>
     public interface ICPLLCTypeDefinition
     {
-        string Name { get; set; }
-        void Create();
-        void Remove();
     }
 }

@@ -370,7 +370,7 @@ namespace SOLNOTEC.SDK.Device
         private void SOLNOTECTimer_OnElapsed()
         {
             onConsole?.Invoke( $"COVER: {device.Name} SOLNOTECTimer_OnElapsed() isOn={device.isOn}" );
-            device.state = device.isOn ? SOLNOTECMoveState.closed : SOLNOTECMoveState.open;
+            device.state = device.isOn ? SOLNOTECMoveState.closed : SOLNOTECMoveState.opened;
             Update();
         }
 
