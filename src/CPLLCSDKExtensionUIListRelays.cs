@@ -1170,7 +1170,7 @@ namespace SOLNOTEC.SDK.Extension
 
             lock(runLock)
             {
-                runTimer[index] = new SOLNOTECTimer((sender,arg) => timerRunFinished(index),Math.Min(minutes,TimerMax) * 60,false,false);
+                runTimer[index] = new SOLNOTECTimer(() => timerRunFinished(index),Math.Min(minutes,TimerMax) * 60,false,false);
             }
         }
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace SOLNOTEC.SDK.Fenverel.LinkIT
 {
-    public class FenverelPairedShade : CPLLCSDKPairedShade
+    public class FenverelPairedShade : CPLLCSDKPairedCover
     {
         public FenverelPairedShade(CPLLCSDKPlatform owner, FenverelShade device, bool testing = false) : base(owner, device, testing) { shade = device; }
 

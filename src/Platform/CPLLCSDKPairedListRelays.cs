@@ -35,6 +35,49 @@ namespace SOLNOTEC.SDK.Platform
 
         #region -- Constructor --
 
+        /*
+        ** Parameterized Constructor.
+        ** device = Device Object.
+        ** item = Name of one relay.
+        ** number = Number of relays.
+        ** sensor = Optional sensor driving the heat and cool relays.
+        ** testing = Testing mode.
+        */
+        public CPLLCSDKPairedListRelays(CPLLCSDKPlatform owner, SOLNOTECBaseDevice device, string item, int number = 48, CPLLCHVACDevice sensor = null, bool testing = false)
+            : base(owner, device.ID)
+        {
+            this.Device = device;
+
+            _device = device;
+
+            // Set the class object.
+            Base = this;
+            Entity = this;
+
+            // Set the device module name.
+            _module = SOLNOTECCommon.deviceListRelays;
+
+            // Set the testing status.
+            isTesting = testing;
+            Settings.isTesting = testing;
+
+            // Set device UX category.
+            UxCategory = DeviceUxCategory.Other;
+
+            // Setup the default settings.
+            Settings.hasActions = true;
+            Settings.hasEvents = true;
+
+            // Setup the backend device.
+            _sdkDevice = new CPLLCSDKDeviceListRelays(Base, _device, item, number, sensor);
+
+            // Establish attributes.
+            _sdkDevice.establishAttributes(this.ApplyConfigurationItems);
+
+            // Establish properties.
+            _sdkDevice.establishProperties();
+        }
+
         #endregion
 
         #region -- Platform Properties --

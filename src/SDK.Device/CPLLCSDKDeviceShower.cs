@@ -7,7 +7,7 @@ using SOLNOTEC.SDK.Extension;
 
 namespace SOLNOTEC.SDK.Device
 {
-   public class CPLLCSDKDeviceShower : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
+   public partial class CPLLCSDKDeviceShower : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
    {
       private static readonly Dictionary<SOLNOTECShowerMode, string> sensorNames = new Dictionary<SOLNOTECShowerMode, string>
       {
@@ -54,7 +54,7 @@ namespace SOLNOTEC.SDK.Device
             // main.
             if (this._settings.hasEnableDisable == true)
             {
-               this._enableDisable = new CPLLCSDKExtensionUIEnableDisable(this._owner, Name: "enableDevice", iSerialOffset: 0);
+               this._enableDisable = new CPLLCSDKExtensionUIEnableDisable(this._owner, type: "enableDevice", id: 0);
             }
 
             this._statusObject = new CPLLCSDKExtensionUIScreen(Core: this._owner,
@@ -142,7 +142,7 @@ namespace SOLNOTEC.SDK.Device
             for (int i = 0; i < this._btnPresets.Count; i++)
             {
                int j = i + 1;
-               this._link(this._btnPresets[i], () => this._device.loadPreset(i: j));
+               this._link(this._btnPresets[i], () => this._device.setOn(j));
             }
 
             // temperature slider.
@@ -349,16 +349,16 @@ namespace SOLNOTEC.SDK.Device
          }
 
          return
-            CPLLCSDKUIX.uiHeader(this._settings.hasHome, this._settings.hasRoom, hasTileOnly: this._settings.hasTileOnly, hasPin: this._settings.hasPin) +
-            CPLLCSDKUIX.uiPageBegin(statusPage: $"{_statusPage}") +
+            CPLLCSDKUIX.uiHeader(this._settings.hasHome, this._settings.hasRoom, tile: this._settings.hasTileOnly, pin: this._settings.hasPin) +
+            CPLLCSDKUIX.uiPageBegin(page: $"{_statusPage}") +
             this._pinCode?.createUI(size: 15) +
-            CPLLCSDKUIX.uiControlGroupBegin(keyword: "change", iResolution: 12) +
+            CPLLCSDKUIX.uiControlGroupBegin(visible: "change", indent: 12) +
             this._gaugeTemp.createUI(15) +
             this._textTemp.createUI(15) +
             uiButtons +
             this._sliderTemp.createUI(15) +
             uiPresets +
-            CPLLCSDKUIX.uiControlGroupEnd(iResolution: 12) +
+            CPLLCSDKUIX.uiControlGroupEnd(indent: 12) +
             CPLLCSDKUIX.uiPageEnd() +
             CPLLCSDKUIX.uiFooter();
       }

@@ -88,7 +88,7 @@ namespace SOLNOTEC.SDK.Device
 
             if (b == false) e = isOverride ? LockEventType.UnlockedRemotely : LockEventType.Unlocked;
 
-            ((SOLNOTECProperty<LockEvent>)owner.Properties[LX.propertyNameLockEvent]).Value = new LockEvent(e);
+            ((SOLNOTECProperty<LockEvent>)owner.Properties[LX.propertyNameLockEvent]).Value = new LockEvent(e, null);
         }
 
         private Boolean isDoorbellEnabled()

@@ -704,7 +704,7 @@ namespace SOLNOTEC.SDK.Device
 
             try
             {
-                switch(command)
+                switch(command == CPLLCSDKExtensionUIListRelays.cmdCycle ? "PULSE" : command.ToUpperInvariant())
                 {
                     case "ON":
                         commandCycleStop(index);
@@ -756,7 +756,7 @@ namespace SOLNOTEC.SDK.Device
 
                 var state = uiList.isOn(index);
 
-                switch (command)
+                switch (command == CPLLCSDKExtensionUIListRelays.cmdCycle ? "PULSE" : command.ToUpperInvariant())
                 {
                     case "ON":
                         commandCycleStop(index);

@@ -33,6 +33,36 @@ namespace SOLNOTEC.SDK.Extension
         private bool _linked;
         private bool _propertiesEstablished;
 
+        /// <summary>Creates the controls the device supports; ids <paramref name="id"/> to id + totalIDs - 1.</summary>
+        /// <param name="icons">The prompts also ask for the icons.</param>
+        public CPLLCSDKExtensionUIHVAC(ICPLLCOwner owner, CPLLCHVACDevice device, CPLLCSDKDeviceSettings settings, int id, bool icons)
+        {
+            this.setOwner(owner);
+            this.setSettings(settings);
+            this.setCoverType(settings.coverType);
+            this.setType("HVAC");
+            this.setId(id);
+            this.Prefix = "HVAC";
+            this.setOriginalDevice(device);
+            this.setDevice(device);
+            this.setThermostatID(id);
+            this.setPrompts(new CPLLCSDKExtensionUIPrompts(owner, device, settings, id, icons));
+            if (device.hasThermostat) this.initializeThermostat();
+            if (device.hasHumidity) this.setHumidity(new CPLLCSDKExtensionUITextDisplay(owner, "Humidity", id + 1));
+            if (device.hasModes) this.setMode(new CPLLCSDKExtensionUIDropDown(owner, "Mode", id + 1, "Mode"));
+            if (device.hasFan) this.setFan(new CPLLCSDKExtensionUIDropDown(owner, "Fan", id + 2, "Fan"));
+            if (device.hasSwing) this.setSwing(new CPLLCSDKExtensionUIDropDown(owner, "Swing", id + 3, "Swing"));
+            if (device.hasSmart) this.setSmart(new CPLLCSDKExtensionUIDropDown(owner, "Smart", id + 4, "Smart"));
+            if (this.canSync()) this.setSync(new CPLLCSDKExtensionUIButton(owner, "Sync", id + 3, new CPLLCSDKUIXButton { icon = "refresh", text = "Repeat", hasAction = true, active = true }));
+            if (!device.hasSlab && !device.hasFloorTemp && !device.hasSlabSwitch) return;
+            this.setFloor(new CPLLCSDKExtensionUITextDisplay(owner, "Floor", id + 2));
+            if (device.hasSlabSwitch) this.setSlabOn(new CPLLCSDKExtensionUIToggleSwitch(owner, "Slab", id + 4, "On", "Off"));
+            if (device.hasSlab && device.isCentigrade) this.setSlabD(this.getRaiseLower<double>(id + 4));
+            else if (device.hasSlab) this.setSlabL(this.getRaiseLower<long>(id + 4));
+        }
+
+        private bool canSync() => this.getDevice().hasSync;
+
         private CPLLCHVACDevice getDevice() => this._device;
 
         private void setDevice(CPLLCHVACDevice b) => this._device = b;
@@ -607,17 +637,17 @@ namespace SOLNOTEC.SDK.Extension
 
         private void handleFanModes(string mode)
         {
-            this.HandleIfDevice(() => this.getDevice().setFanMode(mode));
+            this.HandleIfDevice(() => this.getDevice().sendFanCommand(mode));
         }
 
         private void handleSwingModes(string mode)
         {
-            this.HandleIfDevice(() => this.getDevice().setSwing(mode));
+            this.HandleIfDevice(() => this.getDevice().sendSwingCommand(mode));
         }
 
         private void handleSmartModes(string mode)
         {
-            this.HandleIfDevice(() => this.getDevice().setSmart(mode));
+            this.HandleIfDevice(() => this.getDevice().sendSmartCommand(mode));
         }
 
         private void toggleSync()
@@ -627,7 +657,7 @@ namespace SOLNOTEC.SDK.Extension
 
         private void handleSlabSwitchChange(bool value)
         {
-            this.HandleIfDevice(() => this.getDevice().setSlab(value));
+            this.HandleIfDevice(() => this.getDevice().setSlabOn(value));
         }
 
         private void handleSlabChangeL(long value)

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SOLNOTEC.BaseClass;
-using SOLNOTEC.SDK.Fenverel.LinkIT;
 using Crestron.DeviceDrivers.EntityModel.Data;
 
 namespace SOLNOTEC.SDK.Extension
@@ -787,7 +786,7 @@ namespace SOLNOTEC.SDK.Extension
                     if (Convert.ToDouble(getHeatSetpoint()) >= Convert.ToDouble(getCoolSetpoint()))
                     {
                         //FR: Adjust the cool higher
-                        setCoolSetpoint(convertConstValue(Convert.ToDouble(getCoolSetpoint()) + 1));
+                        setCoolSetpoint(convertConstValue(Convert.ToDouble(getHeatSetpoint()) + 1));
 
                         //FR: Update the physical values
                         convertSaveValue(SavedSettingCoolFormat, getCoolSetpoint(), getDevice().cool);

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace SOLNOTEC.SDK.Extension
 {
-    public class CPLLCSDKExtensionUITextList: CPLLCSDKExtensionUIBase
+    public partial class CPLLCSDKExtensionUITextList: CPLLCSDKExtensionUIBase
     {
         public const int cMaximum = 50;
         public const int cFirstRow = 3;
@@ -73,7 +73,7 @@ namespace SOLNOTEC.SDK.Extension
         {
             onConsole?.Invoke($"{Id} '{cod()}' Link, .isTesting: {isTesting}");
             base.Link(isTesting);
-            foreach (var child in children())
+            foreach (var child in Pages)
             {
                 child.onConsole = writeConsole;
                 child.onException = onException;
@@ -106,7 +106,7 @@ namespace SOLNOTEC.SDK.Extension
         public override void establishProperties()
         {
             onConsole?.Invoke($"{Id} {cod()} establishProperties, .Maximum = {Number}, .hasHeader = {hasHeader}, .hasPager = {hasPager}");
-            foreach (var child in children())
+            foreach (var child in Pages)
             {
                 child.establishProperties();
             }

@@ -309,22 +309,21 @@ namespace SOLNOTEC.SDK.Device
 			foreach (var stream in _device.streams)
 			{
 				MediaStreamVideoData videoConfig = (stream.width > 0 && stream.height > 0)
-					? new MediaStreamVideoData(stream.width, stream.height, stream.frameRate)
+					? new MediaStreamVideoData(stream.width, stream.height, stream.frameRate, null)
 					: null;
 
 				connectors[stream.id] = new MediaDeviceConnector(stream.name, "nodeID000",
-					MediaDeviceConnectorType: MediaDeviceConnectorType.Stream,
-					SupportedProtocols: new List<string> { stream.protocol });
+					null, null, null, MediaDeviceConnectorType.Stream, null, null);
 
 				encoders[stream.id] = new MediaStreamEncoder(
-					SupportsTranscodeAudio: stream.isActive && stream.hasAudio,
-					SupportsTranscodeVideo: stream.isActive,
-					URL: stream.url,
-					Bitrate: stream.bitrate,
-					IsBitrateAutoManaged: stream.bitrate > 0,
-					AudioEncoding: toMediaStreamEncoding(stream.audioEncoding),
-					VideoEncoding: toMediaStreamEncoding(stream.videoEncoding),
-					VideoConfiguration: videoConfig);
+					isEncodingAudio: stream.isActive && stream.hasAudio,
+					isEncodingVideo: stream.isActive,
+					location: stream.url,
+					bitrate: stream.bitrate,
+					supportsBitrate: stream.bitrate > 0,
+					audioEncoding: toMediaStreamEncoding(stream.audioEncoding),
+					videoEncoding: toMediaStreamEncoding(stream.videoEncoding),
+					videoData: videoConfig, audioData: null);
 			}
 
 			((SOLNOTECProperty<IDictionary<string, MediaDeviceNode>>)_owner.Properties["Nodes"]).Value = nodes;
@@ -689,7 +688,7 @@ namespace SOLNOTEC.SDK.Device
 			}
 
 			_device.setPresetSave(index);
-			return new SceneControllerSceneSaveResult(string.Format("{0}", index));
+			return new SceneControllerSceneSaveResult(string.Format("{0}", index), null, null);
 		} // end presetSave
 
 		// ---------------------------------------------------------------------

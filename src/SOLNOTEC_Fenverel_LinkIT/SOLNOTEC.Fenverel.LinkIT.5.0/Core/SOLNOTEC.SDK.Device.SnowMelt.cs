@@ -10,7 +10,7 @@ namespace SOLNOTEC.SDK.Device
 
     #endregion
 
-    public class CPLLCSDKDeviceSnowMelt : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
+    public partial class CPLLCSDKDeviceSnowMelt : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
     {
         #region Constants
 

@@ -381,6 +381,26 @@ namespace SOLNOTEC.SDK.Device
         {
             hDevice.setHome();
         }
+        private void eventMoveTo(int preset)
+        {
+            onConsole?.Invoke(CPLLCSDKDriverResources.txtLabelErrorInitialize + hDevice.Name + " preset recall " + preset);
+            hDevice.setPresetRecall(preset);
+        }
+        private void eventMoveSave(int preset)
+        {
+            onConsole?.Invoke(CPLLCSDKDriverResources.txtLabelErrorInitialize + hDevice.Name + " preset save " + preset);
+            hDevice.setPresetSave(preset);
+        }
+        /// <summary>
+        /// A button was pressed: extend the PIN timer, then run its action on the device while licensed.
+        /// </summary>
+        private void eventKey(CPLLCSDKExtensionUIButton button, Action action)
+        {
+            onConsole?.Invoke(CPLLCSDKDriverResources.txtLabelErrorInitialize + hDevice.Name + " key " + button?.Id + ", isDevice " + hSettings.isDevice);
+            hPinCode?.timerExtend();
+            if (!hSettings.isDevice || !hOwner.isLicensed) { return; }
+            action?.Invoke();
+        }
         private void eventPositionChanged(long value)
         {
             eventMoveListener(value, hSliderPosition1?.Value ?? (long)hDevice.azimuth.value);

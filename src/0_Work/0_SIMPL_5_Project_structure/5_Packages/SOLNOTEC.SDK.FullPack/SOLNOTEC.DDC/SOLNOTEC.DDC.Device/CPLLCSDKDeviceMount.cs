@@ -6,8 +6,6 @@ using Crestron.DeviceDrivers.SDK.EntityModel;
 using SDK = Crestron.SimplSharp;
 
 using SOLNOTEC.Support;
-using SOLNOTEC.SDK.Manager;
-using SOLNOTEC.SDK.Helper;
 using SOLNOTEC.SDK.Extension;
 using SOLNOTEC.SDK.Platform.Interfaces;
 using SOLNOTEC.SDK.Definitions;
@@ -22,16 +20,16 @@ namespace SOLNOTEC.SDK.Device
         {
             get
             {
-                if (PrimaryButton != null)
-                    yield return PrimaryButton;
+                if (hMoveStop != null)
+                    yield return hMoveStop;
 
-                if (SecondaryButton != null)
-                    yield return SecondaryButton;
+                if (hMoveHome != null)
+                    yield return hMoveHome;
 
-                foreach (var b in ExtraButtons)
+                foreach (var b in hButtonPresetSave)
                     yield return b;
 
-                foreach (var q in PresetButtons)
+                foreach (var q in hButtonPresetMove)
                     yield return q;
 
             }
@@ -40,11 +38,11 @@ namespace SOLNOTEC.SDK.Device
         {
             get
             {
-                if (PrimarySlider != null)
-                    yield return PrimarySlider;
+                if (hSliderPosition != null)
+                    yield return hSliderPosition;
 
-                if (SecondarySlider != null)
-                    yield return SecondarySlider;
+                if (hSliderPosition1 != null)
+                    yield return hSliderPosition1;
 
             }
         }

@@ -17,10 +17,10 @@ namespace SOLNOTEC.SDK.Device
         {
             get
             {
-                yield return stop;
-                yield return run;
+                yield return _btnTempMinus;
+                yield return _btnTempPlus;
 
-                foreach (var b in customButtons)
+                foreach (var b in _btnPresets)
                     yield return b;
             }
         }

@@ -17,8 +17,8 @@ namespace SOLNOTEC.SDK.Device
         {
             get
             {
-                yield return meltOnButton;
-                yield return meltOffButton;
+                yield return UIButtonStart;
+                yield return UIButtonStop;
 
             }
         }
