@@ -108,16 +108,16 @@ namespace SOLNOTEC.License
 			lock (_lock)
 			{
 				this.id = id ?? string.Empty;
-				if (timer == null) timer = new SOLNOTECTimer(evaluate, seconds, true);
+				if (timer == null) timer = new SOLNOTECTimer(() => evaluate(), seconds, true);
 			}
 			evaluate();
 		}
 
-		/// <summary>A key was entered in the configuration: it is kept in memory and the state evaluated.</summary>
+		/// <summary>A key was entered in the configuration: it is kept in memory, the state evaluated and reported even when unchanged.</summary>
 		public void Changed(string key)
 		{
 			lock (_lock) typedKey = SOLNOTECLicenseFiles.fileKey(key);
-			evaluate();
+			evaluate(true);
 		}
 
 		/// <summary>The configuration has no key: only the key files decide.</summary>
@@ -156,7 +156,7 @@ namespace SOLNOTEC.License
 		}
 
 		// Licenses only on a matching typed key or key file (Entries or Active); nothing is written; any error fails closed.
-		void evaluate()
+		void evaluate(bool report = false)
 		{
 			lock (_lock)
 			{
@@ -171,7 +171,7 @@ namespace SOLNOTEC.License
 				}
 				catch (Exception) { state = false; }
 
-				if (state == licensed) return;
+				if (state == licensed && !report) return;
 				licensed = state;
 				onLicensed?.Invoke();
 			}
