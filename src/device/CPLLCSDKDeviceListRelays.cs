@@ -303,6 +303,8 @@ namespace SOLNOTEC.SDK.Device
 
                 Owner.beginExtension(true, false);
 
+                Owner.nd.addStep("Specific Attributes");
+
                 uiScreen.establishAttributes();
 
                 uiPinCode.establishAttributes();

@@ -38,12 +38,10 @@ namespace SOLNOTEC.SDK
             owner.Actions[name] = this;
         }
 
-        /// <summary>Gets or creates the parameterless UI command <paramref name="name"/>.</summary>
+        /// <summary>Creates (or replaces) the parameterless UI command <paramref name="name"/>, so that a handler is never added twice.</summary>
         public static SOLNOTECAction UI(ICPLLCOwner owner, string name)
         {
-            if (owner.Actions.TryGetValue(name, out SOLNOTECAction action))
-                return action;
-            action = new SOLNOTECAction(owner, name);
+            SOLNOTECAction action = new SOLNOTECAction(owner, name);
             action.Create(false);
             return action;
         }

@@ -150,6 +150,7 @@ namespace SOLNOTEC.SDK.Device
             {
                 onConsole?.Invoke($"BUTTONS: {device.Name} establishAttributes (testing {owner.isTesting})");
                 owner.beginExtension(true, false);
+                owner.nd.addStep("Specific Attributes");
                 screen.establishAttributes();
                 pinCode.establishAttributes();
                 _list.establishAttributes();

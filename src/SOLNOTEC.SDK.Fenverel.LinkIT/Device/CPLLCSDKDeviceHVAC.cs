@@ -89,6 +89,7 @@ namespace SOLNOTEC.SDK.Device
             {
                 onConsole?.Invoke($"HVAC: {device.Name} establishAttributes (testing {owner.isTesting})");
                 owner.beginExtension(true, false);
+                owner.nd.addStep("Specific Attributes");
                 screen.establishAttributes();
                 pinCode.establishAttributes();
                 hvac.establishAttributes();

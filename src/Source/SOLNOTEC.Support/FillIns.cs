@@ -27,6 +27,9 @@ namespace SOLNOTEC.Support
 
     public class FillIns
     {
+        /// <summary>Folder of the parameter files, /user/Data unless pointed elsewhere.</summary>
+        public static string Folder = "/user/Data";
+
         private readonly Dictionary<string, string> dictionary_fillIns
             = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -42,7 +45,7 @@ namespace SOLNOTEC.Support
                 string pairing =
                     string.IsNullOrEmpty(paired) ? string.Empty : ("-" + paired);
 
-                filePath = "/user/Data/SOLNOTEC-" + moduleName + pairing + "-Parameters.json";
+                filePath = Path.Combine(Folder, "SOLNOTEC-" + moduleName + pairing + "-Parameters.json");
                 if (!File.Exists(filePath))
                     return;
 

@@ -77,7 +77,7 @@ namespace SOLNOTEC.Support
                     return;
 
                 // restart the timer at the current interval
-                returnInterval = this.restart(this.lastInterval);
+                this.restart(returnInterval = this.lastInterval);
             }
 
             // wait until the thread pool is idle before invoking

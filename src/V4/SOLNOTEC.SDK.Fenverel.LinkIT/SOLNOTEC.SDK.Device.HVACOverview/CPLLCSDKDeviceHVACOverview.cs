@@ -297,6 +297,8 @@ namespace SOLNOTEC.SDK.Device
 
                 owner.beginExtension(true, false);
 
+                owner.nd.addStep("Specific Attributes");
+
                 screen.establishAttributes();
                 pinCode.establishAttributes();
 
