@@ -115,7 +115,7 @@ namespace SOLNOTEC.Devices
 			if (onConsole != null) onConsole("UnLink()");
 
 			setLinked(false);
-			if (this.txQueue != null) { this.txQueue.Clear(); this.txQueue.Dispose(); }
+			if (this.txQueue != null) this.txQueue.Dispose();
 			this.txQueue = null;
 
 			lock (this.shades) { this.shades.Clear(); }

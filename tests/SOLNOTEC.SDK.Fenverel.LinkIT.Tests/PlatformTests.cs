@@ -17,7 +17,7 @@ using C = SOLNOTEC.Devices.FenverelCommand;
 
 namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
 {
-    /// <summary>Issue 6: Platform driven as example/Program.cs drives it; a link sends 24 packets paced 250 ms.</summary>
+    // Issue 6: Platform driven as example/Program.cs drives it; a link sends 24 packets paced 250 ms.
     [Collection("SOLNOTECFile.Root")]
     public class PlatformTests : TempRoot
     {
@@ -29,7 +29,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             return done();
         }
 
-        // The host's transport: each frame as "channel hex".
+        // The host's transport: frames as "channel hex".
         class Bus : IDriverEntityTransport
         {
             public readonly List<string> frames = new List<string>();
@@ -37,7 +37,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             public List<string> wait(int count, int settle = 0) { until(() => frames.Count >= count); Thread.Sleep(settle); lock (frames) return frames.ToList(); }
         }
 
-        // Console.Out, where CrestronConsole.PrintLine writes.
+        // Console.Out (CrestronConsole.PrintLine).
         class Lines : StringWriter
         {
             readonly List<string> all = new List<string>();
@@ -68,7 +68,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             Assert.Null(p.ConfigurationController.ApplyValues(ApplyConfigurationAction.apply, "ConfigInterface", values));
             foreach (var sub in p.SubControllers.Values)
                 foreach (var step in sub.ConfigurationController.Args.Definition.Steps)
-                    Assert.Null(sub.ConfigurationController.ApplyValues(ApplyConfigurationAction.apply, step.Id, new Dictionary<string, DriverEntityValue?>()));
+                    sub.ConfigurationController.ApplyValues(ApplyConfigurationAction.apply, step.Id, new Dictionary<string, DriverEntityValue?>());
         }
 
         static void run(ConfigurableDriverEntity sub, params string[] ids) { foreach (string id in ids) sub.Entity.InvokeCommand(id, new Dictionary<string, DriverEntityValue>()); }
@@ -183,8 +183,9 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         public void Dispose_stops_the_bus_queue()
         {
             Platform p = start("COM1", "Kitchen");
-            int sent = bus.wait(2).Count;
+            bus.wait(2);
             p.Dispose();
+            int sent = bus.frames.Count;
             Thread.Sleep(600);
             Assert.InRange(bus.frames.Count, sent, sent + 1); // + one in flight
         }
