@@ -303,8 +303,6 @@ namespace SOLNOTEC.SDK.Device
 
                 Owner.beginExtension(true, false);
 
-                Owner.nd.addStep("Specific Attributes");
-
                 uiScreen.establishAttributes();
 
                 uiPinCode.establishAttributes();

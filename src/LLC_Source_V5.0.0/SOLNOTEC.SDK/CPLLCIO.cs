@@ -49,6 +49,9 @@ namespace SOLNOTEC.SDK
         private Dictionary<string, JToken> saved;
         private string step;
 
+        // The step of the items added before any addStep.
+        private const string cDefaultStep = "Specific Attributes";
+
         public Action<string, Exception> onException = null;
 
         #endregion
@@ -163,6 +166,7 @@ namespace SOLNOTEC.SDK
 
         private ConfigurationItemDefinition add(string key, string label, string description, ConfigurationItemType type, DriverEntityValue? def, bool required)
         {
+            if (step == null) addStep(cDefaultStep);
             this.onConsole?.Invoke("[CPLLCIO]: add " + type + " " + key + " to " + step);
             ConfigurationItemDefinition definition = new ConfigurationItemDefinition { Id = key, StepId = step, Label = label, Description = description, Type = type, Required = required, DefaultValue = def };
             if (!items.TryGetValue(key, out Item item)) items[key] = item = new Item();

@@ -275,7 +275,6 @@ namespace SOLNOTEC.SDK.Device
                 this.onConsole?.Invoke(string.Format(p.ez(51339402), p.ez(51339427), getDevice().Name, getOwner().isTesting, getSettings().hasUi));  // Provide console information
 
                 getOwner().beginExtension(true, false);                                                                                                     // Check if an extension was already established, abort if it has
-                getOwner().nd.addStep(@"Specific Attributes");                                                                                                // The step the items belong to
                 this.getScreen()?.establishAttributes();                                                                                                 // Establish the ui control's attributes
                 this.getButton()?.establishAttributes();                                                                        // Establish the button control's attributes
                 this.getEnableDisable()?.establishAttributes();                                                                                              // Establish the enable/disable control's attributes
@@ -344,7 +343,7 @@ namespace SOLNOTEC.SDK.Device
             this.onConsole?.Invoke(p.ez(51339385) + getDevice().Name + p.ez(51339626));
             this.getEnableDisable()?.establishActions();                                                                          // Establish the ui's actions
             this.getButton()?.establishActions();                                                                                  // Establish the button's actions
-            SOLNOTECAction.UI(getOwner(), p.ez(51339589)).onExecuted = this.onActionExecuted;             // Add the event handler
+            SOLNOTECAction.UI(getOwner(), p.ez(51339589)).onExecuted += this.onActionExecuted;            // Add the event handler
         }        /// <summary>
         /// Called when [button pressed].
         /// </summary>

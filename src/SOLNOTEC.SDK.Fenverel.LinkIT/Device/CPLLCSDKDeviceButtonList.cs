@@ -150,7 +150,6 @@ namespace SOLNOTEC.SDK.Device
             {
                 onConsole?.Invoke($"BUTTONS: {device.Name} establishAttributes (testing {owner.isTesting})");
                 owner.beginExtension(true, false);
-                owner.nd.addStep("Specific Attributes");
                 screen.establishAttributes();
                 pinCode.establishAttributes();
                 _list.establishAttributes();

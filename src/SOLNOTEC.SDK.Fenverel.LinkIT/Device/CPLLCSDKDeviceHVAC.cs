@@ -89,7 +89,6 @@ namespace SOLNOTEC.SDK.Device
             {
                 onConsole?.Invoke($"HVAC: {device.Name} establishAttributes (testing {owner.isTesting})");
                 owner.beginExtension(true, false);
-                owner.nd.addStep("Specific Attributes");
                 screen.establishAttributes();
                 pinCode.establishAttributes();
                 hvac.establishAttributes();

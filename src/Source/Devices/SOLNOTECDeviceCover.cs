@@ -288,9 +288,9 @@ namespace SOLNOTEC.SDK.Device
             settings.textClose   = @"[Shade|Curtain|Window] is closing";
 
 
-            SOLNOTECAction.UI( owner, "Services.Open" ).onExecuted  = SOLNOTECAction_UI_open;
-            SOLNOTECAction.UI( owner, "Services.Close"   ).onExecuted  = SOLNOTECAction_UI_close;
-            SOLNOTECAction.UI( owner, "Services.Toggle"  ).onExecuted  = SOLNOTECAction_UI_toggle;
+            SOLNOTECAction.UI( owner, "Services.Open" ).onExecuted  += SOLNOTECAction_UI_open;
+            SOLNOTECAction.UI( owner, "Services.Close"   ).onExecuted  += SOLNOTECAction_UI_close;
+            SOLNOTECAction.UI( owner, "Services.Toggle"  ).onExecuted  += SOLNOTECAction_UI_toggle;
         }
 
 

@@ -283,8 +283,6 @@ namespace SOLNOTEC.SDK.Device
 
                 owner.beginExtension( true, false );
 
-                owner.nd.addStep( $"Specific Attributes" );
-
                 event_uis.establishAttributes();
 
                 owner.nd.addString    ( "LastText",    "Last Event",  $"The last event that was raised.",                                         settings.iconClose, false, false );

@@ -297,8 +297,6 @@ namespace SOLNOTEC.SDK.Device
 
                 owner.beginExtension(true, false);
 
-                owner.nd.addStep("Specific Attributes");
-
                 screen.establishAttributes();
                 pinCode.establishAttributes();
 
