@@ -21,7 +21,7 @@ namespace SOLNOTEC.SDK.Device
                  + CPLLCSDKUIX.uiPageBegin( p.ez( 51347177 ), true )
                  + CPLLCSDKUIX.uiControlGroupBegin()
                  + CPLLCSDKUIX.uiButtonGroupBegin()
-                 + string.Concat( buttons.Where( b => b.button.active ).Select( b => CPLLCSDKUIX.uiBeginOfLine( "button", 18 ) + " "
+                 + string.Concat( buttons.Where( b => b.button.active ).Select( b => CPLLCSDKUIX.uiBeginOfLine( "button", 18 )
                                                                                   + CPLLCSDKUIX.uiAttribute( "icon", b.button.icon )
                                                                                   + CPLLCSDKUIX.uiAttribute( "text", b.button.uiText )
                                                                                   + CPLLCSDKUIX.uiButtonAction( b.command )
