@@ -16,11 +16,6 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
     [Collection("SOLNOTECFile.Root")]
     public class AdapterRuleTests : TempRoot
     {
-        class Owner : CPLLCSDKExtensionBase
-        {
-            public Owner(string data) : base(new DriverControllerCreationArgs(data), null, "adapter") { Base = this; Entity = this; }
-        }
-
         class Light : SOLNOTECLightDevice
         {
             public readonly List<double> levels = new List<double>();
@@ -37,7 +32,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             public override void setAutoLockDelay(long seconds) => calls.Add("delay " + seconds);
         }
 
-        Owner owner;
+        TestOwner owner;
 
         static Dictionary<string, DriverEntityValue> args(string name = null, DriverEntityValue value = default) => name == null ? new Dictionary<string, DriverEntityValue>() : new Dictionary<string, DriverEntityValue> { { name, value } };
 
@@ -47,7 +42,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
 
         Light light(double level, int temperature, bool licensed)
         {
-            owner = new Owner(root) { isLicensed = licensed };
+            owner = new TestOwner(root, "adapter") { isLicensed = licensed };
             var device = new Light { Name = "Desk", isDimmable = true, isCCT = true, isOn = true, I = level, T = temperature };
             new CPLLCSDKDeviceLight(owner, device).Link();
             return device;
@@ -108,7 +103,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         [Fact]
         public void Lock_actions_and_its_refresh_timer()
         {
-            owner = new Owner(root);
+            owner = new TestOwner(root, "adapter");
             var device = new Lock { Name = "Door", hasAutoLock = true, hasTracking = true };
             var adapter = new CPLLCSDKDeviceLock(owner, device);
             adapter.establishProperties();

@@ -14,11 +14,6 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
     /// <summary>The shade adapter: commands reach the shade only while licensed; a move shows opening, then open.</summary>
     public class CoverTransitionTests
     {
-        class Owner : CPLLCSDKExtensionBase
-        {
-            public Owner() : base(new DriverControllerCreationArgs(null), null, "shade") { Base = this; Entity = this; }
-        }
-
         class Shade : SOLNOTECTriStateDevice
         {
             public readonly List<string> calls = new List<string>();
@@ -31,7 +26,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
 
         static readonly string[] commands = { "Services.Open", "Services.Close", "Services.Stop", "Services.TiltOpen", "Services.TiltClose" };
 
-        readonly Owner owner = new Owner();
+        readonly TestOwner owner = new TestOwner(null, "shade");
         readonly Shade device = new Shade { Name = "Kitchen", hasStop = true, hasOpenTilt = true, hasCloseTilt = true, transitionOpen = 200, transitionClose = 200 };
 
         public CoverTransitionTests()

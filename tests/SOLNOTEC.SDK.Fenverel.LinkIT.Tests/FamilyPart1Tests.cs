@@ -27,12 +27,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         public void pair(CPLLCSDKPlatformExtension p) { establishPairedDevice(p, p.Device, p.UxCategory); onEnd(); }
     }
 
-    class Owner : CPLLCSDKExtensionBase
-    {
-        public Owner(string data, bool licensed) : base(new DriverControllerCreationArgs(data), null, "owner") { Base = this; Entity = this; isLicensed = licensed; Settings.isDevice = true; }
-        public ConfigurationItemErrors apply(ApplyConfigurationAction a, string step, IDictionary<string, DriverEntityValue?> v) => ApplyConfigurationItems(a, step, v);
-        public void end() => onEnd();
-    }
+    static TestOwner newOwner(string data, bool licensed) => new TestOwner(data, "owner") { isLicensed = licensed, Settings = { isDevice = true } };
 
     static readonly List<string> calls = new();
     static void rec(string s) => calls.Add(s);
@@ -195,7 +190,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
     }
 
     // What a paired class does with an adapter.
-    static T configure<T>(Owner owner, T device, Values values) where T : ICPLLCDevice, ICPLLCDeviceExtension
+    static T configure<T>(TestOwner owner, T device, Values values) where T : ICPLLCDevice, ICPLLCDeviceExtension
     {
         device.establishAttributes(owner.apply);
         device.establishProperties();
@@ -212,7 +207,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
     [Fact]
     public void Interlock_keeps_the_last_pressed_or_set_button_current()
     {
-        var owner = new Owner(root, true);
+        var owner = newOwner(root, true);
         var list = configure(owner, new CPLLCSDKDeviceListInterlock(owner, new Scenes(), "Mode", 3) { onButtonPressed = i => rec("press " + i) }, cfg("mode1", "Eco", "mode2", "Boost"));
         Func<object[]> shown = () => props(owner, "il100.current", "btnMode100.enabled", "btnMode101.enabled");
         list.press(1);
@@ -225,7 +220,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         Assert.Equal(new[] { "press 1" }, calls);
     }
 
-    CPLLCSDKDeviceEventList events(Owner owner)
+    CPLLCSDKDeviceEventList events(TestOwner owner)
     {
         var list = configure(owner, new CPLLCSDKDeviceEventList(owner, new SOLNOTECBaseDevice(), 5), cfg("EventList01", "Arrive", "EventList03", "Leave", "EventList04", "Sleep"));
         owner.EventRaised += (id, label) => raised.Add(id + " " + label);
@@ -235,7 +230,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
     [Fact]
     public void Event_list_raises_named_events_and_keeps_the_last_over_a_restart()
     {
-        var owner = new Owner(root, false);
+        var owner = newOwner(root, false);
         var list = events(owner);
         Assert.False(list.trigger(1));
         owner.isLicensed = true;
@@ -245,7 +240,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         Assert.Equal(new[] { "EventList01 Event 01 (Arrive)", "EventList03 Event 03 (Leave)", "EventList04 Event 04 (Sleep)" }, raised);
         list.Dispose();
 
-        owner = new Owner(root, true);
+        owner = newOwner(root, true);
         list = events(owner);
         Assert.Equal(new object[] { "Event 04 (Sleep)", "Event 04 (Sleep)" }, new[] { list.Last, owner.GetPropertyValue("Last") });
         invoke(owner, "enable");

@@ -40,12 +40,6 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             public void updated(CPLLCHVACDevice device) => hvacOverview.update(device); // onUpdate's overview step, without its platform licence gate
         }
 
-        /// <summary>Owner for the relay-list options the paired class cannot set (all on/off, standby).</summary>
-        sealed class Owner2 : CPLLCSDKExtensionBase
-        {
-            public Owner2(string data) : base(new DriverControllerCreationArgs(data), null, "local") { Base = this; Entity = this; isEnabled = isLicensed = true; Settings.hasEnableDisable = false; }
-        }
-
         static readonly List<string> calls = new List<string>();
         readonly List<string> events = new List<string>();
 
@@ -259,7 +253,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         [Fact]
         public void Relay_list_without_relays_all_on_all_off_and_standby()
         {
-            var owner = new Owner2(root);
+            var owner = new TestOwner(root, "local") { isEnabled = true, isLicensed = true, Settings = { hasEnableDisable = false } };
             var list = new CPLLCSDKDeviceListRelays(owner, new SOLNOTECBaseDevice(), "Valve", 2) { hasStandby = true };
             list.List.hasAll = true;
             list.establishProperties();

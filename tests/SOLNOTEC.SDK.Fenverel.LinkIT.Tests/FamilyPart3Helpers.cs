@@ -64,14 +64,14 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
     }
 
     /// <summary>A caller's own licensed sub-device for FamilyPart3Tests: it runs its adapter as a paired device does and records the events raised.</summary>
-    sealed class Part3Owner : CPLLCSDKExtensionBase
+    sealed class Part3Owner : TestOwner
     {
         public ICPLLCDevice adapter;
         public readonly List<string> events = new List<string>();
 
-        Part3Owner(string data, SOLNOTECBaseDevice device) : base(new DriverControllerCreationArgs(data), null, "part3")
+        Part3Owner(string data, SOLNOTECBaseDevice device) : base(data, "part3")
         {
-            Base = this; Entity = this; Device = device; Settings.isDevice = true; isLicensed = true;
+            Device = device; Settings.isDevice = true; isLicensed = true;
             EventRaised += (id, _) => events.Add(id);
         }
 

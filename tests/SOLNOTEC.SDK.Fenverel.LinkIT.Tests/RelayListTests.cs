@@ -17,23 +17,6 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
     [Collection("SOLNOTECFile.Root")]
     public class RelayListTests : TempRoot
     {
-        sealed class Owner : CPLLCSDKExtensionBase
-        {
-            public Owner(DriverControllerCreationArgs args, DriverImplementationResources resources, string id) : base(args, resources, id)
-            {
-                Base = this;
-                Entity = this;
-                isEnabled = true;
-                Settings.isDevice = true;
-                Settings.hasEnableDisable = false;
-            }
-
-            public ConfigurationItemErrors apply(DataDrivenConfigurationController.ApplyConfigurationAction action, string step, IDictionary<string, DriverEntityValue?> values) =>
-                ApplyConfigurationItems(action, step, values);
-
-            public void end() => onEnd();
-        }
-
         /// <summary>Records the relay calls with the time since the start.</summary>
         sealed class Relay : SOLNOTECRelayDevice
         {
@@ -44,14 +27,14 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             public int count { get { lock (calls) return calls.Count; } }
         }
 
-        readonly Owner owner;
+        readonly TestOwner owner;
         readonly Relay relay = new Relay { Name = "Pump" };
         readonly CPLLCSDKDeviceListRelays list;
         readonly List<Exception> errors = new List<Exception>();
 
         public RelayListTests()
         {
-            owner = new Owner(new DriverControllerCreationArgs(root), null, "relays");
+            owner = new TestOwner(root, "relays") { isEnabled = true, Settings = { isDevice = true, hasEnableDisable = false } };
             list = new CPLLCSDKDeviceListRelays(owner, new SOLNOTECBaseDevice { Name = "Relays" }, "Relay", 2) { onException = (s, e) => errors.Add(e) };
             list.establishAttributes(owner.apply);
             list.establishProperties();

@@ -12,21 +12,18 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
     [Collection("SOLNOTECFile.Root")]
     public class UIWidgetTests : TempRoot
     {
-        class Owner : CPLLCSDKExtensionBase
-        {
-            public Owner(string data) : base(new DriverControllerCreationArgs(data), null, "ui") { Base = this; Entity = this; isLicensed = true; }
-        }
+        static TestOwner create(string data) => new TestOwner(data, "ui") { isLicensed = true };
 
         static readonly Dictionary<string, DriverEntityValue> none = new Dictionary<string, DriverEntityValue>();
 
         static SOLNOTECRange range(double min, double max, double step, double value) => new SOLNOTECRange { min = min, max = max, step = step, value = value };
 
-        static object value(Owner o, string name) => o.Properties[name].Value;
+        static object value(TestOwner o, string name) => o.Properties[name].Value;
 
         [Fact]
         public void Thermostat_ranges_stay_apart_and_cool_reset_keeps_the_deadzone()
         {
-            var owner = new Owner(root);
+            var owner = create(root);
             var hvac = new CPLLCHVACDevice { isCentigrade = true, heat = range(10, 30, 0.5, 25), cool = range(10, 30, 0.5, 22), currentMode = "cool_reset" };
             var t = new CPLLCSDKExtensionUIThermostat<double>(owner, hvac, owner.Settings, 1);
             t.establishProperties(hvac.heat, hvac.cool);
@@ -44,7 +41,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         public void Scaled_device_converts_rounds_to_the_step_and_clamps_to_the_device_range()
         {
             var c = new CPLLCHVACDevice { isCentigrade = true, heat = range(10, 30, 0.5, 22), currentTemp = 21.26 };
-            var f = new CPLLCSDKHVACScaled(new Owner(root), c, false);
+            var f = new CPLLCSDKHVACScaled(create(root), c, false);
             Assert.Equal((50.0, 86.0, 1.0, 72.0), (f.heat.min, f.heat.max, f.heat.step, f.heat.value));
             Assert.Equal(70.3, f.currentTemp);
             f.heat.value = 71; f.pushHeat();
@@ -53,15 +50,15 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             Assert.Equal(30.0, c.heat.value);
 
             var d = new CPLLCHVACDevice { isCentigrade = false, heat = range(50, 86, 1, 72) };
-            var s = new CPLLCSDKHVACScaled(new Owner(root), d, true);
+            var s = new CPLLCSDKHVACScaled(create(root), d, true);
             Assert.Equal((10.0, 30.0, 0.5, 22.0), (s.heat.min, s.heat.max, s.heat.step, s.heat.value));
             s.heat.value = 22.5; s.pushHeat();
             Assert.Equal(73.0, d.heat.value);
         }
 
-        static Owner restart(string data)
+        static TestOwner restart(string data)
         {
-            var owner = new Owner(data);
+            var owner = create(data);
             var ui = new CPLLCSDKExtensionUIEnableDisable(owner, "Device");
             ui.establishAttributes();
             ui.retrieveAttributes();
@@ -74,7 +71,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         {
             Assert.True(restart(root).isEnabled);
             restart(root).InvokeCommand("enable", none);  // "enable" runs onDisable (saved strings inverted on purpose)
-            Owner owner = restart(root);
+            TestOwner owner = restart(root);
             Assert.False(owner.isEnabled);
             owner.InvokeCommand("disable", none);
             Assert.True(restart(root).isEnabled);
@@ -83,7 +80,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         [Fact]
         public void Text_list_pages_rows_and_pager()
         {
-            var owner = new Owner(root);
+            var owner = create(root);
             var list = new CPLLCSDKExtensionUITextList(owner, "Log", 30, 3, true, true);
             int next = 0, previous = 0;
             list.onNext = () => next++;
