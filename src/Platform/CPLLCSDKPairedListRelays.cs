@@ -65,6 +65,7 @@ namespace SOLNOTEC.SDK.Platform
             UxCategory = DeviceUxCategory.Other;
 
             // Setup the default settings.
+            Settings.isDevice = true;
             Settings.hasActions = true;
             Settings.hasEvents = true;
 

@@ -126,12 +126,15 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         var e = run(new CPLLCSDKPairedFan(host, fan));
         Assert.DoesNotContain("SetBreeze", e.CommandIds);
         invoke(e, "Services.On");
+        Assert.Equal(new object[] { "fanOn", "on" }, props(e, "p_statusIcon", "p_statusOutput"));
         invoke(e, "SetSpeed", new(3L));
         invoke(e, "SetReverse", new(true));
         Assert.Equal(new[] { "on", "speed 3", "reverse True" }, calls);
         fan.speed.value = 5;
         update(e);
         Assert.Equal(new object[] { true, 5L, true }, props(e, "IsOn", "Speed", "Reverse"));
+        invoke(e, "Services.Off");
+        Assert.Equal(new object[] { "fanOff", "off" }, props(e, "p_statusIcon", "p_statusOutput"));
     }
 
     [Fact]

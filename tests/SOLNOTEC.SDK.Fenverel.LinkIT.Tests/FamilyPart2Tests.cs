@@ -232,7 +232,6 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             var device = new SOLNOTECBaseDevice { ID = "rl" };
             Hvac sensor = hvac("s");
             var paired = new CPLLCSDKPairedListRelays(host, device, "Relay", 4, sensor);
-            paired.Settings.isDevice = true;                          // this platform has the relays
             var sub = host.pair(paired, device);
             for (int i = 0; i < 4; i++) paired.setRelay(i, new Relay { Name = "R" + i });
             var e = start(sub, true, ("relay1", "Pump"), ("relay3", "Fan"), ("modeIsEnabled", true), ("modeLowRelay", "Relay 2"), ("modeHighRelay", "4"));

@@ -13,8 +13,8 @@ namespace SOLNOTEC.SDK.Device
     /// Defines the <see cref="CPLLCSDKDeviceRelay"/>: the adapter of an on / off device (relay, binary sensor, input boolean).
     /// </summary>
     /// <remarks>
-    /// On is the close side of the settings, as the model's setOn is its setClose. The on and off actions exist only when
-    /// Settings.hasActions (a binary sensor only shows its state). Fan and fireplace add their model's values (addValue).
+    /// On is the open side of the settings (fan, fireplace, input boolean label it on), but the close side of a binary sensor,
+    /// the one without actions (Settings.hasActions: it only shows its state). Fan and fireplace add their model's values (addValue).
     /// </remarks>
     public class CPLLCSDKDeviceRelay : ICPLLCDevice, ICPLLCDeviceExtension
     {
@@ -325,7 +325,7 @@ namespace SOLNOTEC.SDK.Device
             }
 
             CPLLCSDKDeviceUI.initialize( owner, settings.hasActions
-                ? CPLLCSDKDeviceUI.page( settings, ( CPLLCSDKUIX.closeButton( settings ), "Services.On" ), ( CPLLCSDKUIX.openButton( settings ), "Services.Off" ) )
+                ? CPLLCSDKDeviceUI.page( settings, ( CPLLCSDKUIX.openButton( settings ), "Services.On" ), ( CPLLCSDKUIX.closeButton( settings ), "Services.Off" ) )
                 : CPLLCSDKDeviceUI.page( settings ) );
         }
 
@@ -346,8 +346,10 @@ namespace SOLNOTEC.SDK.Device
                     updateUIInitialize();
                 }
 
-                CPLLCSDKDeviceUI.show( owner, device.isOn ? settings.iconClose : settings.iconOpen,
-                                              CPLLCSDKUIX.cleanIt( device.isOn ? settings.uiCloseFeedback : settings.uiOpenFeedback ) );
+                var close = device.isOn != settings.hasActions;  // on shows the open side, a sensor's on its close side
+
+                CPLLCSDKDeviceUI.show( owner, close ? settings.iconClose : settings.iconOpen,
+                                              CPLLCSDKUIX.cleanIt( close ? settings.uiCloseFeedback : settings.uiOpenFeedback ) );
             }
             catch ( Exception e )
             {
