@@ -63,7 +63,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
             {
                 ctt().addString(indice(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
             }
-            CPLLCIO.fillIn(ctt().Args.Definition.Items);
+            CPLLCIO.fillIn(ctt().Args.Definition.Items, onException);
             establishController();
         }
 

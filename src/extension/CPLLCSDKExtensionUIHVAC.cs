@@ -44,7 +44,7 @@ namespace SOLNOTEC.SDK.Extension
             this.setId(id);
             this.Prefix = "HVAC";
             this.setOriginalDevice(device);
-            this.setDevice(device);
+            this.setDevice(this.getDeviceScale(settings.isCelsius(device.isCentigrade)));
             this.setThermostatID(id);
             this.setPrompts(new CPLLCSDKExtensionUIPrompts(owner, device, settings, id, icons));
             if (device.hasThermostat) this.initializeThermostat();
@@ -57,7 +57,7 @@ namespace SOLNOTEC.SDK.Extension
             if (!device.hasSlab && !device.hasFloorTemp && !device.hasSlabSwitch) return;
             this.setFloor(new CPLLCSDKExtensionUITextDisplay(owner, "Floor", id + 2));
             if (device.hasSlabSwitch) this.setSlabOn(new CPLLCSDKExtensionUIToggleSwitch(owner, "Slab", id + 4, "On", "Off"));
-            if (device.hasSlab && device.isCentigrade) this.setSlabD(this.getRaiseLower<double>(id + 4));
+            if (device.hasSlab && this.getDevice().isCentigrade) this.setSlabD(this.getRaiseLower<double>(id + 4));
             else if (device.hasSlab) this.setSlabL(this.getRaiseLower<long>(id + 4));
         }
 

@@ -2,7 +2,7 @@
 //
 // Host-facing API of a driver entity (BaseDriverEntity; ReflectedAttributeDriverEntity adds its [EntityProperty] properties):
 //   string ControllerId; int DefinitionChangedCount; event Action<string> DefinitionChanged (controller id)
-//   Properties: RegisterProperty(id, Func<object> getter), UnregisterProperty(id), ICollection<string> PropertyIds,
+//   Properties: RegisterProperty(id, Func<object> getter), UnregisterProperty(id), ICollection<string> PropertyIds, PropertyDefinitions (id -> definition),
 //               object GetPropertyValue(id)  (getter result; else last NotifyPropertyChanged value as DriverEntityValue; else null),
 //               NotifyPropertyChanged(id, DriverEntityValue), event Action<string, DriverEntityValue> PropertyChanged
 //   Commands:   RegisterCommand(DelegateCommandInstance) / RegisterCommand(id, Func<IDictionary<string, DriverEntityValue>, object>),
@@ -13,6 +13,7 @@
 //   Sub-controllers: IDictionary<string, ConfigurableDriverEntity> SubControllers (controller id -> entry, a copy)
 //   Types:      EntityTypeLookup TypeLookup (filled by AddTypeReference / RemoveTypeReference)
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -43,6 +44,9 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
 
         public EntityTypeLookup TypeLookup { get; } = new EntityTypeLookup();
 
+        // What each property's id was described with (range, units, available values): property id -> definition.
+        public ConcurrentDictionary<string, DriverEntityPropertyDefinition> PropertyDefinitions { get; } = new ConcurrentDictionary<string, DriverEntityPropertyDefinition>();
+
         public int DefinitionChangedCount => Volatile.Read(ref _definitionChangedCount);
 
         public event System.Action<string> DefinitionChanged;
@@ -66,7 +70,7 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
 
         public void UnregisterProperty(string id)
         {
-            lock (_sync) { _getters.Remove(id); _values.Remove(id); }
+            lock (_sync) { _getters.Remove(id); _values.Remove(id); PropertyDefinitions.TryRemove(id, out _); }
         }
 
         public ICollection<string> PropertyIds

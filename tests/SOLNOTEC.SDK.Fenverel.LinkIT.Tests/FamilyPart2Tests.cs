@@ -160,6 +160,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             public override void setCoolTemp(double t) => log("cool " + t);
             public override void setAutoTemp(double t) => log("auto " + t);
             public override void setSlabOn(bool on) => log("slab " + on);
+            public override void setSlabTemp(double t) => log("slab " + t);
         }
 
         static SOLNOTECRange range(double value) => new SOLNOTECRange { min = 10, max = 30, step = 0.5, value = value };
@@ -195,10 +196,12 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
 
             using var fahrenheit = new Host(root, scale: "fahrenheit");
             var c = hvac("t2");
+            c.hasSlab = true; c.slab = new SOLNOTECRange { min = 15, max = 35, step = 0.5, value = 25 };
             var f = start(fahrenheit.pair(new CPLLCSDKPairedHVAC(fahrenheit, c), c), true);
-            Assert.Equal((68L, 75L, 66L), (get(f, "$HP%TH40$"), get(f, "$CP%TH40$"), get(f, "$CT%TH40$")));
+            Assert.Equal((68L, 75L, 66L, 77L), (get(f, "$HP%TH40$"), get(f, "$CP%TH40$"), get(f, "$CT%TH40$"), get(f, "rlSlab44.value")));
             run(f, "set$HP%TH40$", ("value", 72));
-            Assert.Equal(new[] { "mode cool", "fan high", "swing on", "smart eco", "cool 23.5", "slab True", "auto 21.5", "heat 22" }, calls);
+            run(f, "setrlSlab44.value", ("value", 80L));
+            Assert.Equal(new[] { "mode cool", "fan high", "swing on", "smart eco", "cool 23.5", "slab True", "auto 21.5", "heat 22", "slab 26.5" }, calls);
         }
 
         [Fact]

@@ -168,6 +168,7 @@ public class FamilyPart3Tests : TempRoot
     [Fact]
     public void FillIn_takes_installer_defaults_from_the_parameter_file()
     {
+        var errors = new List<string>();
         string folder = FillIns.Folder, file = Path.Combine(root, "SOLNOTEC-" + typeof(CPLLCIO).Assembly.GetName().Name + "-Parameters.json");
         Func<string, (string, long, bool)> fill = json =>
         {
@@ -176,7 +177,7 @@ public class FamilyPart3Tests : TempRoot
             c.addString("p3Name", "Name", "", "none", false, false);
             c.addNumber("p3Seconds", "Seconds", "", 30, 1, 300, false, false);
             c.addBoolean("p3Flag", "Flag", "", false, false, false);
-            CPLLCIO.fillIn(c.Args.Definition.Items);
+            CPLLCIO.fillIn(c.Args.Definition.Items, (area, e) => errors.Add(area));
             return (c.getString("p3Name"), c.getLong("p3Seconds"), c.getBool("p3Flag"));
         };
         FillIns.Folder = root;
@@ -185,6 +186,8 @@ public class FamilyPart3Tests : TempRoot
             Assert.Equal(("Kitchen", 60L, false), fill("[{\"key\":\"P3NAME\",\"value\":\" Kitchen \"},{\"key\":\"p3Seconds\",\"value\":\"60\"}]"));
             Assert.Equal(("none", 30L, true), fill("[{\"key\":\"p3Flag\",\"value\":\"true\"}]"));
             Assert.Equal(("none", 30L, false), fill("{ not json"));
+            Assert.Equal(("Kitchen", 30L, true), fill("[{\"key\":\"p3Name\",\"value\":\"Kitchen\"},{\"key\":\"p3Seconds\",\"value\":\"sixty\"},{\"key\":\"p3Flag\",\"value\":\"true\"}]"));
+            Assert.Equal(new[] { "[CPLLCIO]: fillIn(p3Seconds)" }, errors);
         }
         finally { FillIns.Folder = folder; }
     }

@@ -31,6 +31,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             var cool = (DriverEntityValueRange)value(owner, "$CR%" + t.solnotecName + "$");
             Assert.Equal((10.0, 29.5), (heat.Minimum.Value, heat.Maximum.Value));
             Assert.Equal((10.5, 30.0), (cool.Minimum.Value, cool.Maximum.Value));
+            Assert.Equal("$HR%" + t.solnotecName + "$", owner.Entity.PropertyDefinitions["$HP%" + t.solnotecName + "$"].RangeProperty);
 
             t.updateDeviceValues();
             Assert.Equal(26.0, value(owner, "$CP%" + t.solnotecName + "$"));

@@ -83,17 +83,21 @@ namespace SOLNOTEC.SDK
             return SOLNOTECLicenseFiles.isDevelopment() || SOLNOTECLicenseFiles.flagExists(@"\debug", Assembly.GetExecutingAssembly().GetName().Name);
         }
 
-        /// <summary>Applies the installer's fill-in file to the item defaults.</summary>
-        public static void fillIn(List<ConfigurationItemDefinition> items)
+        /// <summary>Applies the installer's fill-in file to the item defaults; a value that does not convert leaves its item's default.</summary>
+        public static void fillIn(List<ConfigurationItemDefinition> items, Action<string, Exception> onException = null)
         {
             FillIns fillIns = new FillIns(Assembly.GetExecutingAssembly());
             foreach (ConfigurationItemDefinition item in items)
             {
                 string v = fillIns.getParameter(item.Id, null);
                 if (v == null) continue;
-                item.DefaultValue = item.Type == ConfigurationItemType.Integer ? new DriverEntityValue(Convert.ToInt64(v, CultureInfo.InvariantCulture))
-                    : item.Type == ConfigurationItemType.Boolean ? new DriverEntityValue(Convert.ToBoolean(v, CultureInfo.InvariantCulture))
-                    : new DriverEntityValue(v);
+                try
+                {
+                    item.DefaultValue = item.Type == ConfigurationItemType.Integer ? new DriverEntityValue(Convert.ToInt64(v, CultureInfo.InvariantCulture))
+                        : item.Type == ConfigurationItemType.Boolean ? new DriverEntityValue(Convert.ToBoolean(v, CultureInfo.InvariantCulture))
+                        : new DriverEntityValue(v);
+                }
+                catch (Exception ex) { onException?.Invoke("[CPLLCIO]: fillIn(" + item.Id + ")", ex); }
             }
         }
 

@@ -1,3 +1,5 @@
+using Crestron.DeviceDrivers.EntityModel.Data;
+
 namespace SOLNOTEC.SDK
 {
     /// <summary>
@@ -8,14 +10,15 @@ namespace SOLNOTEC.SDK
         #region Constructor
 
         /// <summary>
-        /// Creates and registers the property <paramref name="Name"/> on <paramref name="Core"/>. The other parameters
-        /// (range and relative-range property names, type reference, units, available values, flags, display name)
-        /// describe it; the entity registration takes only its id and value.
+        /// Creates and registers the property <paramref name="Name"/> on <paramref name="Core"/>. The type reference, range and
+        /// relative-range property names, units and available values describe it on the entity (its property definition).
         /// </summary>
         public SOLNOTECProperty(ICPLLCOwner Core, string Name, string rangeSource = null, string typeRef = null, string units = null, string availableValues = null,
             bool state = false, bool alive = true, bool editable = false, object associatedValue = null, string relativeRange = null, string displayName = null)
             : base(Core, Name, typeof(T), default(T))
-        { }
+        {
+            Core.Entity.PropertyDefinitions[Name] = new DriverEntityPropertyDefinition(typeRef, null, rangeSource, relativeRange, units, availableValues);
+        }
 
         #endregion
 
