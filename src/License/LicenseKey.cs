@@ -83,7 +83,6 @@ namespace SOLNOTEC.License
 		readonly object _lock = new object();
 		readonly string sku = string.Empty;
 		readonly int seconds;
-		string id = string.Empty;
 		string typedKey = string.Empty;
 		SOLNOTECTimer timer;
 		volatile bool licensed;
@@ -102,12 +101,11 @@ namespace SOLNOTEC.License
 		/// <summary>True only while a key from outside matches this processor.</summary>
 		public bool isLicensed { get { return licensed; } }
 
-		/// <summary>Sets the id used in the key file names, evaluates the key files and starts the re-evaluation timer.</summary>
+		/// <summary>Evaluates the key files and starts the re-evaluation timer.</summary>
 		public void setID(string id)
 		{
 			lock (_lock)
 			{
-				this.id = id ?? string.Empty;
 				if (timer == null) timer = new SOLNOTECTimer(() => evaluate(), seconds, true);
 			}
 			evaluate();

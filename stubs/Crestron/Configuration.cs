@@ -3,8 +3,8 @@
 // Host-facing API:
 //   DataDrivenConfigurationController: Args (.Definition.Steps / .Items),
 //     ConfigurationItemErrors ApplyValues(ApplyConfigurationAction, string stepId, IDictionary<string, DriverEntityValue?> values),
-//     bool SetTransport(IDriverEntityTransport), bool UnsetTransport()  (false when the driver gave no transport delegates)
-//   DriverEntityTransportTxChannel: ChannelId, TransportImplementation; Send(data) -> implementation.Send(ChannelId, data)
+//     bool SetTransport(IDriverEntityTransport)  (false when the driver gave no transport delegate)
+//   DriverEntityTransportTxChannel: Send(data) -> implementation.Send(channel id, data)
 //   IDriverEntityTransport: the host's side of the transport; data carries one byte per char (ISO-8859-1).
 using System.Collections.Generic;
 using System.Linq;
@@ -33,8 +33,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public abstract ConfigurationItemErrors ApplyValues(ApplyConfigurationAction action, string stepId, IDictionary<string, DriverEntityValue?> values);
 
         public abstract bool SetTransport(IDriverEntityTransport transport);
-
-        public abstract bool UnsetTransport();
     }
 
     public class DelegateDataDrivenConfigurationController : DataDrivenConfigurationController
@@ -43,7 +41,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
 
         private readonly ApplyConfigurationItemValuesFunc _apply;
         private readonly System.Action<IDriverEntityTransport> _setTransport;
-        private readonly System.Action _unsetTransport;
 
         public DelegateDataDrivenConfigurationController(DataDrivenConfigurationControllerArgs args, ApplyConfigurationItemValuesFunc applyConfigurationItemValues,
             System.Action<IDriverEntityTransport> setTransportImplementation = null, System.Action unsetTransportImplementation = null)
@@ -51,7 +48,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         {
             _apply = applyConfigurationItemValues;
             _setTransport = setTransportImplementation;
-            _unsetTransport = unsetTransportImplementation;
         }
 
         public override ConfigurationItemErrors ApplyValues(ApplyConfigurationAction action, string stepId, IDictionary<string, DriverEntityValue?> values) =>
@@ -61,13 +57,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         {
             if (_setTransport == null) return false;
             _setTransport(transport);
-            return true;
-        }
-
-        public override bool UnsetTransport()
-        {
-            if (_unsetTransport == null) return false;
-            _unsetTransport();
             return true;
         }
     }
@@ -103,10 +92,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
     public class ConfigurationStepDefinition
     {
         public string Id { get; set; }
-
-        public string Title { get; set; }
-
-        public string Description { get; set; }
     }
 
     public enum ConfigurationItemType
@@ -114,11 +99,9 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         Text,
         Password,
         Integer,
-        Number,
         Boolean,
         List,
-        SerialChannel,
-        Label
+        SerialChannel
     }
 
     public class ConfigurationItemDefinition
@@ -145,16 +128,13 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public Dictionary<string, object> Options { get; set; } = new Dictionary<string, object>();
     }
 
-    // What an apply returns when values are refused: item id -> error text, plus one message.
+    // What an apply returns when values are refused: the message shown (the item errors are not kept).
     public class ConfigurationItemErrors
     {
         public ConfigurationItemErrors(IDictionary<string, string> itemErrors, string message)
         {
-            ItemErrors = itemErrors == null ? new Dictionary<string, string>() : new Dictionary<string, string>(itemErrors);
             Message = message;
         }
-
-        public IDictionary<string, string> ItemErrors { get; }
 
         public string Message { get; }
     }
@@ -170,10 +150,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
     {
         private volatile IDriverEntityTransport _implementation;
         private volatile string _channelId;
-
-        public string ChannelId => _channelId;
-
-        public IDriverEntityTransport TransportImplementation => _implementation;
 
         public void SetTransportImplementation(IDriverEntityTransport transport) => _implementation = transport;
 

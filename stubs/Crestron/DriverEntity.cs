@@ -1,15 +1,13 @@
 // Stand-in for Crestron's SDK (Crestron Home / Device Driver SDK), written from the project's callers.
 //
 // Host-facing API of a driver entity (BaseDriverEntity; ReflectedAttributeDriverEntity adds its [EntityProperty] properties):
-//   string ControllerId; int DefinitionChangedCount; event Action<string> DefinitionChanged (controller id)
-//   Properties: RegisterProperty(id, Func<object> getter), UnregisterProperty(id), ICollection<string> PropertyIds, PropertyDefinitions (id -> definition),
+//   string ControllerId; RaiseDefinitionChangedEvent() (nothing is kept: the host reads the entity again)
+//   Properties: RegisterProperty(id, Func<object> getter), UnregisterProperty(id), PropertyDefinitions (id -> definition),
 //               object GetPropertyValue(id)  (getter result; else last NotifyPropertyChanged value as DriverEntityValue; else null),
-//               NotifyPropertyChanged(id, DriverEntityValue), event Action<string, DriverEntityValue> PropertyChanged
-//   Commands:   RegisterCommand(DelegateCommandInstance) / RegisterCommand(id, Func<IDictionary<string, DriverEntityValue>, object>),
-//               UnregisterCommand(id), ICollection<string> CommandIds,
+//               NotifyPropertyChanged(id, DriverEntityValue)
+//   Commands:   RegisterCommand(DelegateCommandInstance), UnregisterCommand(id), ICollection<string> CommandIds,
 //               object InvokeCommand(id, IDictionary<string, DriverEntityValue> parameters)  (KeyNotFoundException if unknown)
-//   Events:     RegisterEvent(id), UnregisterEvent(id), ICollection<string> EventIds,
-//               RaiseEvent(id, object payload) -> event Action<string, object> EventRaised
+//   Events:     RegisterEvent(id), UnregisterEvent(id), RaiseEvent(id, object payload) -> event Action<string, object> EventRaised
 //   Sub-controllers: IDictionary<string, ConfigurableDriverEntity> SubControllers (controller id -> entry, a copy)
 //   Types:      EntityTypeLookup TypeLookup (filled by AddTypeReference / RemoveTypeReference)
 using System;
@@ -17,7 +15,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK.EntityModel.Attributes;
 
@@ -31,7 +28,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         private readonly Dictionary<string, DelegateCommandInstance> _commands = new Dictionary<string, DelegateCommandInstance>();
         private readonly HashSet<string> _events = new HashSet<string>();
         private readonly Dictionary<string, ConfigurableDriverEntity> _subControllers = new Dictionary<string, ConfigurableDriverEntity>();
-        private int _definitionChangedCount;
 
         public BaseDriverEntity(string controllerId)
         {
@@ -47,18 +43,10 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         // What each property's id was described with (range, units, available values): property id -> definition.
         public ConcurrentDictionary<string, DriverEntityPropertyDefinition> PropertyDefinitions { get; } = new ConcurrentDictionary<string, DriverEntityPropertyDefinition>();
 
-        public int DefinitionChangedCount => Volatile.Read(ref _definitionChangedCount);
-
-        public event System.Action<string> DefinitionChanged;
-
-        public event System.Action<string, DriverEntityValue> PropertyChanged;
-
         public event System.Action<string, object> EventRaised;
 
         public void RaiseDefinitionChangedEvent()
         {
-            Interlocked.Increment(ref _definitionChangedCount);
-            DefinitionChanged?.Invoke(ControllerId);
         }
 
         // Properties
@@ -71,11 +59,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public void UnregisterProperty(string id)
         {
             lock (_sync) { _getters.Remove(id); _values.Remove(id); PropertyDefinitions.TryRemove(id, out _); }
-        }
-
-        public ICollection<string> PropertyIds
-        {
-            get { lock (_sync) return _getters.Keys.Union(_values.Keys).ToList(); }
         }
 
         public object GetPropertyValue(string id)
@@ -92,7 +75,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public void NotifyPropertyChanged(string propertyId, DriverEntityValue value)
         {
             lock (_sync) _values[propertyId] = value;
-            PropertyChanged?.Invoke(propertyId, value);
         }
 
         public DriverEntityValue CreateValueForEntries<T>(IDictionary<string, T> entries)
@@ -109,9 +91,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         {
             lock (_sync) _commands[command.Id] = command;
         }
-
-        public void RegisterCommand(string id, Func<IDictionary<string, DriverEntityValue>, object> handler) =>
-            RegisterCommand(new DelegateCommandInstance(id, handler));
 
         public void UnregisterCommand(string id)
         {
@@ -144,11 +123,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public void UnregisterEvent(string id)
         {
             lock (_sync) _events.Remove(id);
-        }
-
-        public ICollection<string> EventIds
-        {
-            get { lock (_sync) return _events.ToList(); }
         }
 
         public void RaiseEvent(string id, object payload) => EventRaised?.Invoke(id, payload);
@@ -193,31 +167,17 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         }
     }
 
-    // Counts open batches; the flag of StartBatchedUpdate(bool) is accepted and not used.
+    // A batch of property changes; here each change is kept at once, so a batch has nothing to do when it ends.
     public class BatchPropertyChangeTracker
     {
-        private int _depth;
-
-        public bool IsBatching => Volatile.Read(ref _depth) > 0;
-
         public IDisposable StartBatchedUpdate() => StartBatchedUpdate(true);
 
-        public IDisposable StartBatchedUpdate(bool notify)
-        {
-            Interlocked.Increment(ref _depth);
-            return new Batch(this);
-        }
+        public IDisposable StartBatchedUpdate(bool notify) => new Batch();
 
         private sealed class Batch : IDisposable
         {
-            private BatchPropertyChangeTracker _tracker;
-
-            public Batch(BatchPropertyChangeTracker tracker) { _tracker = tracker; }
-
             public void Dispose()
             {
-                BatchPropertyChangeTracker tracker = Interlocked.Exchange(ref _tracker, null);
-                if (tracker != null) Interlocked.Decrement(ref tracker._depth);
             }
         }
     }
@@ -256,25 +216,22 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
             _handler?.Invoke(parameters ?? new Dictionary<string, DriverEntityValue>());
     }
 
-    // Converts between objects and values for one entity data type; subclasses override what they need.
-    public class EntityTypeInstance
+    // Converts between objects and values for one entity data type (the driver's subclass does the work).
+    public abstract class EntityTypeInstance
     {
-        public EntityTypeInstance(DriverEntityTypeDefinition definition)
+        protected EntityTypeInstance(DriverEntityTypeDefinition definition)
         {
-            Definition = definition;
         }
 
-        public DriverEntityTypeDefinition Definition { get; }
+        public abstract Type CorrespondingType { get; }
 
-        public virtual Type CorrespondingType => null;
+        public abstract DriverEntityValue ToValue(object o, EntityTypeLookup typeLookup);
 
-        public virtual DriverEntityValue ToValue(object o, EntityTypeLookup typeLookup) => DriverEntityValue.FromObject(o);
+        public abstract object InstanceFromValue(DriverEntityValue value, EntityTypeLookup typeLookup);
 
-        public virtual object InstanceFromValue(DriverEntityValue value, EntityTypeLookup typeLookup) => value.Value;
+        public abstract object InstanceDictionaryFromValueDictionary(IDictionary<string, DriverEntityValue> value, EntityTypeLookup typeLookup);
 
-        public virtual object InstanceDictionaryFromValueDictionary(IDictionary<string, DriverEntityValue> value, EntityTypeLookup typeLookup) => value;
-
-        public virtual object InstanceCollectionFromValueCollection(ICollection<DriverEntityValue> value, EntityTypeLookup typeLookup) => value;
+        public abstract object InstanceCollectionFromValueCollection(ICollection<DriverEntityValue> value, EntityTypeLookup typeLookup);
     }
 
     // Type id -> EntityTypeInstance.
@@ -295,11 +252,6 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public EntityTypeInstance Find(string typeId)
         {
             lock (_types) return typeId != null && _types.TryGetValue(typeId, out EntityTypeInstance type) ? type : null;
-        }
-
-        public ICollection<string> TypeIds
-        {
-            get { lock (_types) return _types.Keys.ToList(); }
         }
     }
 }

@@ -181,22 +181,17 @@ namespace Crestron.DeviceDrivers.EntityModel.Data
         public DriverEntityLocalizedString DisplayProperty { get; }
     }
 
+    // How a property or a parameter is described; what a host asks of it: the range, relative range, units and available values it follows.
     public class DriverEntityPropertyDefinition
     {
         public DriverEntityPropertyDefinition(string typeRef = null, DriverEntityTypeDefinition anonymousType = null, string rangeProperty = null,
             string relativeRange = null, string units = null, string availableValues = null)
         {
-            TypeRef = typeRef;
-            AnonymousType = anonymousType;
             RangeProperty = rangeProperty;
             RelativeRange = relativeRange;
             Units = units;
             AvailableValues = availableValues;
         }
-
-        public string TypeRef { get; }
-
-        public DriverEntityTypeDefinition AnonymousType { get; }
 
         public string RangeProperty { get; }
 
@@ -207,32 +202,12 @@ namespace Crestron.DeviceDrivers.EntityModel.Data
         public string AvailableValues { get; }
     }
 
+    // A type description the driver hands on; nothing in the host here reads it.
     public class DriverEntityTypeDefinition
     {
         public DriverEntityTypeDefinition(DriverEntityValueType valueType, DriverEntityValueType itemValueType, string itemTypeRef, string rangeRef,
             string units, IList<DriverEntityAvailableValue> availableValues = null, IDictionary<string, DriverEntityPropertyDefinition> properties = null)
         {
-            ValueType = valueType;
-            ItemValueType = itemValueType;
-            ItemTypeRef = itemTypeRef;
-            RangeRef = rangeRef;
-            Units = units;
-            AvailableValues = availableValues;
-            Properties = properties;
         }
-
-        public DriverEntityValueType ValueType { get; }
-
-        public DriverEntityValueType ItemValueType { get; }
-
-        public string ItemTypeRef { get; }
-
-        public string RangeRef { get; }
-
-        public string Units { get; }
-
-        public IList<DriverEntityAvailableValue> AvailableValues { get; }
-
-        public IDictionary<string, DriverEntityPropertyDefinition> Properties { get; }
     }
 }

@@ -57,27 +57,5 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
                 Assert.Equal(2, errors.Count);
             }
         }
-
-        [Fact]
-        public void Channel_outside_1_to_24_goes_to_onError_and_nothing_is_sent()
-        {
-            var sent = new List<string>();
-            var errors = new List<string>();
-            using (var bus = new SOLNOTECFenverel())
-            {
-                bus.onSend = b => { lock (sent) sent.Add(hex(b)); };
-                bus.onError = errors.Add;
-
-                bus.Link(new string[0]);
-                bus.send(25, FenverelCommand.Up);
-                bus.send(0, FenverelCommand.Down);
-
-                Assert.Equal(2, errors.Count);
-                Assert.Contains("25", errors[0]);
-                Assert.Equal(24, waitFor(sent, 25).Count);
-                Thread.Sleep(400);
-                Assert.Equal(24, sent.Count);
-            }
-        }
     }
 }

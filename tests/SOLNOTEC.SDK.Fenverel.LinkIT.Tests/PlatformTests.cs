@@ -123,14 +123,18 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
                 var shade = (FenverelShade)((CPLLCSDKExtensionBase)sub.Entity).Device;
                 shade.transitionOpen = shade.transitionClose = 200;
                 Func<object> state = () => sub.Entity.GetPropertyValue("CoverState");
+                var events = new List<string>();
+                sub.Entity.EventRaised += (id, label) => { lock (events) events.Add(id); };
 
                 run(sub, "Services.Open");
                 Assert.Equal(EntryState.Opening, state());
                 Assert.True(until(() => Equals(state(), EntryState.Open)));
+                Assert.Equal(new[] { "CoverOpening", "CoverOpen" }, events);
                 run(sub, "Services.Close");
                 Assert.Equal(EntryState.Closing, state());
-                Assert.True(until(() => Equals(state(), EntryState.Closed)));
-                run(sub, commands.Skip(2).ToArray());
+                run(sub, "Services.Stop");
+                Assert.Equal(EntryState.Open, state());                    // stopped during the close
+                run(sub, commands.Skip(3).ToArray());
 
                 Assert.Equal(new[] { C.Up, C.Down, C.Stop, C.TiltUp, C.TiltDown, C.Goto, C.Save }.Select(c => frame(10, c)), bus.wait(31, 300).Skip(24));
             }

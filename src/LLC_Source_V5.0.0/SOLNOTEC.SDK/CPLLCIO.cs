@@ -110,12 +110,12 @@ namespace SOLNOTEC.SDK
 
         #region Definition
 
-        /// <summary>Starts a step (id and title); the items added next belong to it.</summary>
+        /// <summary>Starts a step; the items added next belong to it.</summary>
         public void addStep(string step)
         {
             this.onConsole?.Invoke("[CPLLCIO]: addStep(" + step + ")");
             this.step = step;
-            if (!Args.Definition.Steps.Any(s => s.Id == step)) Args.Definition.Steps.Add(new ConfigurationStepDefinition { Id = step, Title = step });
+            if (!Args.Definition.Steps.Any(s => s.Id == step)) Args.Definition.Steps.Add(new ConfigurationStepDefinition { Id = step });
         }
 
         /// <param name="secret">Password entry.</param>

@@ -73,7 +73,7 @@ namespace SOLNOTEC.SDK.Extension
         {
             onConsole?.Invoke($"{Id} '{cod()}' Link, .isTesting: {isTesting}");
             base.Link(isTesting);
-            foreach (var child in Pages)
+            foreach (var child in children())
             {
                 child.onConsole = writeConsole;
                 child.onException = onException;
@@ -102,11 +102,15 @@ namespace SOLNOTEC.SDK.Extension
             {
                 yield return Next;
             }
+            foreach (var row in Rows)
+            {
+                yield return row;
+            }
         }
         public override void establishProperties()
         {
             onConsole?.Invoke($"{Id} {cod()} establishProperties, .Maximum = {Number}, .hasHeader = {hasHeader}, .hasPager = {hasPager}");
-            foreach (var child in Pages)
+            foreach (var child in children())
             {
                 child.establishProperties();
             }
