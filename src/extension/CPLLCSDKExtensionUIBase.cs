@@ -290,7 +290,7 @@ namespace SOLNOTEC.SDK.Extension
         public void addSetAction<T>(string propertyName, Action<T> handler)
         {
             string id = this.setCommand(propertyName);
-            this.newAction(id, id, a => a.AddParameter<T>("value", this._owner.Entity.PropertyDefinitions.TryGetValue(propertyName, out var set) ? set.RangeProperty : null))
+            this.newAction(id, id, a => a.AddParameter<T>("value", this._owner.Entity.PropertyDefinitions.GetValueOrDefault(propertyName)?.RangeProperty))
                 .onExecuted += (n, p) => this.runActive(id, () => handler(param<T>(p, "value", default)));
         }
 
