@@ -8,7 +8,7 @@ namespace SOLNOTEC.SDK.Extension
 
         public static string uiRemoveSpaces(string input) => input.Replace(" ", string.Empty);
 
-        public static string uiSingular(string input) => input.TrimEnd('s');
+        public static string uiSingular(string input) => input.EndsWith("s") ? input.Substring(0, input.Length - 1) : input;
 
         public static string bind(string property) => "{{" + property + "}}";
 
@@ -38,7 +38,7 @@ namespace SOLNOTEC.SDK.Extension
                 + string.Format(@"<devices{0}/>{1}", " ", cEOL)
                 + string.Format(@"<unit{0}/>{1}", " ", cEOL)
                 + string.Format(@"<interface{0}IsHome=""{1}""{0}IsRoom=""{2}""{3}", " ", h, r, cEOL)
-                + string.Format(@"{0}backgroundColour=""dark{1}name=""LinkIT UI Code Builder""{1}pin=""value:true""{1}class=""RC_10_Contemporary_In_Wall""{1}ipAddress=0.0.0.0{1}ipId=03{1}port=1234{1}filterIp=""""{1}isMetric=""value:true""{1}isHostVersionOK=""value:true""{1}highlightPage=""House""{1}isOEM=""false""{1}isTesting=""value:false""{1}locale=""{1}defaultSecurityCode=1234{1}securityEnabled=""value:true"">{1}", " ", cEOL);
+                + string.Format(@"{0}backgroundColour=""dark""{1}name=""LinkIT UI Code Builder""{1}pin=""value:true""{1}class=""RC_10_Contemporary_In_Wall""{1}ipAddress=""0.0.0.0""{1}ipId=""03""{1}port=""1234""{1}filterIp=""""{1}isMetric=""value:true""{1}isHostVersionOK=""value:true""{1}highlightPage=""House""{1}isOEM=""false""{1}isTesting=""value:false""{1}locale=""""{1}defaultSecurityCode=""1234""{1}securityEnabled=""value:true"">{1}", " ", cEOL);
         }
 
         public static string uiHeader(bool home = false, bool room = true, bool click = false, bool tile = false, bool pin = false)
@@ -52,9 +52,9 @@ namespace SOLNOTEC.SDK.Extension
             return "<configuration>"
                 + string.Format(@"<attributes{0}schema=""1.0.0.0""{1}/>", " ", cEOL)
                 + string.Format(@"<devices{0}/>{1}", " ", cEOL)
-                + string.Format(@"<interface{0}isAnalogClick=""{1}""{0}isAnalogClickLocked=""{2}""{0}isAnalogTile=""{1}""{3}", " ", t, c, cEOL)
+                + string.Format(@"<interface{0}isAnalogClick=""{2}""{0}isAnalogClickLocked=""{2}""{0}isAnalogTile=""{1}""{3}", " ", t, c, cEOL)
                 + string.Format(@"{0}IsHome=""{1}""{0}IsRoom=""{2}""{3}", " ", h, r, cEOL)
-                + string.Format(@"{0}backgroundColour=""dark{1}name=""LinkIT UI Code Builder""{1}pin=""value:true""{1}class=""RC_10_Contemporary_In_Wall""{1}ipAddress=0.0.0.0{1}ipId=03{1}port=1234{1}filterIp=""""{1}isMetric=""value:true""{1}isHostVersionOK=""value:true""{1}highlightPage=""House""{1}isOEM=""false""{1}isTesting=""value:false""{1}locale=""{1}defaultSecurityCode=1234{1}securityEnabled=""value:true"">{1}", " ", cEOL);
+                + string.Format(@"{0}backgroundColour=""dark""{1}name=""LinkIT UI Code Builder""{1}pin=""value:true""{1}class=""RC_10_Contemporary_In_Wall""{1}ipAddress=""0.0.0.0""{1}ipId=""03""{1}port=""1234""{1}filterIp=""""{1}isMetric=""value:true""{1}isHostVersionOK=""value:true""{1}highlightPage=""House""{1}isOEM=""false""{1}isTesting=""value:false""{1}locale=""""{1}defaultSecurityCode=""1234""{1}securityEnabled=""value:true"">{1}", " ", cEOL);
         }
 
         public static string uiTile(bool home, bool room, string icon, string status = null, string action = null, string navigation = null, string secondaryIcon = null, string altIconText = null, int indent = 3)

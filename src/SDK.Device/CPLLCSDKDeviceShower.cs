@@ -47,6 +47,8 @@ namespace SOLNOTEC.SDK.Device
       {
          try
          {
+            // report through the owner until the caller sets its handler.
+            this.onException = owner.Base.onException;
             this._device = device;
             this._owner = owner;
             this._settings = owner.Settings;
@@ -384,7 +386,7 @@ namespace SOLNOTEC.SDK.Device
             this._owner.Properties["uiImage"].Value                 = hiddenIcon;
             this._owner.Properties["uiName"].Value                  = this._settings.uiTitle;
             this._owner.Properties["uiMainValue"].Value             = icon;
-            this._owner.Properties["uiMainHiddenValue"].Value       = icon;
+            this._owner.Properties["uiMainHiddenValue"].Value       = state ? icon : $"{_hidden} visible-false";
          }
       }
 

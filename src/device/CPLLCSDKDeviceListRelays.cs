@@ -68,6 +68,7 @@ namespace SOLNOTEC.SDK.Device
             {
                 // set up
 
+                onException = owner.Base.onException; // reported through the owner until the caller sets its handler
                 Device = device;
                 Owner = owner;
                 Settings = owner.Settings;
@@ -88,7 +89,7 @@ namespace SOLNOTEC.SDK.Device
 
                 uiList = new CPLLCSDKExtensionUIListRelays(Owner, Settings.coverType, 100, item, number);
 
-                _relay = new SOLNOTEC.BaseClass.SOLNOTECRelayDevice[Math.Max(0, Math.Min(number, 50))];
+                _relay = new SOLNOTEC.BaseClass.SOLNOTECRelayDevice[uiList.getCount()];
                 _cycle = new SOLNOTEC.Support.SOLNOTECTimer[_relay.Length];
 
                 uiStandby = new CPLLCSDKExtensionUIToggleSwitch(Owner, "Standby Mode", 90, "Standby ON", "Off") { hasSequence = true, hasSave = false };

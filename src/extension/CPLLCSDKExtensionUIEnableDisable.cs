@@ -49,8 +49,8 @@ namespace SOLNOTEC.SDK.Extension
         public override void establishActions()
         {
             onConsole?.Invoke(this.Id + " канvas:" + this.getType() + " Establish Actions");
-            this.addSequenceAction("disable", this.getType() + " - Disable", this.onEnable);
-            this.addSequenceAction("enable", this.getType() + " - Enable", this.onDisable);
+            this.addSequenceAction("disable", this.getType() + " - Disable", this.onDisable);
+            this.addSequenceAction("enable", this.getType() + " - Enable", this.onEnable);
         }
 
         protected virtual void handleState(bool enabled)

@@ -6,6 +6,7 @@
 //               object GetPropertyValue(id)  (getter result; else last NotifyPropertyChanged value as DriverEntityValue; else null),
 //               NotifyPropertyChanged(id, DriverEntityValue)
 //   Commands:   RegisterCommand(DelegateCommandInstance), UnregisterCommand(id), ICollection<string> CommandIds,
+//               GetCommand(id) (its declared Parameters and ReturnType),
 //               object InvokeCommand(id, IDictionary<string, DriverEntityValue> parameters)  (KeyNotFoundException if unknown)
 //   Events:     RegisterEvent(id), UnregisterEvent(id), RaiseEvent(id, object payload) -> event Action<string, object> EventRaised
 //   Sub-controllers: IDictionary<string, ConfigurableDriverEntity> SubControllers (controller id -> entry, a copy)
@@ -100,6 +101,11 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public ICollection<string> CommandIds
         {
             get { lock (_sync) return _commands.Keys.ToList(); }
+        }
+
+        public DelegateCommandInstance GetCommand(string id)
+        {
+            lock (_sync) return _commands.TryGetValue(id, out DelegateCommandInstance command) ? command : null;
         }
 
         public object InvokeCommand(string id, IDictionary<string, DriverEntityValue> parameters)
@@ -199,18 +205,25 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
         public DataDrivenConfigurationController ConfigurationController { get; }
     }
 
-    // A command: id plus the delegate that runs it.
+    // A command: id, the delegate that runs it, and the parameters and result type it declares.
     public class DelegateCommandInstance
     {
         private readonly Func<IDictionary<string, DriverEntityValue>, object> _handler;
 
-        public DelegateCommandInstance(string id, Func<IDictionary<string, DriverEntityValue>, object> handler)
+        public DelegateCommandInstance(string id, Func<IDictionary<string, DriverEntityValue>, object> handler,
+            IDictionary<string, DriverEntityPropertyDefinition> parameters = null, Type returnType = null)
         {
             Id = id;
             _handler = handler;
+            Parameters = parameters ?? new Dictionary<string, DriverEntityPropertyDefinition>();
+            ReturnType = returnType;
         }
 
         public string Id { get; }
+
+        public IDictionary<string, DriverEntityPropertyDefinition> Parameters { get; }
+
+        public Type ReturnType { get; }
 
         public object Invoke(IDictionary<string, DriverEntityValue> parameters) =>
             _handler?.Invoke(parameters ?? new Dictionary<string, DriverEntityValue>());

@@ -181,16 +181,18 @@ namespace Crestron.DeviceDrivers.EntityModel.Data
         public DriverEntityLocalizedString DisplayProperty { get; }
     }
 
-    // How a property or a parameter is described; what a host asks of it: the range, relative range, units and available values it follows.
+    // How a property or a parameter is described; what a host asks of it: the range, relative range, units and available values it follows, and whether a parameter is optional or nullable.
     public class DriverEntityPropertyDefinition
     {
         public DriverEntityPropertyDefinition(string typeRef = null, DriverEntityTypeDefinition anonymousType = null, string rangeProperty = null,
-            string relativeRange = null, string units = null, string availableValues = null)
+            string relativeRange = null, string units = null, string availableValues = null, bool isOptional = false, bool isNullable = false)
         {
             RangeProperty = rangeProperty;
             RelativeRange = relativeRange;
             Units = units;
             AvailableValues = availableValues;
+            IsOptional = isOptional;
+            IsNullable = isNullable;
         }
 
         public string RangeProperty { get; }
@@ -200,6 +202,10 @@ namespace Crestron.DeviceDrivers.EntityModel.Data
         public string Units { get; }
 
         public string AvailableValues { get; }
+
+        public bool IsOptional { get; }
+
+        public bool IsNullable { get; }
     }
 
     // A type description the driver hands on; nothing in the host here reads it.

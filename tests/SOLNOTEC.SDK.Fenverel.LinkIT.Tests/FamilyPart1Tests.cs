@@ -156,7 +156,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         var button = new Button { ID = "bell" };
         var e = run(new CPLLCSDKPairedButton(host, button), licensed: false);
         invoke(e, "btn30.press");
-        invoke(e, "enable");  // disables (inverted on purpose), only when licensed
+        invoke(e, "disable");  // only when licensed
         licence(e, true);
         apply("bell");
         invoke(e, "Services.Press");
@@ -164,9 +164,9 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         Assert.Equal(new[] { "press", "release", "press", "release" }, calls);
         ((IPlatformExtension)e).Trigger("user");
         Assert.Equal(3, raised.Count(r => r == "btn30.pressed"));
-        invoke(e, "enable");
-        Assert.Equal("Disabled", e.GetPropertyValue("p_statusMedium"));
         invoke(e, "disable");
+        Assert.Equal("Disabled", e.GetPropertyValue("p_statusMedium"));
+        invoke(e, "enable");
         Assert.Equal("Button", e.GetPropertyValue("p_statusMedium"));
         Assert.Equal(new[] { "Enable", "Disable", "Enable" }, raised.Where(r => r.EndsWith("able")));
     }
@@ -187,7 +187,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         licence(e, false);
         list.press(0);
         licence(e, true);
-        invoke(e, "enable");
+        invoke(e, "disable");
         list.press(0);
         Assert.Equal(2, calls.Count);
     }
@@ -246,7 +246,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         owner = newOwner(root, true);
         list = events(owner);
         Assert.Equal(new object[] { "Event 04 (Sleep)", "Event 04 (Sleep)" }, new[] { list.Last, owner.GetPropertyValue("Last") });
-        invoke(owner, "enable");
+        invoke(owner, "disable");
         Assert.False(list.trigger(3));
     }
 }

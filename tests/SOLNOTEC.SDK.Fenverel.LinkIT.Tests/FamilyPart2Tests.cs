@@ -112,6 +112,9 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             ((IPlatformExtension)e).onLicenseStateChanged(true);
             run(e, "Services.On");
             Assert.Equal(new[] { "poll", "I 0.8 300", "intUp", "intStop", "T 4100", "cctUp", "cctStop", "H 0.25", "S 0.3", "off", "on" }, calls);
+            model.isAvailable = false;
+            update(e);
+            Assert.Equal(false, get(e, "IsAvailable"));
             e.Dispose();                                             // its polling
         }
 
@@ -273,6 +276,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             run(owner, "settsStandbyMode90.value", ("value", true));
             Assert.Equal(("Standby", true), (get(owner, "p_statusOutput"), list.isStandby));
             Assert.Equal(new[] { "cr1", "cr2", "co1", "co2", "Standby On" }, events);
+            Assert.Equal(CPLLCSDKExtensionUIListRelays.cMaximum, new CPLLCSDKDeviceListRelays(owner, new SOLNOTECBaseDevice(), "Valve", -1).List.getCount()); // -1: the default
         }
     }
 }

@@ -63,6 +63,11 @@ public class FamilyPart3Tests : TempRoot
         DriverEntityValue value = type.ToValue(encoder, o.TypeLookup);
         var back = (MediaStreamEncoder)type.InstanceFromValue(value, o.TypeLookup);
         Assert.Equal((4000.0, 1920.0, MediaStreamEncoding.H265, MediaStreamEncoding.Aac), (back.Bitrate, back.VideoData.HorizontalResolution, back.VideoEncoding, back.AudioEncoding));
+        cam.streams[0].url = "rtsp://cam/2";
+        o.adapter.update();
+        Assert.Equal("rtsp://cam/2", ((IDictionary<string, MediaStreamEncoder>)o["Encoders"])["s1"].Location);
+        DelegateCommandInstance save = o.GetCommand("presetSaveAction");
+        Assert.Equal((typeof(SceneControllerSceneSaveResult), "Dest,LinkNode"), (save.ReturnType, string.Join(",", save.Parameters.Keys)));
 
         wait(() => cam.polls >= 1);
         o.adapter.Dispose();
@@ -77,7 +82,7 @@ public class FamilyPart3Tests : TempRoot
     public void Shower_start_stop_presets_target_in_the_shown_scale_and_mode_events()
     {
         var sh = new Part3Shower { useFahrenheit = false, currentTemp = 37.5, mode = SOLNOTECShowerMode.ready, targetTemp = range(30, 45, 38), presets = { "Morning", "Evening" } };
-        Part3Owner o = start(sh, x => { x.Settings.tempScale = "fahrenheit"; return new CPLLCSDKDeviceShower(x, sh); });
+        Part3Owner o = start(sh, x => { x.Settings.tempScale = "fahrenheit"; x.Settings.hasEnableDisable = true; return new CPLLCSDKDeviceShower(x, sh); });
         Assert.Equal(("eventready", "Ready", 100L, 100L, "Morning", false),
             (o.events.Last(), o["txtinformation30.line0"], o["rgtemperature60.value"], o["slTargetTemperature50.value"], o["btn100.label"], o["btn102.visible"]));
         foreach (string c in new[] { "btn40.press", "btn41.press", "btn101.press" }) o.run(c);
@@ -87,6 +92,8 @@ public class FamilyPart3Tests : TempRoot
         sh.mode = SOLNOTECShowerMode.paused; sh.currentTemp = 40;
         o.adapter.update();
         Assert.Equal(("eventpaused", "Paused", 104L), (o.events.Last(), o["txtinformation30.line0"], o["rgtemperature60.value"]));
+        o.run("disable");
+        Assert.Equal("SOLNOTEC_SDK_HIDDEN visible-false", o["uiMainHiddenValue"]);
         unlicensed(o, "btn40.press", "btn41.press", "setslTargetTemperature50.value");
     }
 
@@ -143,6 +150,11 @@ public class FamilyPart3Tests : TempRoot
         before = polls;
         wait(() => polls > before, 3000);
         Assert.True(before >= 1 && polls > before);
+        p.PollNow();
+        p.Stop();
+        before = polls;
+        Thread.Sleep(1500);
+        Assert.Equal(before, polls);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using SOLNOTEC.BaseClass;
@@ -36,6 +37,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             t.updateDeviceValues();
             Assert.Equal(26.0, value(owner, "$CP%" + t.solnotecName + "$"));
             Assert.Equal(26.0, owner.nd.getSaved("$HVC%" + t.solnotecName + "$", 0.0));
+            Assert.Equal(26.0, hvac.cool.value);
         }
 
         [Fact]
@@ -57,6 +59,15 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             Assert.Equal(73.0, d.heat.value);
         }
 
+        [Fact]
+        public void Page_headers_are_well_formed_and_carry_the_click_setting()
+        {
+            XElement basic = XElement.Parse(CPLLCSDKUIX.uiHeader(false, true) + "</interface></configuration>");
+            XElement click = XElement.Parse(CPLLCSDKUIX.uiHeader(false, true, true, false, false) + "</interface></configuration>");
+            Assert.Equal(("dark", "1234", "value:true"), ((string)basic.Element("interface").Attribute("backgroundColour"),
+                (string)click.Element("interface").Attribute("port"), (string)click.Element("interface").Attribute("isAnalogClick")));
+        }
+
         static TestOwner restart(string data)
         {
             var owner = create(data);
@@ -71,10 +82,10 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         public void Enable_disable_state_survives_a_restart()
         {
             Assert.True(restart(root).isEnabled);
-            restart(root).InvokeCommand("enable", none);  // "enable" runs onDisable (saved strings inverted on purpose)
+            restart(root).InvokeCommand("disable", none);  // the saved strings are inverted on purpose
             TestOwner owner = restart(root);
             Assert.False(owner.isEnabled);
-            owner.InvokeCommand("disable", none);
+            owner.InvokeCommand("enable", none);
             Assert.True(restart(root).isEnabled);
         }
 

@@ -788,6 +788,10 @@ namespace SOLNOTEC.SDK.Extension
                         //FR: Adjust the cool higher
                         setCoolSetpoint(convertConstValue(Convert.ToDouble(getHeatSetpoint()) + 1));
 
+                        //FR: Push to the device
+                        getHVAC().cool.value = Convert.ToDouble(getCoolSetpoint());
+                        getScaledDevice()?.pushCool();
+
                         //FR: Update the physical values
                         convertSaveValue(SavedSettingCoolFormat, getCoolSetpoint(), getDevice().cool);
 

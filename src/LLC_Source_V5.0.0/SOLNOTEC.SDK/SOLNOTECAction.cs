@@ -93,7 +93,7 @@ namespace SOLNOTEC.SDK
             typeRef = typeRef ?? foundTypeRef;
             this.onConsole?.Invoke($"[SOLNOTECAction({this.Name})]: AddParameter({name}) {valueType}, typeRef:{typeRef}, range:{rangeProperty}, relativeRange:{relativeRange}, optional:{optional}, nullable:{nullable}");
             this.parameters[name] = new DriverEntityPropertyDefinition(typeRef, typeRef != null ? null : new DriverEntityTypeDefinition(valueType, valueItemType, itemTypeRef, null, units),
-                rangeProperty, relativeRange, units, availableValues);
+                rangeProperty, relativeRange, units, availableValues, optional, nullable);
         }
 
         /// <summary>Declares a string parameter taking the camel-cased names of <typeparamref name="TEnum"/>.</summary>
@@ -116,7 +116,7 @@ namespace SOLNOTEC.SDK
         public void Create(bool notify = true)
         {
             this.onConsole?.Invoke($"[SOLNOTECAction({this.Name})]: Create() parameters:{string.Join(",", this.parameters.Keys)}, returns:{this.returnType?.Name ?? "nothing"}");
-            this.commandInstance = new DelegateCommandInstance(this.Name, this.execute);
+            this.commandInstance = new DelegateCommandInstance(this.Name, this.execute, this.parameters, this.returnType);
             this.parent.RegisterCommand(this.commandInstance);
             if (notify)
                 this.parent.RaiseDefinitionChangedEvent();

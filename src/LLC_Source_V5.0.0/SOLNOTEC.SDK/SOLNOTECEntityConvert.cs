@@ -118,7 +118,10 @@ namespace SOLNOTEC.SDK
                     Type item = itemType(t) ?? typeof(object);
                     IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
                     foreach (DriverEntityValue v in items) list.Add(fromValue(v, item, lookup));
-                    return list;
+                    if (!t.IsArray) return list;
+                    Array array = Array.CreateInstance(item, list.Count);
+                    list.CopyTo(array, 0);
+                    return array;
                 case string s when t.IsEnum:
                     return Enum.Parse(t, s, true);
                 default:

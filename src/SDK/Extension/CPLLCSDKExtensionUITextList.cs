@@ -23,7 +23,7 @@ namespace SOLNOTEC.SDK.Extension
         public Action onNext;
 
 
-        public static int totalIDs(int number) => cFirstRow + Math.Max(0, Math.Min(number, cMaximum));
+        public static int totalIDs(int number) => cFirstRow + Math.Max(1, Math.Min(number, cMaximum));
         public CPLLCSDKExtensionUITextList(ICPLLCOwner owner, string type, int id, int number = 30, bool hasHeader = false, bool hasPager = false)
         {
             assert(owner);

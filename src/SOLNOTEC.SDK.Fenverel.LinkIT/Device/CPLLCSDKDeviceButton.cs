@@ -47,6 +47,7 @@ namespace SOLNOTEC.SDK.Device
         {
             try
             {
+                this.onException = owner.Base.onException;                                                                                           // Report through the owner until the caller sets its handler
                 #region Establish The Driver Container and the Device
                 setDevice(device);                                                                                                                    // Create the device
                 setOwner(owner);                                                                                                            // Create the driver

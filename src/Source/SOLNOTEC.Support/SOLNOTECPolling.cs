@@ -69,7 +69,7 @@ namespace SOLNOTEC.Support
             this.onConsole?.Invoke(
                 $"SOLNOTECPolling->PollNow()");
 
-            int returnInterval;
+            int returnInterval, returnId;
 
             lock (this._lock)
             {
@@ -77,7 +77,7 @@ namespace SOLNOTEC.Support
                     return;
 
                 // restart the timer at the current interval
-                this.restart(returnInterval = this.lastInterval);
+                returnId = this.restart(returnInterval = this.lastInterval);
             }
 
             // wait until the thread pool is idle before invoking
@@ -92,7 +92,12 @@ namespace SOLNOTEC.Support
                 this.onConsole?.Invoke(
                     $"SOLNOTECPolling->PollNow()->ThreadPool.QueueUserWorkItem()->Restart({returnInterval})");
 
-                this.restart(returnInterval);
+                lock (this._lock)
+                {
+                    // stopped or restarted since: leave the timer as it is
+                    if (returnId == this.timerId)
+                        this.restart(returnInterval);
+                }
             });
         }
 

@@ -291,8 +291,10 @@ namespace SOLNOTEC.SDK.Device
 			if (_device.streams.Count == 0) { return; }
 
 			string newStreams = string.Join(",", _device.streams.Select(s => s.id));
-			if (newStreams == _lastStreams) { return; }
-			_lastStreams = newStreams;
+			// every stream value reported below, so that a change to any of them refreshes the streams
+			string streamValues = string.Join(",", _device.streams.Select(s => string.Join("|", s.id, s.name, s.url, s.isActive, s.hasAudio, s.bitrate, s.audioEncoding, s.videoEncoding, s.width, s.height, s.frameRate)));
+			if (streamValues == _lastStreams) { return; }
+			_lastStreams = streamValues;
 
 			onConsole?.Invoke(CPLLCID.TAG + "Camera " + _device.Name + " updating streams: " + newStreams);
 

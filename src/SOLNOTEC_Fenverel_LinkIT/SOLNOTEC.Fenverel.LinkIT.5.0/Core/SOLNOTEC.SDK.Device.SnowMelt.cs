@@ -69,6 +69,7 @@ namespace SOLNOTEC.SDK.Device
         {
             try
             {
+                onException = owner.Base.onException; // reported through the owner until the caller sets its handler
                 SOLNOTECSnowMeltDevice = device;
                 SOLNOTECOwner = owner;
                 CPLLCSDKDeviceSettings = owner.Settings;

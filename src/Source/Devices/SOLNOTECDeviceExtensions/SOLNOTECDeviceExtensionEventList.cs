@@ -107,6 +107,7 @@ namespace SOLNOTEC.SDK.Device
         {
             try
             {
+                onException = owner.Base.onException; // reported through the owner until the caller sets its handler
                 _host = device;
                 _owner = owner;
                 _settings = owner.Settings;

@@ -32,6 +32,7 @@ namespace SOLNOTEC.SDK.Device
                 //
                 // Set data
                 //
+                onException = owner.Base.onException; // reported through the owner until the caller sets its handler
                 hDevice = device;
                 hOwner = owner;
                 hSettings = owner.Settings;

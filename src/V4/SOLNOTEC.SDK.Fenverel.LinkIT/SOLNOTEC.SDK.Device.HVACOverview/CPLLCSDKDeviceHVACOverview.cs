@@ -160,9 +160,9 @@ namespace SOLNOTEC.SDK.Device
                     {
                         Link(item);
                     }
-                }
 
-                isLinked = true;
+                    isLinked = true;
+                }
             }
             catch (Exception exception)
             {

@@ -273,6 +273,8 @@ namespace SOLNOTEC.SDK.Device
         {
             owner().stopPolling();
 
+            rampTimer()?.Dispose();
+
             lock (_transitions)
             {
                 foreach (var item in _transitions.Values)
@@ -432,6 +434,7 @@ namespace SOLNOTEC.SDK.Device
                 using (((BaseDriverEntity)owner().Entity).PropertyChangeTracker.StartBatchedUpdate())
                 {
                     ((SOLNOTECProperty<bool>)owner().Properties[LightStrings.LicensedProperty()]).Value = this.device().isAvailable;
+                    ((SOLNOTECProperty<bool>)owner().Properties[LightStrings.AvailableProperty()]).Value = this.device().isAvailable;
 
                     if (!this.device().isAvailable)
                         return;
