@@ -386,7 +386,7 @@ namespace SOLNOTEC.SDK.Device
             this._owner.Properties["uiImage"].Value                 = hiddenIcon;
             this._owner.Properties["uiName"].Value                  = this._settings.uiTitle;
             this._owner.Properties["uiMainValue"].Value             = icon;
-            this._owner.Properties["uiMainHiddenValue"].Value       = state ? icon : $"{_hidden} visible-false";
+            if (state) this._owner.Properties["uiMainHiddenValue"].Value = icon; // disabled: keep enableDisableUI's hidden marker
          }
       }
 
