@@ -91,7 +91,7 @@ namespace SOLNOTEC.SDK.Extension
             setSettings(owner?.Settings);
             setCodeType(type);
             setCodeId(id);
-            setCount(number < 0 ? cMaximum : Math.Max(0,Math.Min(number,cLimit)));
+            setCount(number < 0 ? cMaximum : Math.Min(number,cLimit));
 			setItem(item.Trim());
             itemPage    = CPLLCSDKUIX.uiRemoveSpaces(Item);
 
