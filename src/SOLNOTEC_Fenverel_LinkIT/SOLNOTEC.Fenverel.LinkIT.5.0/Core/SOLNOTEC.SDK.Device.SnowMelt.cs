@@ -122,7 +122,7 @@ namespace SOLNOTEC.SDK.Device
             UIPinCode?.Dispose();
             UITextDisplay?.Dispose();
 
-            foreach (var button in varButtons())
+            foreach (var button in Buttons)
                 button?.Dispose();
         }
 
