@@ -482,9 +482,9 @@ namespace SOLNOTEC.SDK.Device
             }
         }
 
-        private void intensityCommand(string theLicense, bool theState)
+        private void intensityCommand(string function, bool up)
         {
-            onConsole?.Invoke($"[{this.device().Name}] up/down theLicense:{theLicense} theState:{theState} isOn:{this.device().isOn} currentValue:{lastIntensity()}");
+            onConsole?.Invoke($"[{this.device().Name}] up/down theLicense:{function} theState:{up} isOn:{this.device().isOn} currentValue:{lastIntensity()}");
 
             if (!owner().isLicensed)
                 return;
@@ -492,9 +492,9 @@ namespace SOLNOTEC.SDK.Device
             // Start from the current known value, if the device isn't on, assume it is 0.
             double currentValue = (this.device().isOn) ? lastIntensity() : 0.0;
 
-            if (theLicense == LightStrings.StepFunction())
+            if (function == LightStrings.StepFunction())
             {
-                if (theState)
+                if (up)
                 {
                     // Change to a specific amount for license sync
                     setIntensity(Math.Min(1.0, currentValue + 0.01), null);
@@ -510,13 +510,13 @@ namespace SOLNOTEC.SDK.Device
                 return;
             }
 
-            if (theLicense == LightStrings.RampFunction())
+            if (function == LightStrings.RampFunction())
             {
-                if (theState == true || this.device().isOn)
+                if (up == true || this.device().isOn)
                 {
                     if (this.device().hasIntRamp)
                     {
-                        if (theState)
+                        if (up)
                             this.device().setIntUp();
                         else
                             this.device().setIntDown();
@@ -525,19 +525,19 @@ namespace SOLNOTEC.SDK.Device
                     {
                         rampTimer()?.Dispose();
 
-                        if (theState && !this.device().isOn)
+                        if (up && !this.device().isOn)
                             // Natively, do a small 1% change for UP
                             setIntensity(0.01, null);
 
                         setRampTimer(new SOLNOTECTimer(250, true, true));
-                        rampTimer().onTimedout += () => intensityRampTimedout(theState);
+                        rampTimer().onTimedout += () => intensityRampTimedout(up);
                     }
 
                 }
                 return;
             }
 
-            if (theLicense == LightStrings.StopFunction())
+            if (function == LightStrings.StopFunction())
             { 
                 if (this.device().hasIntRamp)
                     this.device().setIntStop();
@@ -761,20 +761,20 @@ namespace SOLNOTEC.SDK.Device
             owner().Actions[temperatureDownActionName()].Create(false);
             owner().Actions[temperatureDownActionName()].onExecuted += onTemperatureDown;
         }
-        private void temperatureCommand(string theLicense, bool theState)
+        private void temperatureCommand(string function, bool up)
         {
-            onConsole?.Invoke($"[{this.device().Name}] up/down {theLicense}, theState:{theState}, isOn:{this.device().isOn}");
+            onConsole?.Invoke($"[{this.device().Name}] up/down {function}, theState:{up}, isOn:{this.device().isOn}");
 
             if (!owner().isLicensed)
                 return;
 
             // Don't waste time if off
-            if ((!this.device().isOn) && theLicense != LightStrings.StopFunction())
+            if ((!this.device().isOn) && function != LightStrings.StopFunction())
                 return;
 
-            long delta = (theState) ? (long)cctRange().StepSize : (long)-cctRange().StepSize;
+            long delta = (up) ? (long)cctRange().StepSize : (long)-cctRange().StepSize;
 
-            if (theLicense == LightStrings.StepFunction())
+            if (function == LightStrings.StepFunction())
             {
                 long newCCT = (long)(Math.Max(cctRange().Minimum ?? this.device().cct.min, Math.Min(cctRange().Maximum ?? this.device().cct.max, lastTemperature() + delta)));
 
@@ -786,11 +786,11 @@ namespace SOLNOTEC.SDK.Device
                 return;
             }
 
-            if (theLicense == LightStrings.RampFunction())
+            if (function == LightStrings.RampFunction())
             {
                 if (this.device().hasCCTRamp)
                 {
-                    if (theState)
+                    if (up)
                         this.device().setCCTUp();
                     else
                         this.device().setCCTDown();
@@ -802,10 +802,10 @@ namespace SOLNOTEC.SDK.Device
 
                     // Kick of the beginning of the timer for future stop
                     setRampTimer(new SOLNOTECTimer(250, true, true));
-                    rampTimer().onTimedout += () => temperatureRampTimedout(theState, delta);
+                    rampTimer().onTimedout += () => temperatureRampTimedout(up, delta);
                 }
             }
-            else if (theLicense == LightStrings.StopFunction())
+            else if (function == LightStrings.StopFunction())
             {   // Stop ramping
                 if (this.device().hasCCTRamp)
                     this.device().setCCTStop();
