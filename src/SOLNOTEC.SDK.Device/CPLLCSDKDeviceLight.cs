@@ -324,11 +324,11 @@ namespace SOLNOTEC.SDK.Device
 
             lock (_transitions)
             {
-                SOLNOTECTimer xx;
+                SOLNOTECTimer timer;
 
-                if (_transitions.TryGetValue(name, out xx))
+                if (_transitions.TryGetValue(name, out timer))
                 {
-                    xx.Dispose();
+                    timer.Dispose();
                     _transitions.Remove(name);
                 }
             }
@@ -342,9 +342,9 @@ namespace SOLNOTEC.SDK.Device
         /// <summary>
         /// Compute the relative step size of a device scale
         /// </summary>
-        private static DriverEntityValueRelativeRange relativeRange(SOLNOTECScale eSOLNOTECScale)
+        private static DriverEntityValueRelativeRange relativeRange(SOLNOTECScale scale)
         {
-            double range = (eSOLNOTECScale.deviceMax - eSOLNOTECScale.deviceMin);
+            double range = (scale.deviceMax - scale.deviceMin);
 
             return new DriverEntityValueRelativeRange(range > 0 ? 1 / range : 0.01);
         }
