@@ -732,7 +732,7 @@ namespace SOLNOTEC.SDK.Device
             setTemperatureTransitionName((isColor) ? "SetCCTVRampingUpAction" : "SetIRampingUpAction");
             setTemperatureParameterName((isColor) ? "SetCCTVRampingDownAction" : "SetIRampingDownAction");
 
-            setCctRange(new DriverEntityValueRange((double)this.device().cct.min, (double)this.device().cct.max, (double)100));
+            setCctRange(new DriverEntityValueRange(this.device().cct.min, this.device().cct.max, 100));
 
             owner().Properties[cctRangeName()] = new SOLNOTECProperty<DriverEntityValueRange>(owner(), cctRangeName(), null, null, LightStrings.TemperatureUnit(), null, false, true, false, null, null)
             {
@@ -904,11 +904,11 @@ namespace SOLNOTEC.SDK.Device
                         {
                             // Change constant based off a transition
                             if (h != null)
-                                transitionCreate(LightStrings.HueTransitionProperty(), (double)h, trans, (double)this.device().H);
+                                transitionCreate(LightStrings.HueTransitionProperty(), (double)h, trans, this.device().H);
 
                             // Change constant based off a transition
                             if (s != null)
-                                transitionCreate(LightStrings.SaturationTransitionProperty(), (double)s, trans, (double)this.device().S);
+                                transitionCreate(LightStrings.SaturationTransitionProperty(), (double)s, trans, this.device().S);
 
                             this.device().H = (h != null) ? (double)h : this.device().H;
                             this.device().S = (s != null) ? (double)s : this.device().S;
@@ -964,10 +964,10 @@ namespace SOLNOTEC.SDK.Device
                 double h = SOLNOTECAction.getDouble(theResult, LightStrings.ValueParameter());
                 long? trans = SOLNOTECAction.getLongNull(theResult, LightStrings.TransitionParameter());
 
-                onConsole?.Invoke($"[{this.device().Name}] SetHueAction:{SOLNOTECAction.getDoubleDisplay((double)h)}, transition:{SOLNOTECAction.getLongDisplay(trans)}, {owner().isLicensed}");
+                onConsole?.Invoke($"[{this.device().Name}] SetHueAction:{SOLNOTECAction.getDoubleDisplay(h)}, transition:{SOLNOTECAction.getLongDisplay(trans)}, {owner().isLicensed}");
 
                 // Change constant based off a transition
-                transitionCreate(LightStrings.HueTransitionProperty(), (double)h, trans, (double)this.device().H);
+                transitionCreate(LightStrings.HueTransitionProperty(), h, trans, this.device().H);
 
                 // Push the targets
                 this.device().H = h;
@@ -995,10 +995,10 @@ namespace SOLNOTEC.SDK.Device
                 double s = SOLNOTECAction.getDouble(theResult, LightStrings.ValueParameter());
                 long? trans = SOLNOTECAction.getLongNull(theResult, LightStrings.TransitionParameter());
 
-                onConsole?.Invoke($"[{this.device().Name}] SetSaturationAction:{SOLNOTECAction.getDoubleDisplay((double)s)}, transition:{SOLNOTECAction.getLongDisplay(trans)}, {owner().isLicensed}");
+                onConsole?.Invoke($"[{this.device().Name}] SetSaturationAction:{SOLNOTECAction.getDoubleDisplay(s)}, transition:{SOLNOTECAction.getLongDisplay(trans)}, {owner().isLicensed}");
 
                 // Change constant based off a transition
-                transitionCreate(LightStrings.SaturationTransitionProperty(), (double)s, trans, (double)this.device().S);
+                transitionCreate(LightStrings.SaturationTransitionProperty(), s, trans, this.device().S);
 
                 // Push the targets
                 this.device().S = s;
