@@ -876,8 +876,7 @@ namespace SOLNOTEC.SDK.Device
                 if (owner().isTesting)
                 {
                     // Update the indicators
-                    string dd = $"intensity:{SOLNOTECAction.getDoubleDisplay(h)}, Hue:{SOLNOTECAction.getDoubleDisplay(s)}, Saturation:{SOLNOTECAction.getDoubleDisplay(i)}, CCT:{SOLNOTECAction.getLongDisplay(cct)}, transition:{SOLNOTECAction.getLongDisplay(trans)}, {String.Format(LightStrings.LicensedFormat(), owner().isLicensed)}";
-                    onConsole?.Invoke($"[{this.device().Name}] {dd}");
+                    onConsole?.Invoke($"[{this.device().Name}] intensity:{SOLNOTECAction.getDoubleDisplay(h)}, Hue:{SOLNOTECAction.getDoubleDisplay(s)}, Saturation:{SOLNOTECAction.getDoubleDisplay(i)}, CCT:{SOLNOTECAction.getLongDisplay(cct)}, transition:{SOLNOTECAction.getLongDisplay(trans)}, {String.Format(LightStrings.LicensedFormat(), owner().isLicensed)}");
                 }
 
                 if (!owner().isLicensed) return;
