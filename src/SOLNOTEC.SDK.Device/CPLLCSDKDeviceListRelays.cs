@@ -463,15 +463,15 @@ namespace SOLNOTEC.SDK.Device
         {
             onConsole?.Invoke("SOLNOTEC.SDK.Device.CPLLCSDKListRelays " + Device.Name + " - mode relay index " + name);
 
-            string temp = Owner.nd.getString(name).Trim();
+            string label = Owner.nd.getString(name).Trim();
 
             for (var i = 0; i < _relay.Length; i++)
-                if (String.Equals(temp, uiList.ioLabel(i), StringComparison.OrdinalIgnoreCase))
+                if (String.Equals(label, uiList.ioLabel(i), StringComparison.OrdinalIgnoreCase))
                     return i + 1;
 
             int value;
 
-            return int.TryParse(temp, out value) && value >= 1 && value <= _relay.Length ? value : 0;
+            return int.TryParse(label, out value) && value >= 1 && value <= _relay.Length ? value : 0;
         }
 
         // properties
