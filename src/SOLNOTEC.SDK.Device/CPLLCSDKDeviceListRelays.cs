@@ -953,8 +953,8 @@ namespace SOLNOTEC.SDK.Device
                     bool isHighMode = (mode == "cool" || mode == "auto") | isAuto;
 
                     double temp = _hvacSensor.currentTemp;
-                    double tempLow = isAuto ? (double)_hvacSensor.auto.value : (double)_hvacSensor.heat.value;
-                    double tempHigh = isAuto ? (double)_hvacSensor.auto.value : (double)_hvacSensor.cool.value;
+                    double tempLow = isAuto ? _hvacSensor.auto.value : _hvacSensor.heat.value;
+                    double tempHigh = isAuto ? _hvacSensor.auto.value : _hvacSensor.cool.value;
 
                     onConsole?.Invoke(string.Format("{0} SOLNOTEC.SDK.Device.CPLLCSDKListRelays(\"{1}\").hvacProcess (mode '{2}') (temp {3}) (lowRelay {4}) (lowTemr {5}) (highRelay {6}) (highTemp {7}) (available {8})", SOLNOTEC.BaseClass.SOLNOTECLibraryInfo.Id, Device.Name, mode, temp, _hvacLowRelay, tempLow, _hvacHighRelay, tempHigh, _hvacSensor.isAvailable));
 
