@@ -38,11 +38,11 @@ namespace SOLNOTEC.SDK.Device
         {
             get
             {
-                if (hSliderPosition != null)
-                    yield return hSliderPosition;
+                if (hSliderElevation != null)
+                    yield return hSliderElevation;
 
-                if (hSliderPosition1 != null)
-                    yield return hSliderPosition1;
+                if (hSliderAzimuth != null)
+                    yield return hSliderAzimuth;
 
             }
         }

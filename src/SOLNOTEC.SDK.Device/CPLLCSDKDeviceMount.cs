@@ -23,8 +23,8 @@ namespace SOLNOTEC.SDK.Device
         private CPLLCSDKExtensionUIDNAV mDNAV;
         private CPLLCSDKExtensionUIButton mMoveStop;
         private CPLLCSDKExtensionUIButton mMoveHome;
-        private CPLLCSDKExtensionUISlider<long> mSliderPosition;
-        private CPLLCSDKExtensionUISlider<long> mSliderPosition1;
+        private CPLLCSDKExtensionUISlider<long> mSliderElevation;
+        private CPLLCSDKExtensionUISlider<long> mSliderAzimuth;
         private List<CPLLCSDKExtensionUIButton> mButtonPresetMove = new List<CPLLCSDKExtensionUIButton>();
         private List<CPLLCSDKExtensionUIButton> mButtonPresetSave = new List<CPLLCSDKExtensionUIButton>();
         public CPLLCSDKDeviceMount(ICPLLCOwner owner, SOLNOTECMountDevice device)
@@ -44,7 +44,7 @@ namespace SOLNOTEC.SDK.Device
                 if (hDevice.hasJog) { mDNAV = new CPLLCSDKExtensionUIDNAV(hOwner, CPLLCSDKDriverResources.filenameiTouchDNAV, 30); mDNAV.hasEvent = true; }
                 if (hDevice.hasStop) { mMoveStop = establishButton(40, CPLLCSDKDriverResources.txtLabelStop, CPLLCSDKDriverResources.filenameuxStop); }
                 if (hDevice.hasHome) { mMoveHome = establishButton(41, CPLLCSDKDriverResources.txtLabelHome, CPLLCSDKDriverResources.filenameuxHome); }
-                if (hDevice.hasPosition) { mSliderPosition = establishSlider(50, CPLLCSDKDriverResources.txtLabelElevation, hDevice.elevation); mSliderPosition1 = establishSlider(60, CPLLCSDKDriverResources.txtLabelAzimut, hDevice.azimuth); }
+                if (hDevice.hasPosition) { mSliderElevation = establishSlider(50, CPLLCSDKDriverResources.txtLabelElevation, hDevice.elevation); mSliderAzimuth = establishSlider(60, CPLLCSDKDriverResources.txtLabelAzimut, hDevice.azimuth); }
                 for (int r = Math.Min(Math.Max(hDevice.presets, 0), 10), i = 1; i <= r; i++) { 
                     mButtonPresetMove.Add(establishButton(100 + i - 1, string.Format(CPLLCSDKDriverResources.txtLabelPreset, i), string.Empty));
                     if (hDevice.hasPresetSave) { mButtonPresetSave.Add(establishButton(120 + i - 1, string.Format(CPLLCSDKDriverResources.txtLabelPresetSave, i), string.Empty)); }
@@ -61,8 +61,8 @@ namespace SOLNOTEC.SDK.Device
         private CPLLCSDKExtensionUIDNAV hDNAV { get { return mDNAV; } set { mDNAV = value; } }
         private CPLLCSDKExtensionUIButton hMoveStop { get { return mMoveStop; } set { mMoveStop = value; } }
         private CPLLCSDKExtensionUIButton hMoveHome { get { return mMoveHome; } set { mMoveHome = value; } }
-        private CPLLCSDKExtensionUISlider<long> hSliderPosition { get { return mSliderPosition; } set { mSliderPosition = value; } }
-        private CPLLCSDKExtensionUISlider<long> hSliderPosition1 { get { return mSliderPosition1; } set { mSliderPosition1 = value; } }
+        private CPLLCSDKExtensionUISlider<long> hSliderElevation { get { return mSliderElevation; } set { mSliderElevation = value; } }
+        private CPLLCSDKExtensionUISlider<long> hSliderAzimuth { get { return mSliderAzimuth; } set { mSliderAzimuth = value; } }
         private List<CPLLCSDKExtensionUIButton> hButtonPresetMove { get { return mButtonPresetMove; } set { mButtonPresetMove = value; } }
         private List<CPLLCSDKExtensionUIButton> hButtonPresetSave { get { return mButtonPresetSave; } set { mButtonPresetSave = value; } }
         private CPLLCSDKExtensionUIButton establishButton(int button, string label, string icon) { return new CPLLCSDKExtensionUIButton(hOwner, null, button, new CPLLCSDKUIXButton { text = label, uiText = label, icon = icon, active = true, hasAction = true, noAttributes = true }); }
@@ -89,8 +89,8 @@ namespace SOLNOTEC.SDK.Device
         {
             get
             {
-                if (hSliderPosition != null) { yield return hSliderPosition; }
-                if (hSliderPosition1 != null) { yield return hSliderPosition1; }
+                if (hSliderElevation != null) { yield return hSliderElevation; }
+                if (hSliderAzimuth != null) { yield return hSliderAzimuth; }
                 yield break;
             }
         }
@@ -134,17 +134,17 @@ namespace SOLNOTEC.SDK.Device
                 establishButton(hMoveHome, eventMoveHome);
                 for (int i = 0; i < hButtonPresetMove.Count; i++) { int j = i + 1; establishButton(hButtonPresetMove[i], () => { eventMoveTo(j); }); }
                 for (int i = 0; i < hButtonPresetSave.Count; i++) { int j = i + 1; establishButton(hButtonPresetSave[i], () => { eventMoveSave(j); }); }
-                if (hSliderPosition != null)
+                if (hSliderElevation != null)
                 {
-                    hSliderPosition.onConsole = onConsoleFunction;
-                    hSliderPosition.onException += onException;
-                    hSliderPosition.onValueChanged = eventPositionChanged;
+                    hSliderElevation.onConsole = onConsoleFunction;
+                    hSliderElevation.onException += onException;
+                    hSliderElevation.onValueChanged = eventElevationChanged;
                 }
-                if (hSliderPosition1 != null)
+                if (hSliderAzimuth != null)
                 {
-                    hSliderPosition1.onConsole = onConsoleFunction;
-                    hSliderPosition1.onException += onException;
-                    hSliderPosition1.onValueChanged = eventPosition1Changed;
+                    hSliderAzimuth.onConsole = onConsoleFunction;
+                    hSliderAzimuth.onException += onException;
+                    hSliderAzimuth.onValueChanged = eventAzimuthChanged;
                 }
                 updateUIInitialize();
                 updateUI();
@@ -172,12 +172,12 @@ namespace SOLNOTEC.SDK.Device
                 case 4: hDevice.setHome(); break;
             }
         }
-        private void eventMoveListener(long value, long value1)
+        private void eventMoveListener(long elevation, long azimuth)
         {
-            onConsole?.Invoke(string.Format(CPLLCSDKDriverResources.txtLabelErrorDeviceEvent1, CPLLCSDKDriverResources.txtLabelErrorDeviceConsole, hDevice.Name, value, value1, hSettings.isDevice));
+            onConsole?.Invoke(string.Format(CPLLCSDKDriverResources.txtLabelErrorDeviceEvent1, CPLLCSDKDriverResources.txtLabelErrorDeviceConsole, hDevice.Name, elevation, azimuth, hSettings.isDevice));
             hPinCode?.timerExtend();
             if (!hSettings.isDevice) { return; }
-            hDevice.setPosition(value, value1);
+            hDevice.setPosition(elevation, azimuth);
         }
         public void licenseStateChanged(bool state)
         {
@@ -275,8 +275,8 @@ namespace SOLNOTEC.SDK.Device
                  + hDNAV?.createUI(15)
                  + ((hMoveStop != null || hMoveHome != null) ? moveWidgets : string.Empty)
                  + (hButtonPresetMove.Count != 0 ? presetsMove : string.Empty)
-                 + hSliderPosition?.createUI(15)
-                 + hSliderPosition1?.createUI(15)
+                 + hSliderElevation?.createUI(15)
+                 + hSliderAzimuth?.createUI(15)
                  + (hButtonPresetSave.Count != 0 ? presetsSave : string.Empty)
                  + CPLLCSDKUIX.uiControlGroupEnd(12)
                  + CPLLCSDKUIX.uiPageEnd()
@@ -323,8 +323,8 @@ namespace SOLNOTEC.SDK.Device
             if (hOwner.Base._hasError || hOwner.initializing || !hOwner.isLicensed) { return; }
             using (var tasker = hOwner.Base.PropertyChangeTracker.StartBatchedUpdate())
             {
-                hSliderPosition?.setValue((long)hDevice.elevation.value);
-                hSliderPosition1?.setValue((long)hDevice.azimuth.value);
+                hSliderElevation?.setValue((long)hDevice.elevation.value);
+                hSliderAzimuth?.setValue((long)hDevice.azimuth.value);
             }
             updateUIStatusIcons(hExtensionUIEnableDisable?.State ?? true);
         }
@@ -402,13 +402,13 @@ namespace SOLNOTEC.SDK.Device
             if (!hSettings.isDevice || !hOwner.isLicensed) { return; }
             action?.Invoke();
         }
-        private void eventPositionChanged(long value)
+        private void eventElevationChanged(long value)
         {
-            eventMoveListener(value, hSliderPosition1?.Value ?? (long)hDevice.azimuth.value);
+            eventMoveListener(value, hSliderAzimuth?.Value ?? (long)hDevice.azimuth.value);
         }
-        private void eventPosition1Changed(long value)
+        private void eventAzimuthChanged(long value)
         {
-            eventMoveListener(hSliderPosition?.Value ?? (long)hDevice.elevation.value, value);
+            eventMoveListener(hSliderElevation?.Value ?? (long)hDevice.elevation.value, value);
         }
     }
 }
