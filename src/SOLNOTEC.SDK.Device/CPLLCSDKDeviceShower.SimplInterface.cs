@@ -17,8 +17,8 @@ namespace SOLNOTEC.SDK.Device
         {
             get
             {
-                yield return _btnTempMinus;
-                yield return _btnTempPlus;
+                yield return _btnStop;
+                yield return _btnStart;
 
                 foreach (var b in _btnPresets)
                     yield return b;

@@ -29,8 +29,8 @@ namespace SOLNOTEC.SDK.Device
       private                CPLLCSDKExtensionUIPinCode     _pinCode;
       private                CPLLCSDKExtensionUIRadialGauge<long> _gaugeTemp;
       private                CPLLCSDKExtensionUITextDisplay _textTemp;
-      private                CPLLCSDKExtensionUIButton      _btnTempPlus;
-      private                CPLLCSDKExtensionUIButton      _btnTempMinus;
+      private                CPLLCSDKExtensionUIButton      _btnStart;
+      private                CPLLCSDKExtensionUIButton      _btnStop;
       private                CPLLCSDKExtensionUISlider<long> _sliderTemp;
       private                List<CPLLCSDKExtensionUIButton> _btnPresets = new List<CPLLCSDKExtensionUIButton>();
       private                SOLNOTECShowerMode                _mode;
@@ -73,8 +73,8 @@ namespace SOLNOTEC.SDK.Device
             // device.
             this._gaugeTemp = new CPLLCSDKExtensionUIRadialGauge<long>(Core: this._owner, Name: "temperature", iSerialOffset: 60, min: this._tempMin, max: this._tempMax, iSizeMultiple: 3);
             this._textTemp   = new CPLLCSDKExtensionUITextDisplay(Core: this._owner, Name: "information", iSerialOffset: 30, iSizeMultiple: 3);
-            this._btnTempPlus   = this._createButton(iSerialOffset: 40, Label: $"Increase Temperature" , icon: iconUp);
-            this._btnTempMinus  = this._createButton(iSerialOffset: 41, Label: $"Stop", icon: iconDown);
+            this._btnStart   = this._createButton(iSerialOffset: 40, Label: $"Increase Temperature" , icon: iconUp);
+            this._btnStop  = this._createButton(iSerialOffset: 41, Label: $"Stop", icon: iconDown);
             this._sliderTemp = this._tempSlider(iSerialOffset: 50, Label: "Target Temperature");
 
             // presets
@@ -137,8 +137,8 @@ namespace SOLNOTEC.SDK.Device
             this._pinCode.onPinUnLocked += this.handlePinCodeUnlocked;
 
             // buttons.
-            this._link(this._btnTempPlus , this.handleTempPlus);
-            this._link(this._btnTempMinus, this.handleTempMinus);
+            this._link(this._btnStart , this.handleStart);
+            this._link(this._btnStop, this.handleStop);
 
             // presets
             for (int i = 0; i < this._btnPresets.Count; i++)
@@ -340,8 +340,8 @@ namespace SOLNOTEC.SDK.Device
          this.onConsole?.Invoke($"{_tag} applying UI in enabled state for <{this._device.Name}>, {this._settings.hasHome}, {this._settings.hasRoom}, {this._settings.hasTileOnly}, {this._settings.hasPin}");
 
          string uiButtons  = CPLLCSDKUIX.uiButtonGroupBegin(18)
-                           + this._btnTempPlus.createUI(21)
-                           + this._btnTempMinus.createUI(21)
+                           + this._btnStart.createUI(21)
+                           + this._btnStop.createUI(21)
                            + CPLLCSDKUIX.uiButtonGroupEnd(18);
 
          string uiPresets = string.Empty;
@@ -467,8 +467,8 @@ namespace SOLNOTEC.SDK.Device
          }
 
          // update buttons.
-         this._btnTempPlus.updateUI(this._btnTempPlus.Value.text, this._btnTempPlus.Value.icon, true, this._device.isAvailable);
-         this._btnTempMinus.updateUI(this._btnTempMinus.Value.text, this._btnTempMinus.Value.icon, true, this._device.isAvailable);
+         this._btnStart.updateUI(this._btnStart.Value.text, this._btnStart.Value.icon, true, this._device.isAvailable);
+         this._btnStop.updateUI(this._btnStop.Value.text, this._btnStop.Value.icon, true, this._device.isAvailable);
       }
 
       /// <summary>
@@ -548,12 +548,12 @@ namespace SOLNOTEC.SDK.Device
          this._settings.hasPin = this._pinCode.hasPinCode;
       }
 
-      private void handleTempPlus()
+      private void handleStart()
       {
          this._device.setOn(0);
       }
 
-      private void handleTempMinus()
+      private void handleStop()
       {
          this._device.setOff();
       }
@@ -649,8 +649,8 @@ namespace SOLNOTEC.SDK.Device
       {
          get
          {
-            yield return this._btnTempPlus;
-            yield return this._btnTempMinus;
+            yield return this._btnStart;
+            yield return this._btnStop;
 
             for (int i = 0; i < this._btnPresets.Count; i++)
             {
