@@ -9,7 +9,7 @@ namespace SOLNOTEC.SDK.Device
 {
    public partial class CPLLCSDKDeviceShower : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
    {
-      private static readonly Dictionary<SOLNOTECShowerMode, string> sensorNames = new Dictionary<SOLNOTECShowerMode, string>
+      private static readonly Dictionary<SOLNOTECShowerMode, string> modeNames = new Dictionary<SOLNOTECShowerMode, string>
       {
          { SOLNOTECShowerMode.off      , "Stop"     },
          { SOLNOTECShowerMode.adjusting, "Adjusting"  },
@@ -262,7 +262,7 @@ namespace SOLNOTEC.SDK.Device
             this._pinCode?.establishEvents();
 
             // clean up existing events.
-            foreach (var mode in sensorNames)
+            foreach (var mode in modeNames)
             {
                SOLNOTECEvent.Remove(Core: this._owner, name: _eventName(mode: mode.Key));
             }
@@ -277,7 +277,7 @@ namespace SOLNOTEC.SDK.Device
                button.establishEvents();
             }
 
-            foreach (var mode in sensorNames)
+            foreach (var mode in modeNames)
             {
                this._owner.Events[_eventName(mode: mode.Key)] = new SOLNOTECEvent(Core: this._owner, name: _eventName(mode: mode.Key), label: $"Mode → {mode.Value}", useGroup: true);
             }
@@ -409,7 +409,7 @@ namespace SOLNOTEC.SDK.Device
          }
 
          string label = string.Empty;
-         return sensorNames.TryGetValue(this._device.mode, out label) ? label : string.Empty;
+         return modeNames.TryGetValue(this._device.mode, out label) ? label : string.Empty;
       }
 
       public void update()
