@@ -99,7 +99,7 @@ namespace SOLNOTEC.SDK.Device
 
         #region Logic Helper
 
-        private string varTemperatureUnityString()
+        private string varTemperatureUnitString()
         {
             return SOLNOTECSnowMeltDevice.useFahrenheit ? _localText.Fahrenheit : _localText.Celsius;
         }
@@ -339,23 +339,23 @@ namespace SOLNOTEC.SDK.Device
 
         private void ListViews(bool state)
         {
-            string zDeatch  = state ? LogicDeviceDeatch2()                         : _localText.DeviceDisabled;
+            string zStatus  = state ? LogicDeviceStatus()                          : _localText.DeviceDisabled;
             var zIcon       = SOLNOTECSnowMeltDevice.isMelting
                             ? CPLLCSDKDeviceSettings.iconClose
                             : CPLLCSDKDeviceSettings.iconOpen;
 
-            onConsole?.Invoke($"{_localText.on_Method}{nameof(ListViews)}() {SOLNOTECSnowMeltDevice.Name} (Warning: {zDeatch}, Icon: {zIcon})");
+            onConsole?.Invoke($"{_localText.on_Method}{nameof(ListViews)}() {SOLNOTECSnowMeltDevice.Name} (Warning: {zStatus}, Icon: {zIcon})");
 
             using (SOLNOTECOwner.Base.PropertyChangeTracker.StartBatchedUpdate())
             {
                 ((SOLNOTECProperty<string>)SOLNOTECOwner.Properties[_TilePropertyNames.UI_VARIANT])    .Value = zIcon;
                 ((SOLNOTECProperty<string>)SOLNOTECOwner.Properties[_TilePropertyNames.UI_TITLE])      .Value = CPLLCSDKDeviceSettings.uiTitle;
-                ((SOLNOTECProperty<string>)SOLNOTECOwner.Properties[_TilePropertyNames.UI_WARNING])    .Value = zDeatch;
-                ((SOLNOTECProperty<string>)SOLNOTECOwner.Properties[_TilePropertyNames.UI_WARNING_POPUP])  .Value = zDeatch;
+                ((SOLNOTECProperty<string>)SOLNOTECOwner.Properties[_TilePropertyNames.UI_WARNING])    .Value = zStatus;
+                ((SOLNOTECProperty<string>)SOLNOTECOwner.Properties[_TilePropertyNames.UI_WARNING_POPUP])  .Value = zStatus;
             }
         }
 
-        private string LogicDeviceDeatch()
+        private string LogicDeviceMode()
         {
             if (!SOLNOTECSnowMeltDevice.isAvailable)
                 return _localText.DeviceNotAvailable;
@@ -367,11 +367,11 @@ namespace SOLNOTEC.SDK.Device
             return zMode;
         }
 
-        private string LogicDeviceDeatch2()
+        private string LogicDeviceStatus()
         {
-            string zMode = LogicDeviceDeatch();
+            string zMode = LogicDeviceMode();
             if (SOLNOTECSnowMeltDevice.isAvailable && SOLNOTECSnowMeltDevice.hasSlabTemp)
-                return string.Format(_localText.DeviceDeatch1, zMode, SOLNOTECSnowMeltDevice.slabTemp, varTemperatureUnityString());
+                return string.Format(_localText.DeviceDeatch1, zMode, SOLNOTECSnowMeltDevice.slabTemp, varTemperatureUnitString());
 
             return zMode;
         }
@@ -393,9 +393,9 @@ namespace SOLNOTEC.SDK.Device
                 {
                     ((SOLNOTECProperty<bool>)SOLNOTECOwner.Properties[solnotecFenverelLinkIT._TilePropertyNames.DETACHED]).Value = SOLNOTECSnowMeltDevice.isAvailable;
 
-                    var zTemperature1_Text = SOLNOTECSnowMeltDevice.hasSlabTemp ? string.Format(_localText.slabTemp, SOLNOTECSnowMeltDevice.slabTemp, varTemperatureUnityString()) : string.Empty;
-                    var zTemperature2_Text = SOLNOTECSnowMeltDevice.hasOutdoorTemp ? string.Format(_localText.outdoorTemp, SOLNOTECSnowMeltDevice.outdoorTemp, varTemperatureUnityString()) : string.Empty;
-                    UITextDisplay.setText(LogicDeviceDeatch(), zTemperature1_Text, zTemperature2_Text);
+                    var zSlabTemp_Text = SOLNOTECSnowMeltDevice.hasSlabTemp ? string.Format(_localText.slabTemp, SOLNOTECSnowMeltDevice.slabTemp, varTemperatureUnitString()) : string.Empty;
+                    var zOutdoorTemp_Text = SOLNOTECSnowMeltDevice.hasOutdoorTemp ? string.Format(_localText.outdoorTemp, SOLNOTECSnowMeltDevice.outdoorTemp, varTemperatureUnitString()) : string.Empty;
+                    UITextDisplay.setText(LogicDeviceMode(), zSlabTemp_Text, zOutdoorTemp_Text);
 
                     updateButtons();
                 }
