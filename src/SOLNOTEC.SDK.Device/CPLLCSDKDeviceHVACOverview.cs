@@ -151,7 +151,7 @@ namespace SOLNOTEC.SDK.Device
                 {
                     item.onConsole = consoleAction;
                     item.onException = onException;
-                    item.onButtonPressed = () => extendButtonValues();
+                    item.onButtonPressed = () => extendPinTimer();
                 }
 
                 lock (devices)
@@ -627,7 +627,7 @@ namespace SOLNOTEC.SDK.Device
             ownerSettings.hasPin = pinCode.hasPinCode;
         }
 
-        private void extendButtonValues()
+        private void extendPinTimer()
         {
             pinCode?.timerExtend();
         }
