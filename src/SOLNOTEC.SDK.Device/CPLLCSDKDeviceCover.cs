@@ -522,7 +522,7 @@ namespace SOLNOTEC.SDK.Device
                     }
                 }
             }
-            catch ( System.Exception e )
+            catch ( Exception e )
             {
                 onException?.Invoke( $"COVER: {device.Name} Update() Unknown Fault", e );
             }

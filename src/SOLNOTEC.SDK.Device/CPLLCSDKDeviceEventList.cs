@@ -470,7 +470,7 @@ namespace SOLNOTEC.SDK.Device
 
                 return true;
             }
-            catch ( System.Exception e )
+            catch ( Exception e )
             {
                 onException?.Invoke( $"Extension {host.Name} trigger() Unknown Fault", e );
             }
