@@ -265,11 +265,11 @@ namespace SOLNOTEC.SDK.Device
         #region ATTRIBUTES
 
         /// <summary>
-        /// The easy_event_format.
+        /// The eventKey.
         /// </summary>
         /// <param name="index"> The index. </param>
         /// <returns> The <see cref="string"/>. </returns>
-        private static string easy_event_format( int index ) => $"EventList{index:00}";
+        private static string eventKey( int index ) => $"EventList{index:00}";
 
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace SOLNOTEC.SDK.Device
 
                 for ( int i = 1; i <= Number; i++ )
                 {
-                    owner.nd.addString( easy_event_format( i ), $"Event {i:00}", $"Event for {i:00} Name = {i:00} Text = {i:00}" + @" Event text", string.Empty, false, false );
+                    owner.nd.addString( eventKey( i ), $"Event {i:00}", $"Event for {i:00} Name = {i:00} Text = {i:00}" + @" Event text", string.Empty, false, false );
                 }
 
                 owner.nd.addSaved<string>( "LastEvent", string.Empty );
@@ -326,7 +326,7 @@ namespace SOLNOTEC.SDK.Device
 
             for ( int i = 1; i <= Number; i++ )
             {
-                events[ i - 1 ] = (owner.nd.getString(easy_event_format(i)) ?? string.Empty).Trim();
+                events[ i - 1 ] = (owner.nd.getString(eventKey(i)) ?? string.Empty).Trim();
             }
 
             _last_event = owner.nd.getSaved<string>( "LastEvent", string.Empty ) ?? string.Empty;
@@ -400,7 +400,7 @@ namespace SOLNOTEC.SDK.Device
                 // Support Chosen
                 for ( int i = 1; i <= Number; i++ )
                 {
-                    string name = easy_event_format( i );
+                    string name = eventKey( i );
 
                     SOLNOTECEvent.Remove( owner, name );
 
@@ -451,7 +451,7 @@ namespace SOLNOTEC.SDK.Device
                     return false;
                 }
 
-                string name = easy_event_format( index );
+                string name = eventKey( index );
 
                 if ( !owner.Events.ContainsKey( name ) )
                 {
