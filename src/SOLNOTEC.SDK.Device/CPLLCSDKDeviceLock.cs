@@ -283,7 +283,7 @@ namespace SOLNOTEC.SDK.Device
             owner.Actions[LX.actionNameLock].AddReturn<LockErrorCode>();
 
             owner.Actions[LX.actionNameLock].Create();
-            owner.Actions[LX.actionNameLock].onExecuted += (b, d) =>
+            owner.Actions[LX.actionNameLock].onExecuted += (name, d) =>
             {
                 onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: lock");
 
@@ -304,7 +304,7 @@ namespace SOLNOTEC.SDK.Device
             owner.Actions[LX.actionNameUnlock].AddReturn<LockErrorCode>();
 
             owner.Actions[LX.actionNameUnlock].Create();
-            owner.Actions[LX.actionNameUnlock].onExecuted += (b, d) =>
+            owner.Actions[LX.actionNameUnlock].onExecuted += (name, d) =>
             {
                 onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: unlock");
 
@@ -326,7 +326,7 @@ namespace SOLNOTEC.SDK.Device
                 owner.Actions[LX.actionSetAutoLockEnable].AddReturn<LockErrorCode>();
 
                 owner.Actions[LX.actionSetAutoLockEnable].Create();
-                owner.Actions[LX.actionSetAutoLockEnable].onExecuted += (boolean, d) =>
+                owner.Actions[LX.actionSetAutoLockEnable].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setAutoLockEnable");
 
@@ -349,7 +349,7 @@ namespace SOLNOTEC.SDK.Device
                 owner.Actions[LX.actionSetAutoLockDelayValue].AddReturn<LockErrorCode>();
 
                 owner.Actions[LX.actionSetAutoLockDelayValue].Create();
-                owner.Actions[LX.actionSetAutoLockDelayValue].onExecuted += (boolean, d) =>
+                owner.Actions[LX.actionSetAutoLockDelayValue].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setAutoDelay");
 
@@ -374,7 +374,7 @@ namespace SOLNOTEC.SDK.Device
                 owner.Actions[LX.actionSetPrivacyModeEnable].AddReturn<LockErrorCode>();
 
                 owner.Actions[LX.actionSetPrivacyModeEnable].Create();
-                owner.Actions[LX.actionSetPrivacyModeEnable].onExecuted += (boolean, d) =>
+                owner.Actions[LX.actionSetPrivacyModeEnable].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setPrivacyModeEnable");
 
@@ -399,7 +399,7 @@ namespace SOLNOTEC.SDK.Device
                 owner.Actions[LX.actionSetWrongPinCodeLimitValue].AddReturn<LockErrorCode>();
 
                 owner.Actions[LX.actionSetWrongPinCodeLimitValue].Create();
-                owner.Actions[LX.actionSetWrongPinCodeLimitValue].onExecuted += (boolean, d) =>
+                owner.Actions[LX.actionSetWrongPinCodeLimitValue].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setPinCodeLockout");
 
@@ -424,7 +424,7 @@ namespace SOLNOTEC.SDK.Device
                 owner.Actions[LX.actionSetVolumeValue].AddReturn<LockErrorCode>();
 
                 owner.Actions[LX.actionSetVolumeValue].Create();
-                owner.Actions[LX.actionSetVolumeValue].onExecuted += (boolean, d) =>
+                owner.Actions[LX.actionSetVolumeValue].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setVolume");
 
