@@ -424,18 +424,18 @@ namespace SOLNOTEC.SDK.Device
         public void enableDisableUI(bool state)
         {
             this.onConsole?.Invoke(p.ez(51339385) + getDevice().Name + p.ez(51339727));          // Provide console information
-            var hasTitle = state ? uiEnabled() : this.uiDisabled();           // Create the title user interface
-            var hasSubpageRefList = state ? string.Empty : p.ez(51346983);                                 // Set the subpage list value to use
+            var ui = state ? uiEnabled() : this.uiDisabled();           // Create the title user interface
+            var subpageRefList = state ? string.Empty : p.ez(51346983);                                 // Set the subpage list value to use
             var subLabel = state ? this.getButton().Value.text : p.ez(51346944);              // Set the sublabel list text value
             var label = state ? this.getButton().Value.text : p.ez(51346944);                   // Set the label list text value
             using (getOwner().Base.PropertyChangeTracker.StartBatchedUpdate())                                                                          // Using the batchedUpdate
             {                                                                                                                                           // Begin Using
-                ((SOLNOTECProperty<string>)getOwner().Properties[p.ez(51347056)]).Value = hasTitle;                                                              // Set the state driven enabled elements
-                ((SOLNOTECProperty<string>)getOwner().Properties[p.ez(51347055)]).Value = hasSubpageRefList;                                             // Set the state driven subpage header elements
+                ((SOLNOTECProperty<string>)getOwner().Properties[p.ez(51347056)]).Value = ui;                                                              // Set the state driven enabled elements
+                ((SOLNOTECProperty<string>)getOwner().Properties[p.ez(51347055)]).Value = subpageRefList;                                             // Set the state driven subpage header elements
                 ((SOLNOTECProperty<string>)getOwner().Properties[p.ez(51347037)]).Value = subLabel;                                                                          // Set the state driven sublabel
                 ((SOLNOTECProperty<string>)getOwner().Properties[p.ez(51347020)]).Value = label;                                                                         // Set the state driven label
             }                                                                                                                                           // Using the batchedUpdate
-            this.onConsole?.Invoke(p.ez(51347130) + hasTitle + p.ez(51347112));   // Provide console information
+            this.onConsole?.Invoke(p.ez(51347130) + ui + p.ez(51347112));   // Provide console information
         }
 
         /// <summary>
