@@ -138,9 +138,7 @@ namespace SOLNOTEC.SDK
         public void AddEnumAvailableValues(Type enumType)
         {
             this.onConsole?.Invoke("[SOLNOTECTypeDefinition(" + this.Name + ")]: AddEnumAvailableValues(" + enumType.Name);
-            string[] names = Enum.GetNames(enumType);
-            List<string> availableValues = names.ToList();
-            this.AddAvailableValues(availableValues);
+            this.AddAvailableValues(Enum.GetNames(enumType).ToList());
         }
 
         public void AddAvailableValues(List<string> availableValues)
@@ -210,7 +208,7 @@ namespace SOLNOTEC.SDK
 
             IDictionary<string, DriverEntityPropertyDefinition> driverEntityTypeDefinitionProperties = this._properties.Count == 0
                 ? null
-                : this._properties?.ToDictionary((KeyValuePair<string, DriverEntityPropertyDefinition> pair) => pair.Key, (KeyValuePair<string, DriverEntityPropertyDefinition> pair) => pair.Value);
+                : this._properties?.ToDictionary(pair => pair.Key, pair => pair.Value);
 
             IList<DriverEntityAvailableValue> availableValues = this._availableValues.Count == 0
                 ? null
