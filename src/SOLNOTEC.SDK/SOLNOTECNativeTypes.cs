@@ -215,11 +215,11 @@ namespace SOLNOTEC.SDK
                 : this._availableValues?.ToList();
 
             PropertyTypes type = SOLNOTECGetType.getPropertyType<T>();
-            CPLLCSDKEntityTypeInstance setType = new CPLLCSDKEntityTypeInstance(
+            CPLLCSDKEntityTypeInstance typeInstance = new CPLLCSDKEntityTypeInstance(
                 new DriverEntityTypeDefinition(SOLNOTECGetType.getDriverEntityValueType<T>(this.getParentDevice(), type), default(DriverEntityValueType), null, null, null, availableValues, driverEntityTypeDefinitionProperties), this.getType()
             );
 
-            this.getParent().AddTypeReference(this.Name, setType);
+            this.getParent().AddTypeReference(this.Name, typeInstance);
 
             this.onConsole?.Invoke("[SOLNOTECTypeDefinition(" + this.Name + ")]: Create() complete!");
         }
