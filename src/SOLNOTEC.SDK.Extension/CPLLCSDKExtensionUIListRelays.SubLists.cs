@@ -4,8 +4,8 @@ namespace SOLNOTEC.SDK.Extension
 	{
         private sealed partial class SubLists
         {
-            /// <summary>Current number of sub-items (subRelays is never trimmed, changed is).</summary>
-            public int itemCount() => changed.Count;
+            /// <summary>Current number of sub-items (subRelays is never trimmed, names is).</summary>
+            public int itemCount() => names.Count;
         }
 	}
 }

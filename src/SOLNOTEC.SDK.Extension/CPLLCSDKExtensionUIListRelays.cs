@@ -63,14 +63,14 @@ namespace SOLNOTEC.SDK.Extension
 
         private bool?[]                                 vRelays;
         private readonly object                         runLock     = new object();
-        private bool[]                                  isLocked;
+        private bool[]                                  isAvailable;
         private SOLNOTECTimer[]                            runTimer;
         private long[]                                  runTime;
 
-        private readonly Dictionary<int,SubLists>       subics     = new Dictionary<int, SubLists>();
+        private readonly Dictionary<int,SubLists>       subLists   = new Dictionary<int, SubLists>();
         private readonly object                         subLock     = new object();
-        private bool                                    isCreate;
-        private bool                                    isSubics;
+        private bool                                    linkTesting;
+        private bool                                    isLinked;
         private bool                                    isEstablished;
         private bool                                    isActionsEstablished;
 
@@ -105,7 +105,7 @@ namespace SOLNOTEC.SDK.Extension
             //
             
             vRelays             = new bool?[getCount()];
-            isLocked            = Enumerable.Range(0,getCount()).Select(o => true).ToArray();
+            isAvailable         = Enumerable.Range(0,getCount()).Select(o => true).ToArray();
             runTimer            = new SOLNOTECTimer[getCount()];
             runTime             = new long[getCount()];
 
@@ -555,7 +555,7 @@ namespace SOLNOTEC.SDK.Extension
             btAllOff.Dispose();
 
             lock(subLock)
-                foreach(var sl in subics.Values)
+                foreach(var sl in subLists.Values)
                 {
                     foreach(var ci in sl.subRelays)
                         ci.Dispose();
@@ -605,11 +605,11 @@ namespace SOLNOTEC.SDK.Extension
             btAllOff.onButtonPressed            = groupOffButtonPressed;
             btAllOff.Link(isTesting);
 
-            isCreate                            = isTesting;
-            isSubics                            = true;
+            linkTesting                         = isTesting;
+            isLinked                            = true;
 
             lock(subLock)
-                foreach(var kvp in subics)
+                foreach(var kvp in subLists)
                     initLinkSubList(kvp.Key,kvp.Value,0);
         }
 
@@ -622,25 +622,25 @@ namespace SOLNOTEC.SDK.Extension
                 sl.btAllOn.onConsole        = consoleWrite;
                 sl.btAllOn.onException      = onException;
                 sl.btAllOn.onButtonPressed  = () => { for(var sub = 0; sub < subCount(relay); sub++) subClicked(relay,sub,true); };
-                sl.btAllOn.Link(isCreate);
+                sl.btAllOn.Link(linkTesting);
 
                 sl.btAllOff.onConsole       = consoleWrite;
                 sl.btAllOff.onException     = onException;
                 sl.btAllOff.onButtonPressed = () => { for(var sub = 0; sub < subCount(relay); sub++) subClicked(relay,sub,false); };
-                sl.btAllOff.Link(isCreate);
+                sl.btAllOff.Link(linkTesting);
             }
 
             for(var sub = start; sub < sl.subRelays.Count; sub++)
             {
-                var task                   = sub;
-                var csub                   = sl.subRelays[task];
+                var position               = sub;
+                var csub                   = sl.subRelays[position];
                 
                 csub.onConsole             = consoleWrite;
                 csub.onException           = onException;
-                csub.onValueChanged        = value => subClicked(relay,task,value);
+                csub.onValueChanged        = value => subClicked(relay,position,value);
                 csub.OnText                = StateOn;
                 csub.OffText               = StateOff;
-                csub.Link(isCreate);
+                csub.Link(linkTesting);
             }
         }
 
@@ -723,7 +723,7 @@ namespace SOLNOTEC.SDK.Extension
 
         public int countOn()
         {
-            return defIndex.Count(o => vRelays[o] == true && isLocked[o]);
+            return defIndex.Count(o => vRelays[o] == true && isAvailable[o]);
         }
 
         public bool setSubItems(int index,IList<string> names)
@@ -741,7 +741,7 @@ namespace SOLNOTEC.SDK.Extension
 
             lock(subLock)
             {
-                if(!subics.TryGetValue(index,out b))
+                if(!subLists.TryGetValue(index,out b))
                 {
                     var sub     = getCodeId() + 4000 + index * 2;
 
@@ -758,9 +758,9 @@ namespace SOLNOTEC.SDK.Extension
                         })                                                                                      { hasSequence = false,hasEvent = false },
                     };
 
-                    subics[index]       = b;
+                    subLists[index]     = b;
 
-                    if(isSubics)
+                    if(isLinked)
                         initLinkSubList(index,b,0);
 
                     if(isEstablished)
@@ -770,7 +770,7 @@ namespace SOLNOTEC.SDK.Extension
                         establishActionSubLinks(b,0);
                 }
 
-                if(b.changed.SequenceEqual(sl))
+                if(b.names.SequenceEqual(sl))
                     return false;
 
                 count               = b.subRelays.Count;
@@ -780,7 +780,7 @@ namespace SOLNOTEC.SDK.Extension
 
                 if(b.subRelays.Count > count)
                 {
-                    if(isSubics)
+                    if(isLinked)
                         initLinkSubList(index,b,count);
 
                     if(isEstablished)
@@ -790,8 +790,8 @@ namespace SOLNOTEC.SDK.Extension
                         establishActionSubLinks(b,count);
                 }
 
-                b.changed.Clear();
-                b.changed.AddRange(sl);
+                b.names.Clear();
+                b.names.AddRange(sl);
 
                 while(b.vRelays.Count < sl.Count)
                     b.vRelays.Add(null);
@@ -817,7 +817,7 @@ namespace SOLNOTEC.SDK.Extension
             lock(subLock)
             {
                 SubLists b;
-                return subics.TryGetValue(index,out b) ? b.itemCount() : 0;
+                return subLists.TryGetValue(index,out b) ? b.itemCount() : 0;
             }
         }
 
@@ -828,7 +828,7 @@ namespace SOLNOTEC.SDK.Extension
             lock(subLock)
             {
                 SubLists b;
-                if(!subics.TryGetValue(index,out b) || sub < 0 || sub >= b.itemCount())
+                if(!subLists.TryGetValue(index,out b) || sub < 0 || sub >= b.itemCount())
                     return;
 
                 b.vRelays[sub]  = on;
@@ -868,7 +868,7 @@ namespace SOLNOTEC.SDK.Extension
         private static void updateUISubItem(SubLists b,int sub)
         {
             var csub    = b.subRelays[sub];
-            csub.setLabel(b.changed[sub]);
+            csub.setLabel(b.names[sub]);
             csub.setValue(b.vRelays[sub] ?? false);
 
             if(b.vAvails[sub] == false)
@@ -884,12 +884,12 @@ namespace SOLNOTEC.SDK.Extension
             lock(subLock)
             {
                 SubLists b;
-                if(!subics.TryGetValue(index,out b))
+                if(!subLists.TryGetValue(index,out b))
                     return;
 
                 for(var sub = 0; sub < b.itemCount(); sub++)
                 {
-                    b.subRelays[sub].initializeUI(b.changed[sub]);
+                    b.subRelays[sub].initializeUI(b.names[sub]);
                     updateUISubItem(b,sub);
                 }
 
@@ -905,7 +905,7 @@ namespace SOLNOTEC.SDK.Extension
             lock(subLock)
             {
                 SubLists b;
-                if(!subics.TryGetValue(index,out b) || b.itemCount() == 0)
+                if(!subLists.TryGetValue(index,out b) || b.itemCount() == 0)
                     return string.Empty;
 
                 var category  = CPLLCSDKUIX.uiButtonGroupBegin(indent) + b.btAllOn.createUI(indent + 3) + b.btAllOff.createUI(indent + 3) + CPLLCSDKUIX.uiButtonGroupEnd(indent);
@@ -926,7 +926,7 @@ namespace SOLNOTEC.SDK.Extension
             lock(subLock)
             {
                 SubLists b;
-                if(!subics.TryGetValue(index,out b) || b.itemCount() == 0)
+                if(!subLists.TryGetValue(index,out b) || b.itemCount() == 0)
                     return null;
 
                 return string.Format("{0} Of {1} {2}",b.vRelays.Count(o => o == true),b.itemCount(),TileOn);
@@ -1030,7 +1030,7 @@ namespace SOLNOTEC.SDK.Extension
             isEstablished           = true;
 
             lock(subLock)
-                foreach(var b in subics.Values)
+                foreach(var b in subLists.Values)
                     establishPropertiesSubLinks(b,0);
         }
 
@@ -1073,7 +1073,7 @@ namespace SOLNOTEC.SDK.Extension
             isActionsEstablished    = true;
 
             lock(subLock)
-                foreach(var b in subics.Values)
+                foreach(var b in subLists.Values)
                     establishActionSubLinks(b,0);
 
             //
@@ -1202,7 +1202,7 @@ namespace SOLNOTEC.SDK.Extension
             }
         }
 
-        private string eventOnName(int index,string name)
+        private string eventLabel(int index,string name)
         {
             var activity    = defNames[index] + " " + name;
 
@@ -1224,8 +1224,8 @@ namespace SOLNOTEC.SDK.Extension
                 if(!isNamed(index))
                     continue;
 
-                addEvent(eventOnName(index),eventOnName(index,EventOn));
-                addEvent(eventOffName(index),eventOnName(index,EventOff));
+                addEvent(eventOnName(index),eventLabel(index,EventOn));
+                addEvent(eventOffName(index),eventLabel(index,EventOff));
             }
         }
 
@@ -1320,7 +1320,7 @@ namespace SOLNOTEC.SDK.Extension
             var wasOn           = vRelays[index];
 
             vRelays[index]      = on;
-            isLocked[index]     = available;
+            isAvailable[index]  = available;
 
             if(!on)
                 stopTimer(index);
@@ -1343,15 +1343,15 @@ namespace SOLNOTEC.SDK.Extension
         {
             onConsole?.Invoke(string.Format("{0}: UpdateUIRelay: {1} index {2}",Id,codeTypeToName(),index));
 
-            var find            = defIndex[index];
+            var relay           = defIndex[index];
 
             var ts              = tsRelays[index];
-            ts.setLabel(defNames[find]);
-            ts.setValue(vRelays[find] == true);
+            ts.setLabel(defNames[relay]);
+            ts.setValue(vRelays[relay] == true);
 
-            if(!isLocked[find])
+            if(!isAvailable[relay])
                 ts.setSecondary("Offline");
-            else if(!vRelays[find].HasValue)
+            else if(!vRelays[relay].HasValue)
                 ts.setSecondary(string.Empty);
         }
 
@@ -1365,15 +1365,15 @@ namespace SOLNOTEC.SDK.Extension
                 ts.setLabel(defNames[index]);
                 ts.setValue(vRelays[index] == true);
 
-                if(!isLocked[index])
+                if(!isAvailable[index])
                     ts.setSecondary("Offline");
             }
 
-            var s   = !isLocked[index]                      ? "Offline" :
+            var s   = !isAvailable[index]                   ? "Offline" :
                        vRelays[index] == null               ? string.Empty :
                        vRelays[index] == true               ? StateOn : StateOff;
 
-            if(hasSubItems && isLocked[index])
+            if(hasSubItems && isAvailable[index])
                 s   = updateUITileSub(index) ?? s;
 
             setProperty(CPLLCSDKUIX.uiPageSubTitle(uiPage(index)),s);
@@ -1394,7 +1394,7 @@ namespace SOLNOTEC.SDK.Extension
             public CPLLCSDKExtensionUIButton    btAllOn;
             public CPLLCSDKExtensionUIButton    btAllOff;
             public readonly List<CPLLCSDKExtensionUIToggleSwitch> subRelays     = new List<CPLLCSDKExtensionUIToggleSwitch>();
-            public readonly List<string>        changed     = new List<string>();
+            public readonly List<string>        names       = new List<string>();
             public readonly List<bool?>         vRelays     = new List<bool?>();
             public readonly List<bool>          vAvails     = new List<bool>();
         }
