@@ -139,11 +139,11 @@ namespace SOLNOTEC.SDK.Extension
 
         private void setPropertiesEstablished(bool b) => this._propertiesEstablished = b;
 
-        public string getLabel() => this.getThermostat()?.getLabel() ?? this.cccFB;
+        public string getLabel() => this.getThermostat()?.getLabel() ?? this.floorLabel;
 
         public string getFB() => this.getLabel();
 
-        public string getIcon() => this.getThermostat()?.getIcon() ?? this.cccIcon;
+        public string getIcon() => this.getThermostat()?.getIcon() ?? this.floorIcon;
 
         private CPLLCSDKExtensionUIRaiseLower<T> getRaiseLower<T>(int id) => new CPLLCSDKExtensionUIRaiseLower<T>(this.getOwner(), "Slab", id, null, "Slab Setpoint") { Label = "Slab", SequenceName = "repeat_slab", hasSave = false };
 
@@ -276,13 +276,13 @@ namespace SOLNOTEC.SDK.Extension
 
         private void handleScale()
         {
-            bool flag = this.getBaseDevice().isCelsius(this.getOriginalDevice().isCentigrade);
-            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} tempScale: {this.getBaseDevice().tempScale}, isDeviceCelsius: {flag}, uiScale: {this.getUICentigrade()}, device scale: {this.getDevice().isCentigrade}");
-            if (flag != this.getDevice().isCentigrade)
+            bool isDeviceCelsius = this.getBaseDevice().isCelsius(this.getOriginalDevice().isCentigrade);
+            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} tempScale: {this.getBaseDevice().tempScale}, isDeviceCelsius: {isDeviceCelsius}, uiScale: {this.getUICentigrade()}, device scale: {this.getDevice().isCentigrade}");
+            if (isDeviceCelsius != this.getDevice().isCentigrade)
             {
-                this.setDevice(this.getDeviceScale(flag));
+                this.setDevice(this.getDeviceScale(isDeviceCelsius));
             }
-            if ((flag == this.getUICentigrade()) || (this.getThermostat() == null))
+            if ((isDeviceCelsius == this.getUICentigrade()) || (this.getThermostat() == null))
             {
                 return;
             }
@@ -312,20 +312,20 @@ namespace SOLNOTEC.SDK.Extension
             this.HandleIfDevice(() => method(val));
         }
 
-        private void handleModes(string basic)
+        private void handleModes(string mode)
         {
             try
             {
-                onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Handle Modes method, mode: {basic}, baseDevice isDevice? {this.getBaseDevice().isDevice}");
-                this.getThermostat()?.setMode(basic, false);
+                onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Handle Modes method, mode: {mode}, baseDevice isDevice? {this.getBaseDevice().isDevice}");
+                this.getThermostat()?.setMode(mode, false);
                 this.getThermostat()?.updateUI(true, true);
-                this.HandleIfDevice(() => this.getDevice().sendModeCommand(basic));
-                this.handleInternalModeChange(basic);
+                this.HandleIfDevice(() => this.getDevice().sendModeCommand(mode));
+                this.handleInternalModeChange(mode);
                 this.onStateChanged?.Invoke(this.getIcon(), this.getLabel());
             }
             catch (Exception ex)
             {
-                this.onException?.Invoke($"{this.Id} канvas:{this.getType()} Failed setting mode {basic} with exception", ex);
+                this.onException?.Invoke($"{this.Id} канvas:{this.getType()} Failed setting mode {mode} with exception", ex);
             }
         }
 
@@ -458,10 +458,10 @@ namespace SOLNOTEC.SDK.Extension
                 return;
             }
             this.setPrevMode(value);
-            int num = this.getDevice().modes.Keys.ToList().IndexOf(value);
-            if (num >= 0)
+            int index = this.getDevice().modes.Keys.ToList().IndexOf(value);
+            if (index >= 0)
             {
-                this.raiseEvent(this.modeEventName(num));
+                this.raiseEvent(this.modeEventName(index));
             }
         }
 
@@ -492,11 +492,11 @@ namespace SOLNOTEC.SDK.Extension
             this.getFan(),
             this.getSwing(),
             this.getSmart()
-            }, (CPLLCSDKExtensionUIBase v) => v != null).ToList<CPLLCSDKExtensionUIBase>();
+            }, (CPLLCSDKExtensionUIBase v) => v != null).ToList();
             string str = string.Empty;
             for (int i = 0; i < list.Count; i += 2)
             {
-                str += this.createButtonGroup(list.Skip<CPLLCSDKExtensionUIBase>(i).Take<CPLLCSDKExtensionUIBase>(2), indent);
+                str += this.createButtonGroup(list.Skip(i).Take(2), indent);
             }
             return str;
         }
@@ -504,12 +504,12 @@ namespace SOLNOTEC.SDK.Extension
         private string createButtonGroup(IEnumerable<CPLLCSDKExtensionUIBase> uiObjs, int indent)
         {
             onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Create button group indent: {indent}");
-            List<CPLLCSDKExtensionUIBase> list = uiObjs.ToList<CPLLCSDKExtensionUIBase>();
+            List<CPLLCSDKExtensionUIBase> list = uiObjs.ToList();
             if (list.Count == 0)
             {
                 return string.Empty;
             }
-            return CPLLCSDKUIX.uiButtonGroupBegin(indent) + string.Concat<string>(list.Select<CPLLCSDKExtensionUIBase, string>(v => v.createUI(indent))) + CPLLCSDKUIX.uiButtonGroupEnd(indent);
+            return CPLLCSDKUIX.uiButtonGroupBegin(indent) + string.Concat(list.Select(v => v.createUI(indent))) + CPLLCSDKUIX.uiButtonGroupEnd(indent);
         }
 
         public override void initializeUI()
@@ -593,7 +593,7 @@ namespace SOLNOTEC.SDK.Extension
             return $"Temp: {this.getDevice().floorTemp} C";
         }
 
-        private string cccFB
+        private string floorLabel
         {
             get
             {
@@ -613,7 +613,7 @@ namespace SOLNOTEC.SDK.Extension
             }
         }
 
-        private string cccIcon
+        private string floorIcon
         {
             get
             {
@@ -652,7 +652,7 @@ namespace SOLNOTEC.SDK.Extension
 
         private void toggleSync()
         {
-            this.HandleIfDevice(new Action(this.getDevice().sync));
+            this.HandleIfDevice(this.getDevice().sync);
         }
 
         private void handleSlabSwitchChange(bool value)
@@ -672,17 +672,17 @@ namespace SOLNOTEC.SDK.Extension
 
         private void handleHeatInputChange()
         {
-            this.HandleSync(new Action<double>(this.getDevice().setHeatTemp));
+            this.HandleSync(this.getDevice().setHeatTemp);
         }
 
         private void handleCoolInputChange()
         {
-            this.HandleSync(new Action<double>(this.getDevice().setCoolTemp));
+            this.HandleSync(this.getDevice().setCoolTemp);
         }
 
         private void handleAutoInputChange()
         {
-            this.HandleSync(new Action<double>(this.getDevice().setAutoTemp));
+            this.HandleSync(this.getDevice().setAutoTemp);
         }
     }
 }
