@@ -36,7 +36,7 @@ namespace SOLNOTEC.SDK.Extension
 
         private int pMemory { get; set; }
 
-        private int pHeatCoolLocalStorage { get; set; } = 0;
+        private int pLastCompare { get; set; } = 0;
         private string pTypeModeHeatCoolLastStored { get; set; } = string.Empty;
 
         //FR: Use to track the diff heat vs cool
@@ -173,14 +173,14 @@ namespace SOLNOTEC.SDK.Extension
             pMemory = b;
         }
 
-        private int getTempDeadzone()
+        private int getLastCompare()
         {
-            return pHeatCoolLocalStorage;
+            return pLastCompare;
         }
 
-        private void setTempDeadzone(int b)
+        private void setLastCompare(int b)
         {
-            pHeatCoolLocalStorage = b;
+            pLastCompare = b;
         }
 
         private string getDeviceModeStorage()
@@ -498,20 +498,20 @@ namespace SOLNOTEC.SDK.Extension
             removeAction(pHeatingActionFormat);
             if (getHVAC().modes.ContainsKey("heat_reset") && !singleSetpoint)
             {
-                addSequenceAction<T>(pHeatingActionFormat, "Set Heat Setpoint", "Set Heat Setpoint", handleHeatSetpoint, getTypeValue(), pHeatingRangeFormat, (string)null);
+                addSequenceAction<T>(pHeatingActionFormat, "Set Heat Setpoint", "Set Heat Setpoint", handleHeatSetpoint, getTypeValue(), pHeatingRangeFormat, null);
             }
 
             removeAction(pCoolingActionFormat);
             if (getHVAC().modes.ContainsKey("cool_reset") && !singleSetpoint)
             {
-                addSequenceAction<T>(pCoolingActionFormat, "Set Cool Setpoint", "Set Cool Setpoint", handleCoolSetpoint, getTypeValue(), pCoolingRangeFormat, (string)null);
+                addSequenceAction<T>(pCoolingActionFormat, "Set Cool Setpoint", "Set Cool Setpoint", handleCoolSetpoint, getTypeValue(), pCoolingRangeFormat, null);
             }
 
             //FR: Managing the v4 deadzone phase out
             removeAction(pAutoActionFormat);
             if (getHVAC().modes.ContainsKey("Auto") || singleSetpoint)
             {
-                addSequenceAction<T>(pAutoActionFormat, singleSetpoint ? "Set Setpoint" : "Set Auto Setpoint", "Set Auto Setpoint", handleAutoSetpoint, getTypeValue(), pHeatingRangeFormat, (string)null);
+                addSequenceAction<T>(pAutoActionFormat, singleSetpoint ? "Set Setpoint" : "Set Auto Setpoint", "Set Auto Setpoint", handleAutoSetpoint, getTypeValue(), pHeatingRangeFormat, null);
             }
 
             addSetAction<T>(pHeatingPropertyFormat, heatAction);
@@ -632,7 +632,7 @@ namespace SOLNOTEC.SDK.Extension
 
         private void checkThreshold()
         {
-            onConsole?.Invoke($"{Id}/{getName()} CPLLCSDKExtensionUIThermostat::checkThreshold - Mode/Temp/Stored/hasCurrentTemp: {getCurrentMode()}/{currentTemp}/{getTempDeadzone()}/{getHVAC().hasCurrentTemp}");
+            onConsole?.Invoke($"{Id}/{getName()} CPLLCSDKExtensionUIThermostat::checkThreshold - Mode/Temp/Stored/hasCurrentTemp: {getCurrentMode()}/{currentTemp}/{getLastCompare()}/{getHVAC().hasCurrentTemp}");
 
             //FR: Bypass in case of no temperature value
             if (getHVAC().hasCurrentTemp == false)
@@ -644,7 +644,7 @@ namespace SOLNOTEC.SDK.Extension
             if (getCurrentMode() != getDeviceModeStorage())
             {
                 setDeviceModeStorage(getCurrentMode());
-                setTempDeadzone(0);
+                setLastCompare(0);
             }
 
             double threshold;
@@ -671,13 +671,13 @@ namespace SOLNOTEC.SDK.Extension
             compare = temperature > threshold ? 1 : temperature < threshold ? -1 : 0;
 
             //FR: No trigger if not change
-            if (compare == 0 || compare == getTempDeadzone())
+            if (compare == 0 || compare == getLastCompare())
             {
                 return;
             }
 
             //FR: Storage of the current
-            setTempDeadzone(compare);
+            setLastCompare(compare);
 
             if (getDeviceEvent())
             {
