@@ -25,7 +25,7 @@ namespace SOLNOTEC.SDK.Extension
         }
 
         public CPLLCHVACDevice Device => _device;
-        private System.Action<string> consoleIfTesting() => (_owner?.isTesting ?? true) ? onConsole : null;
+        private Action<string> consoleIfTesting() => (_owner?.isTesting ?? true) ? onConsole : null;
         private double setpointStep() => isCentigrade ? 0.5 : 1.0;
 
         public void refresh()
