@@ -50,8 +50,6 @@ namespace SOLNOTEC.SDK.Extension
 
         public string codeTypeToName() => this._type;
 
-        public string cod() => this._type;
-
         public void setCoverType(string coverType) => this._coverType = coverType ?? string.Empty;
 
         /// <summary>Prefix of custom action ids.</summary>

@@ -60,7 +60,7 @@ namespace SOLNOTEC.SDK.Extension
         }
         public override void Dispose()
         {
-            onConsole?.Invoke($"{Id} '{cod()}' Dispose");
+            onConsole?.Invoke($"{Id} '{getType()}' Dispose");
             Header?.Dispose();
             Previous?.Dispose();
             Next?.Dispose();
@@ -71,7 +71,7 @@ namespace SOLNOTEC.SDK.Extension
         }
         public override void Link(bool isTesting = false)
         {
-            onConsole?.Invoke($"{Id} '{cod()}' Link, .isTesting: {isTesting}");
+            onConsole?.Invoke($"{Id} '{getType()}' Link, .isTesting: {isTesting}");
             base.Link(isTesting);
             foreach (var child in children())
             {
@@ -109,7 +109,7 @@ namespace SOLNOTEC.SDK.Extension
         }
         public override void establishProperties()
         {
-            onConsole?.Invoke($"{Id} {cod()} establishProperties, .Maximum = {Number}, .hasHeader = {hasHeader}, .hasPager = {hasPager}");
+            onConsole?.Invoke($"{Id} {getType()} establishProperties, .Maximum = {Number}, .hasHeader = {hasHeader}, .hasPager = {hasPager}");
             foreach (var child in children())
             {
                 child.establishProperties();
@@ -118,23 +118,23 @@ namespace SOLNOTEC.SDK.Extension
 
         public override void establishActions()
         {
-            onConsole?.Invoke($"{Id} {cod()} establishActions, .hasPager = {hasPager}");
+            onConsole?.Invoke($"{Id} {getType()} establishActions, .hasPager = {hasPager}");
             Previous?.establishActions();
             Next?.establishActions();
         }
         void onPreviousPressed()
         {
-            onConsole?.Invoke($"{Id} '{cod()}' Previous Pressed");
+            onConsole?.Invoke($"{Id} '{getType()}' Previous Pressed");
             onPrevious?.Invoke();
         }
         void onNextPressed()
         {
-            onConsole?.Invoke($"{Id} '{cod()}' Next Pressed");
+            onConsole?.Invoke($"{Id} '{getType()}' Next Pressed");
             onNext?.Invoke();
         }
         public override string createUI(int indent = 12)
         {
-            onConsole?.Invoke($"{Id} '{cod()}' createUI, .indent: {indent}");
+            onConsole?.Invoke($"{Id} '{getType()}' createUI, .indent: {indent}");
             var sb = new StringBuilder();
             if (hasPager)
             {
@@ -155,7 +155,7 @@ namespace SOLNOTEC.SDK.Extension
         }
         public override void initializeUI()
         {
-            onConsole?.Invoke($"{Id} '{cod()}' initializeUI, .Lines.Count: {Lines.Count}");
+            onConsole?.Invoke($"{Id} '{getType()}' initializeUI, .Lines.Count: {Lines.Count}");
             Header?.initializeUI();
             Previous?.initializeUI();
             Next?.initializeUI();
@@ -163,17 +163,17 @@ namespace SOLNOTEC.SDK.Extension
         }
         public void setLines(IList<string> lines)
         {
-            onConsole?.Invoke($"{Id} {cod()} setLines, .lines.Count : {lines?.Count ?? 0}, .Maximum: {Maximum}");
+            onConsole?.Invoke($"{Id} {getType()} setLines, .lines.Count : {lines?.Count ?? 0}, .Maximum: {Maximum}");
             Lines = lines == null ? new List<string>() : new List<string>(lines);
             if(Lines.Count > Maximum)
             {
-                onConsole?.Invoke($"{Id} {cod()} setLines, hide {Lines.Count - Maximum} line(s) as .Maximum is {Maximum}");
+                onConsole?.Invoke($"{Id} {getType()} setLines, hide {Lines.Count - Maximum} line(s) as .Maximum is {Maximum}");
             }
             refreshUI();
         }
         void refreshUI()
         {
-            onConsole?.Invoke($"{Id} '{cod()}', refreshUI, .Lines.Count: {Lines.Count}");
+            onConsole?.Invoke($"{Id} '{getType()}', refreshUI, .Lines.Count: {Lines.Count}");
             for (int i = 0; i < Rows.Count; ++i)
             {
                 if(i < Lines.Count)
@@ -188,12 +188,12 @@ namespace SOLNOTEC.SDK.Extension
         }
         public void setHeader(string title, string line = "")
         {
-            onConsole?.Invoke(Id + " " + cod() + " setTitle " + title + "/" + line);
+            onConsole?.Invoke(Id + " " + getType() + " setTitle " + title + "/" + line);
             Header?.setText(title, line, string.Empty, string.Empty);
         }
         public void setPager(bool previous, bool next)
         {
-            onConsole?.Invoke($"{Id} {cod()} setPager, .previous: {previous}, .next: {next}");
+            onConsole?.Invoke($"{Id} {getType()} setPager, .previous: {previous}, .next: {next}");
             Previous?.updateUI(previous, true);
             Next?.updateUI(next, true);
         }
