@@ -51,9 +51,9 @@ namespace SOLNOTEC.SDK.Extension
                 Rows.Add(new CPLLCSDKExtensionUITextDisplay(owner, $"{type}{i + 1}", id + cFirstRow + i));
             }
         }
-        static CPLLCSDKExtensionUIButton button(ICPLLCOwner owner, string type, int i, string icon)
+        static CPLLCSDKExtensionUIButton button(ICPLLCOwner owner, string type, int id, string icon)
         {
-            CPLLCSDKExtensionUIButton button = new CPLLCSDKExtensionUIButton(owner, type, i, new CPLLCSDKUIXButton() { icon = icon, hasAction = true, active = true, noAttributes = true});
+            CPLLCSDKExtensionUIButton button = new CPLLCSDKExtensionUIButton(owner, type, id, new CPLLCSDKUIXButton() { icon = icon, hasAction = true, active = true, noAttributes = true});
             button.hasSequence = false;
             button.hasEvent = false;
             return button;
