@@ -61,8 +61,8 @@ namespace SOLNOTEC.SDK.Extension
                 this.removeAction(this.caOff);
                 return;
             }
-            this.addSequenceAction(this.caOn, CPLLCSDKExtensionUIBase.friendlyName(this.getBaseDevice().coverType, "UI - " + this.getOn().text), this.onFeedbackOn);
-            this.addSequenceAction(this.caOff, CPLLCSDKExtensionUIBase.friendlyName(this.getBaseDevice().coverType, "UI - " + this.getOff().text), this.onFeedbackOff);
+            this.addSequenceAction(this.caOn, friendlyName(this.getBaseDevice().coverType, "UI - " + this.getOn().text), this.onFeedbackOn);
+            this.addSequenceAction(this.caOff, friendlyName(this.getBaseDevice().coverType, "UI - " + this.getOff().text), this.onFeedbackOff);
         }
 
         protected virtual void handleFeedback(bool state)
