@@ -73,8 +73,7 @@ namespace SOLNOTEC.SDK.Extension
 
         public static string uiPageBegin(string page, bool isDefault = false)
         {
-            string d = fixedBool(isDefault);
-            return string.Format(@"<page{0}{1}{0}IsDefault=""{2}"">{3}", " ", page, d, cEOL)
+            return string.Format(@"<page{0}{1}{0}IsDefault=""{2}"">{3}", " ", page, fixedBool(isDefault), cEOL)
                 + string.Format(@"<attributes{0}schema=""1.0.0.0""{1}/>", " ", cEOL);
         }
 
@@ -119,7 +118,7 @@ namespace SOLNOTEC.SDK.Extension
 
         public static string uiBeginOfLine(string element, int indent) => string.Format(@"{0}<{1} ", new string(' ', indent), element);
 
-        public static string uiBeginOfLine(int indent) => new string(' ', indent) ?? string.Empty;
+        public static string uiBeginOfLine(int indent) => new string(' ', indent);
 
         public static string uiNewLine(int indent) => cEOL + new string(' ', indent);
 
