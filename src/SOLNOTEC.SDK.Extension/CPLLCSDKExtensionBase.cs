@@ -21,7 +21,7 @@ namespace SOLNOTEC.SDK.Extension
 	{
 		#region private properties
 
-		private const string k = "std_";
+		private const string keyPrefix = "std_";
 
 		// The standard UI properties: each family of adapters writes its own names.
 		private static readonly string[] namesUI = { "p_statusUI", "p_statusTrouble", "uiMain", "uiMainHiddenValue", "UI", "Icon" };
@@ -160,19 +160,19 @@ namespace SOLNOTEC.SDK.Extension
 			prompted = true;
 			if (uiPrompts && Settings.promptScreen)
 			{
-				nd.addBoolean(k + "home", "Home", "Show on the home page", Settings.defHome, false, false);
-				nd.addBoolean(k + "room", "Room", "Show in the room", Settings.defRoom, false, false);
+				nd.addBoolean(keyPrefix + "home", "Home", "Show on the home page", Settings.defHome, false, false);
+				nd.addBoolean(keyPrefix + "room", "Room", "Show in the room", Settings.defRoom, false, false);
 			}
-			if (uiPrompts && Settings.promptClick) nd.addBoolean(k + "click", "Click", "Open the page when the tile is pressed", Settings.defClick, false, false);
-			if (uiPrompts && Settings.promptTileOnly) nd.addBoolean(k + "tileOnly", "Tile Only", "Show the tile only", Settings.defTileOnly, false, false);
-			if (uiPrompts && Settings.promptPin) nd.addString(k + "pin", "PIN", "PIN asked before use, empty for none", Settings.defPin, false, true);
-			if (Settings.promptFeedback) nd.addBoolean(k + "feedback", "Feedback Only", "Show only the state the device reports", Settings.defFeedback, false, false);
-			if (Settings.promptAuto) nd.addNumber(k + "auto", "Auto", "Time before the automatic return, 0 for never", long.TryParse(Settings.defAuto, out long auto) ? auto : 0, Settings.min, Settings.max, false, false);
-			if (Settings.promptAutoSeconds) nd.addList(k + "autoUnit", "Auto Unit", "Unit of the auto time", Settings.hasAutoSeconds ? Settings.uiAutoSeconds : Settings.uiAutoMinutes, new[] { Settings.uiAutoMinutes, Settings.uiAutoSeconds }, false);
+			if (uiPrompts && Settings.promptClick) nd.addBoolean(keyPrefix + "click", "Click", "Open the page when the tile is pressed", Settings.defClick, false, false);
+			if (uiPrompts && Settings.promptTileOnly) nd.addBoolean(keyPrefix + "tileOnly", "Tile Only", "Show the tile only", Settings.defTileOnly, false, false);
+			if (uiPrompts && Settings.promptPin) nd.addString(keyPrefix + "pin", "PIN", "PIN asked before use, empty for none", Settings.defPin, false, true);
+			if (Settings.promptFeedback) nd.addBoolean(keyPrefix + "feedback", "Feedback Only", "Show only the state the device reports", Settings.defFeedback, false, false);
+			if (Settings.promptAuto) nd.addNumber(keyPrefix + "auto", "Auto", "Time before the automatic return, 0 for never", long.TryParse(Settings.defAuto, out long auto) ? auto : 0, Settings.min, Settings.max, false, false);
+			if (Settings.promptAutoSeconds) nd.addList(keyPrefix + "autoUnit", "Auto Unit", "Unit of the auto time", Settings.hasAutoSeconds ? Settings.uiAutoSeconds : Settings.uiAutoMinutes, new[] { Settings.uiAutoMinutes, Settings.uiAutoSeconds }, false);
 			if (Settings.promptIcons)
 			{
-				nd.addString(k + "iconOpen", "Open Icon", "Icon shown when open", Settings.iconOpen, false, false);
-				nd.addString(k + "iconClose", "Close Icon", "Icon shown when closed", Settings.iconClose, false, false);
+				nd.addString(keyPrefix + "iconOpen", "Open Icon", "Icon shown when open", Settings.iconOpen, false, false);
+				nd.addString(keyPrefix + "iconClose", "Close Icon", "Icon shown when closed", Settings.iconClose, false, false);
 			}
 			if (Settings.promptPolling && Device != null) nd.addPolling(Device);
 		}
@@ -192,15 +192,15 @@ namespace SOLNOTEC.SDK.Extension
 		// The standard prompts back into Settings.
 		private void readPrompts()
 		{
-			if (uiPrompts && Settings.promptScreen) { Settings.hasHome = nd.getBool(k + "home"); Settings.hasRoom = nd.getBool(k + "room"); }
-			if (uiPrompts && Settings.promptClick) Settings.hasClick = nd.getBool(k + "click");
-			if (uiPrompts && Settings.promptTileOnly) Settings.hasTileOnly = nd.getBool(k + "tileOnly");
-			if (uiPrompts && Settings.promptPin) { Settings.initialPin = nd.getString(k + "pin") ?? string.Empty; Settings.hasPin = Settings.initialPin != string.Empty; }
-			if (Settings.promptFeedback) Settings.useOnlyFeedback = nd.getBool(k + "feedback");
-			if (Settings.promptAuto) Settings.autoClose = nd.getLong(k + "auto");
-			if (Settings.promptAuto && (Settings.autoClose < Settings.min || Settings.autoClose > Settings.max)) eDict[k + "auto"] = $"Auto must be between {Settings.min} and {Settings.max}";
-			if (Settings.promptAutoSeconds) Settings.hasAutoSeconds = nd.getString(k + "autoUnit") == Settings.uiAutoSeconds;
-			if (Settings.promptIcons) { Settings.iconOpen = nd.getString(k + "iconOpen"); Settings.iconClose = nd.getString(k + "iconClose"); }
+			if (uiPrompts && Settings.promptScreen) { Settings.hasHome = nd.getBool(keyPrefix + "home"); Settings.hasRoom = nd.getBool(keyPrefix + "room"); }
+			if (uiPrompts && Settings.promptClick) Settings.hasClick = nd.getBool(keyPrefix + "click");
+			if (uiPrompts && Settings.promptTileOnly) Settings.hasTileOnly = nd.getBool(keyPrefix + "tileOnly");
+			if (uiPrompts && Settings.promptPin) { Settings.initialPin = nd.getString(keyPrefix + "pin") ?? string.Empty; Settings.hasPin = Settings.initialPin != string.Empty; }
+			if (Settings.promptFeedback) Settings.useOnlyFeedback = nd.getBool(keyPrefix + "feedback");
+			if (Settings.promptAuto) Settings.autoClose = nd.getLong(keyPrefix + "auto");
+			if (Settings.promptAuto && (Settings.autoClose < Settings.min || Settings.autoClose > Settings.max)) eDict[keyPrefix + "auto"] = $"Auto must be between {Settings.min} and {Settings.max}";
+			if (Settings.promptAutoSeconds) Settings.hasAutoSeconds = nd.getString(keyPrefix + "autoUnit") == Settings.uiAutoSeconds;
+			if (Settings.promptIcons) { Settings.iconOpen = nd.getString(keyPrefix + "iconOpen"); Settings.iconClose = nd.getString(keyPrefix + "iconClose"); }
 		}
 
 		/// <summary>Null when eDict is empty, else its errors.</summary>
