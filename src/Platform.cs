@@ -53,17 +53,17 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
         private void setupDefinition()
         {
             onConsole?.Invoke(@"----------------------setupDefinition----------------");
-            byo(new CPLLCIO(ctp(), cts()));
-            if (ctk()) ctt().onConsole = toConsole;
-            ctt().onException = onException;
+            serialLogger = new CPLLCIO(ConfigurationControllerArgs, attributes);
+            if (debugging) serialLogger.onConsole = toConsole;
+            serialLogger.onException = onException;
             establishSerial(9600, 8, 1, @"None");
-            ctt().addStep(@"ConfigInterface");
-            ctt().addLM(vendor.URL);
+            serialLogger.addStep(@"ConfigInterface");
+            serialLogger.addLM(vendor.URL);
             for (int i = 1; i <= 24; i++)
             {
-                ctt().addString(indice(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
+                serialLogger.addString(indice(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
             }
-            CPLLCIO.fillIn(ctt().Args.Definition.Items, onException);
+            CPLLCIO.fillIn(serialLogger.Args.Definition.Items, onException);
             establishController();
         }
 
@@ -86,7 +86,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
             {
                 if (stepId == @"SetupPage") return null;
                 base.ApplyConfigurationItems(action, stepId, values);
-                if (ctu().Count > 0) return handleApplyConfigurationItemsReturn();
+                if (errorMessages.Count > 0) return handleApplyConfigurationItemsReturn();
                 if (isSerialStep(action, stepId)) { setSerialChannel(); sdIsValid = false; }
                 if ((action == ApplyConfigurationAction.test) || (action == ApplyConfigurationAction.apply && stepId == @"ConfigInterface"))
                 {
@@ -103,7 +103,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
         private void busLink()
         {
             onConsole?.Invoke("----------------bus_link----------------");
-            var names = Enumerable.Range(1, 24).Select(i => ctt().getString(indice(i))?.Trim() ?? string.Empty).ToList();
+            var names = Enumerable.Range(1, 24).Select(i => serialLogger.getString(indice(i))?.Trim() ?? string.Empty).ToList();
             if (sdIsValid && names.SequenceEqual(sdNames)) return;
             sdIsValid = true;
             sdNames = names;
@@ -119,7 +119,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
                 if (filterPairedDevice(device)) return;
                 if (device is FenverelShade shd)
                 {
-                    var ps = new FenverelPairedShade(this, shd, ctk());
+                    var ps = new FenverelPairedShade(this, shd, debugging);
                     establishPairedDevice(ps, device, ps.UxCategory);
                     return;
                 }

@@ -389,28 +389,6 @@ namespace SOLNOTEC.SDK.Platform
 
 		#endregion
 
-		#region accessors for the driver
-
-		/// <summary>Sets the configuration helper (serialLogger).</summary>
-		protected void byo(CPLLCIO io) { serialLogger = io; }
-
-		/// <summary>The configuration controller args.</summary>
-		protected DataDrivenConfigurationControllerArgs ctp() { return ConfigurationControllerArgs; }
-
-		/// <summary>The attributes the configuration helper registers its items in.</summary>
-		protected IDictionary<string, ICPLLCAttribute> cts() { return attributes; }
-
-		/// <summary>The debugging (testing) state.</summary>
-		protected bool ctk() { return debugging; }
-
-		/// <summary>The configuration helper.</summary>
-		protected CPLLCIO ctt() { return serialLogger; }
-
-		/// <summary>The errors of the current apply.</summary>
-		protected IDictionary<string, string> ctu() { return errorMessages; }
-
-		#endregion
-
 		#region unique methods
 
 		/// <summary>
