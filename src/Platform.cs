@@ -59,7 +59,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
             establishSerial(9600, 8, 1, @"None");
             serialLogger.addStep(@"ConfigInterface");
             serialLogger.addLM(vendor.URL);
-            for (int i = 1; i <= 24; i++)
+            for (int i = 1; i <= SOLNOTECFenverel.cChannels; i++)
             {
                 serialLogger.addString(indice(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
             }
@@ -103,7 +103,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
         private void busLink()
         {
             onConsole?.Invoke("----------------bus_link----------------");
-            var names = Enumerable.Range(1, 24).Select(i => serialLogger.getString(indice(i))?.Trim() ?? string.Empty).ToList();
+            var names = Enumerable.Range(1, SOLNOTECFenverel.cChannels).Select(i => serialLogger.getString(indice(i))?.Trim() ?? string.Empty).ToList();
             if (sdIsValid && names.SequenceEqual(sdNames)) return;
             sdIsValid = true;
             sdNames = names;
