@@ -61,13 +61,13 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
             serialLogger.addLM(vendor.URL);
             for (int i = 1; i <= SOLNOTECFenverel.cChannels; i++)
             {
-                serialLogger.addString(indice(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
+                serialLogger.addString(shadeKey(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
             }
             CPLLCIO.fillIn(serialLogger.Args.Definition.Items, onException);
             establishController();
         }
 
-        private static string indice(int i) => string.Format("{0}{1}", @"ShadeID", i);
+        private static string shadeKey(int i) => string.Format("{0}{1}", @"ShadeID", i);
 
         private void connectDevice()
         {
@@ -103,7 +103,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
         private void busLink()
         {
             onConsole?.Invoke("----------------bus_link----------------");
-            var names = Enumerable.Range(1, SOLNOTECFenverel.cChannels).Select(i => serialLogger.getString(indice(i))?.Trim() ?? string.Empty).ToList();
+            var names = Enumerable.Range(1, SOLNOTECFenverel.cChannels).Select(i => serialLogger.getString(shadeKey(i))?.Trim() ?? string.Empty).ToList();
             if (sdIsValid && names.SequenceEqual(sdNames)) return;
             sdIsValid = true;
             sdNames = names;
