@@ -78,7 +78,7 @@ namespace SOLNOTEC.SDK.Platform
 			Settings.defTileOnly = true;
 			Settings.defAuto = "3";
 			_devSDK = new CPLLCSDKDeviceRelay(Base, _device);
-			_devSDK.establishAttributes(new DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc(ApplyConfigurationItems));
+			_devSDK.establishAttributes(ApplyConfigurationItems);
 			_devSDK.establishProperties();
 		}
 

@@ -54,7 +54,7 @@ namespace SOLNOTEC.SDK.Platform
 			Settings.hasTileOnly = true;
 			Settings.hasPin = false;
 			_devSDK = new CPLLCSDKDeviceButton(Base, _device);
-			_devSDK.establishAttributes(new DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc(ApplyConfigurationItems));
+			_devSDK.establishAttributes(ApplyConfigurationItems);
 			_devSDK.establishProperties();
 		}
 

@@ -66,7 +66,7 @@ namespace SOLNOTEC.SDK.Platform
 			{
 				_devSDK.Example = example;
 			}
-			_devSDK.establishAttributes(new DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc(ApplyConfigurationItems));
+			_devSDK.establishAttributes(ApplyConfigurationItems);
 			_devSDK.establishProperties();
 		}
 

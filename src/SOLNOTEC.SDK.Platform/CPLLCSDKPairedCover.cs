@@ -68,7 +68,7 @@ namespace SOLNOTEC.SDK.Platform
 			Settings.promptIcons = true;
 			Settings.defAuto = "30";
 			_devSDK = new CPLLCSDKDeviceTriState(Base, _device);
-			_devSDK.establishAttributes(new DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc(ApplyConfigurationItems));
+			_devSDK.establishAttributes(ApplyConfigurationItems);
 			_devSDK.establishProperties();
 		}
 

@@ -37,7 +37,7 @@ namespace SOLNOTEC.SDK.Platform
 			removePropertiesUI();
 
 			_devSDK = new CPLLCSDKDeviceCover(Base, _device);
-			_devSDK.establishAttributes(new DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc(ApplyConfigurationItems));
+			_devSDK.establishAttributes(ApplyConfigurationItems);
 			_devSDK.establishProperties();
 		}
 

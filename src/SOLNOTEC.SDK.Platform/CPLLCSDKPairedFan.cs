@@ -69,7 +69,7 @@ namespace SOLNOTEC.SDK.Platform
 			Settings.hasAuto = true;
 
 			_devSDK = new CPLLCSDKDeviceFan(Base, _device);
-			_devSDK.establishAttributes(new DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc(ApplyConfigurationItems));
+			_devSDK.establishAttributes(ApplyConfigurationItems);
 			_devSDK.establishProperties();
 		}
 
