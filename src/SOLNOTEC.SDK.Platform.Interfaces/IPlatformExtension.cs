@@ -6,7 +6,7 @@ using SOLNOTEC.BaseClass;
 namespace SOLNOTEC.SDK.Platform.Interfaces
 {
     public delegate void sendString(string str);
-    public delegate void sendException(string area, System.Exception ex);
+    public delegate void sendException(string area, Exception ex);
 
     public interface IPlatformExtension : IDisposable
     {
