@@ -322,7 +322,7 @@ namespace SOLNOTEC.SDK.Platform
 			foreach (SOLNOTECFileFlag _flag in new[] { debugFile, debugFileLegacy })
 			{
 				_flag.onException = onException;
-				_flag.onChanged = isEnabled;
+				_flag.onChanged = debugFlagChanged;
 				_flag.Start();
 			}
 		}
@@ -661,7 +661,7 @@ namespace SOLNOTEC.SDK.Platform
 			CrestronConsole.PrintLine(deviceDefinition + SOLNOTECStringDefinitions.err_split + content);
 		}
 
-		private void isEnabled(bool state)
+		private void debugFlagChanged(bool state)
 		{
 			handleDebug();
 		}
