@@ -40,14 +40,14 @@ namespace SOLNOTEC.Support
         /// </summary>
         private int generation;
 
-        private static readonly TimeSpan cystaleEventThreshold = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan maxArmDelay = TimeSpan.FromSeconds(30);
         // a clock jump larger than this is reported as a clock change
-        private static readonly TimeSpan cyclockJumpThreshold = TimeSpan.FromMinutes(2);
+        private static readonly TimeSpan clockJumpThreshold = TimeSpan.FromMinutes(2);
 
-        private readonly object cylock = new object();
+        private readonly object _lock = new object();
         // both lists hold UTC instants, sorted ascending
-        private readonly List<SOLNOTECScheduleEvent> cypending = new List<SOLNOTECScheduleEvent>();
-        private readonly List<SOLNOTECScheduleEvent> cyarmed = new List<SOLNOTECScheduleEvent>();
+        private readonly List<SOLNOTECScheduleEvent> pending = new List<SOLNOTECScheduleEvent>();
+        private readonly List<SOLNOTECScheduleEvent> armed = new List<SOLNOTECScheduleEvent>();
         // monotonic reference used to detect steps of the wall clock
         private readonly Stopwatch stopwatch = Stopwatch.StartNew();
         private DateTime lastReading; // last known UTC instant
@@ -65,10 +65,10 @@ namespace SOLNOTEC.Support
         {
             this.onConsole?.Invoke("SOLNOTECScheduler->scheduleClear()");
 
-            lock (this.cylock)
+            lock (this._lock)
             {
-                this.cypending.Clear();
-                this.cyarmed.Clear();
+                this.pending.Clear();
+                this.armed.Clear();
                 this.isRunning = false;
                 this.generation++;
 
@@ -85,13 +85,13 @@ namespace SOLNOTEC.Support
             onConsole?.Invoke("SOLNOTECScheduler->scheduleReset()");
             try
             {
-                lock (cylock)
+                lock (_lock)
                 {
                     if (isDisposed)
                         return;
 
-                    cypending.Clear();
-                    cyarmed.Clear();
+                    pending.Clear();
+                    armed.Clear();
                     generation++; // invalidate any in-flight armed-arrival walk
                     cyArmTimer();
                 }
@@ -113,13 +113,13 @@ namespace SOLNOTEC.Support
 
             try
             {
-                lock (this.cylock)
+                lock (this._lock)
                 {
                     if (isDisposed)
                         return;
 
                     var ev = new SOLNOTECScheduleEvent { name = name, datetime = datetime };
-                    cyInsert(cypending, ev);
+                    cyInsert(pending, ev);
 
                     if (!this.isRunning)
                         return;
@@ -130,7 +130,7 @@ namespace SOLNOTEC.Support
                         return;
                     }
 
-                    cyInsert(cyarmed, ev);
+                    cyInsert(armed, ev);
                     this.cyArmTimer();
                 }
             }
@@ -149,29 +149,29 @@ namespace SOLNOTEC.Support
         {
             try
             {
-                lock (this.cylock)
+                lock (this._lock)
                 {
                     if (isDisposed)
                         return;
 
                     this.generation++;
-                    this.cyarmed.Clear();
+                    this.armed.Clear();
 
-                    var noUTC = DateTime.UtcNow;
+                    var nowUtc = DateTime.UtcNow;
                     var skippedCount = 0; // missed events: counted only, never executed
 
-                    foreach (var ev in this.cypending)
+                    foreach (var ev in this.pending)
                     {
-                        if (cyUtc(ev.datetime) > noUTC)
-                            this.cyarmed.Add(ev);
+                        if (cyUtc(ev.datetime) > nowUtc)
+                            this.armed.Add(ev);
                         else
                             skippedCount++;
                     }
 
                     // anchor the clock reference so later alarms can detect a clock jump
-                    this.cyPrimeClock(noUTC);
+                    this.cyPrimeClock(nowUtc);
 
-                    onConsole?.Invoke($"SOLNOTECScheduler->scheduleStart() started with {this.cyarmed.Count} scheduled events and {skippedCount} missed");
+                    onConsole?.Invoke($"SOLNOTECScheduler->scheduleStart() started with {this.armed.Count} scheduled events and {skippedCount} missed");
 
                     this.isRunning = true;
 
@@ -197,7 +197,7 @@ namespace SOLNOTEC.Support
             {
                 onConsole?.Invoke("SOLNOTECScheduler->Dispose()");
 
-                lock (this.cylock)
+                lock (this._lock)
                 {
                     if (this.isDisposed)
                         return;
@@ -220,28 +220,28 @@ namespace SOLNOTEC.Support
         #region Private Methods
 
         /// <summary>
-        /// Called with cylock held. Arms the timer to the next armed event's instant, or cancels it if there is none.
+        /// Called with _lock held. Arms the timer to the next armed event's instant, or cancels it if there is none.
         /// </summary>
         private void cyArmTimer()
         {
             if (this.timer == null)
                 return;
 
-            if (this.cyarmed.Count == 0)
+            if (this.armed.Count == 0)
             {
                 this.timer.Change(Timeout.Infinite, Timeout.Infinite);
                 onConsole?.Invoke("SOLNOTECScheduler->cyArmTimer(): nothing armed");
                 return;
             }
 
-            var delta = cyUtc(this.cyarmed[0].datetime) - DateTime.UtcNow;
+            var delta = cyUtc(this.armed[0].datetime) - DateTime.UtcNow;
 
             // a past/overdue event targets now; a far-off instant is re-armed later by the alarm itself
             if (delta < TimeSpan.Zero)
                 delta = TimeSpan.Zero;
 
-            if ( delta > cystaleEventThreshold )
-                delta = cystaleEventThreshold;
+            if ( delta > maxArmDelay )
+                delta = maxArmDelay;
 
             this.timer.Change(delta, Timeout.InfiniteTimeSpan);
         }
@@ -259,7 +259,7 @@ namespace SOLNOTEC.Support
                 TimeSpan jump = TimeSpan.Zero;
                 int gen;
 
-                lock (this.cylock)
+                lock (this._lock)
                 {
                     if (this.isDisposed || !this.isRunning)
                         return;
@@ -273,18 +273,18 @@ namespace SOLNOTEC.Support
                     this.cyPrimeClock(nowUtc);
 
                     // a jump >= the threshold (either direction) means the time was stepped
-                    if ((nowUtc - expectedUtc > cyclockJumpThreshold) || (expectedUtc - nowUtc > cyclockJumpThreshold))
+                    if ((nowUtc - expectedUtc > clockJumpThreshold) || (expectedUtc - nowUtc > clockJumpThreshold))
                         jump = nowUtc - expectedUtc;
 
-                    while (this.cyarmed.Count > 0 && cyUtc(this.cyarmed[0].datetime) <= nowUtc)
+                    while (this.armed.Count > 0 && cyUtc(this.armed[0].datetime) <= nowUtc)
                     {
-                        var ev = this.cyarmed[0];
+                        var ev = this.armed[0];
                         var evUtc = cyUtc(ev.datetime);
-                        this.cyarmed.RemoveAt(0);
+                        this.armed.RemoveAt(0);
 
                         // Stale only when the event lies after the expected clock reading
                         // and is more than the jump threshold overdue; any other event runs.
-                        if (evUtc > expectedUtc && nowUtc - evUtc > cyclockJumpThreshold)
+                        if (evUtc > expectedUtc && nowUtc - evUtc > clockJumpThreshold)
                         {
                             onConsole?.Invoke($"SOLNOTECScheduler->cyAlarm(): {ev.name} at {ev.datetime} is overdue and stale, skipped");
 
@@ -347,7 +347,7 @@ namespace SOLNOTEC.Support
                     }
                 }
 
-                lock (this.cylock)
+                lock (this._lock)
                 {
                     if (!this.isDisposed && this.isRunning && gen == this.generation)
                         this.cyArmTimer();
