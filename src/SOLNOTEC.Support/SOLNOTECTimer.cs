@@ -17,8 +17,8 @@ namespace SOLNOTEC.Support
         #region Private Members
 
         private Timer timer;
-        private onElapsed cycallback;
-        private volatile bool cycancelled;
+        private onElapsed callback;
+        private volatile bool cancelled;
         #endregion Private Members
 
         #region Methods
@@ -32,7 +32,7 @@ namespace SOLNOTEC.Support
         /// <param name="ms">set to true if the interleave  parameter is in milliseconds</param>
         public SOLNOTECTimer(onElapsed callback, double seconds, bool autoReset = false, bool ms = false)
         {
-            this.cycallback = callback;
+            this.callback = callback;
             cyCreate(seconds, autoReset, ms);
         }
 
@@ -52,10 +52,10 @@ namespace SOLNOTEC.Support
         /// </summary>
         public void Dispose()
         {
-            if (this.cycancelled)
+            if (this.cancelled)
                 return;
 
-            this.cycancelled = true;
+            this.cancelled = true;
 
             this.onConsole?.Invoke("SOLNOTECTimer->Dispose()");
 
@@ -106,13 +106,13 @@ namespace SOLNOTEC.Support
         /// </summary>
         private void cyTimer(object sender, ElapsedEventArgs e)
         {
-            if (this.cycancelled)
+            if (this.cancelled)
                 return;
 
             try
             {
-                if (this.cycallback != null)
-                    this.cycallback();
+                if (this.callback != null)
+                    this.callback();
                 else
                     onTimedout?.Invoke();
             }
