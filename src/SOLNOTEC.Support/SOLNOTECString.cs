@@ -12,7 +12,7 @@ namespace SOLNOTEC.Support
         /// <summary>
         /// Hex value of a single nibble character, or -1 when not a hex digit.
         /// </summary>
-        private static int cheHex(char c)
+        private static int hexValue(char c)
         {
             if (c >= '0' && c <= '9')
                 return c - '0';
@@ -34,7 +34,7 @@ namespace SOLNOTEC.Support
         /// Parses a time span with the invariant culture; null when the text is
         /// empty or cannot be read as a time span.
         /// </summary>
-        public static TimeSpan? toDateTime(string input)
+        public static TimeSpan? toTimeSpan(string input)
         {
             if (string.IsNullOrWhiteSpace(input))
                 return null;
@@ -61,8 +61,8 @@ namespace SOLNOTEC.Support
                     if (idx + 3 >= input.Length)
                         return null;
 
-                    var hi = cheHex(input[idx + 2]);
-                    var lo = cheHex(input[idx + 3]);
+                    var hi = hexValue(input[idx + 2]);
+                    var lo = hexValue(input[idx + 3]);
 
                     if (hi < 0 || lo < 0)
                         return null;
