@@ -240,33 +240,33 @@ namespace SOLNOTEC.BaseClass {
 
         public static void RGBtoHSV(SOLNOTECLightDevice light) {
             light.onConsole?.Invoke(light.Name + ".RGBtoHSV()");
-            double h, s, v;
+            double chroma, hue, v;
             double r = (double)light.R / 255;
             double g = (double)light.G / 255;
             double b = (double)light.B / 255;
             v = Math.Max(r, Math.Max(g, b));
             double m = Math.Min(r, Math.Min(g, b));
-            h = v - m;
-            s = 0;
+            chroma = v - m;
+            hue = 0;
 
-            if (h != 0) {
+            if (chroma != 0) {
                 if (v == r) {
-                    s = (60 * ((g - b) / h % 6));
+                    hue = (60 * ((g - b) / chroma % 6));
                 }
                 else if (v == g) {
-                    s = (60 * ((b - r) / h + 2));
+                    hue = (60 * ((b - r) / chroma + 2));
                 }
                 else {
-                    s = (60 * ((r - g) / h + 4));
+                    hue = (60 * ((r - g) / chroma + 4));
                 }
             }
 
-            if (s < 0) {
-                s += 360;
+            if (hue < 0) {
+                hue += 360;
             }
             
-            light.H = s / 360;
-            light.S = v == 0 ? 0 : h / v;
+            light.H = hue / 360;
+            light.S = v == 0 ? 0 : chroma / v;
             light.I = v;
         }
         public static void extractRGB(SOLNOTECLightDevice light, long color) {
