@@ -81,18 +81,18 @@ namespace SOLNOTEC.Support
         /// <param name="ms">set to true if the interleave  parameter is in milliseconds</param>
         private void cyCreate(double interval, bool autoReset, bool ms)
         {
-            double interleave = ms ? interval : (interval * 1000.0);
+            double milliseconds = ms ? interval : (interval * 1000.0);
 
             // a zero or negative interval cannot count down: arm no timer at all
-            if (!(interleave > 0.0))
+            if (!(milliseconds > 0.0))
                 return;
 
             // Timer.Interval is a double, but its backing value is an int --
             // lossy to pass any value out of range
-            if (interleave > int.MaxValue)
-                interleave = int.MaxValue;
+            if (milliseconds > int.MaxValue)
+                milliseconds = int.MaxValue;
 
-            this.timer = new Timer(interleave)
+            this.timer = new Timer(milliseconds)
             {
                 AutoReset = autoReset
             };
