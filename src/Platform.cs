@@ -53,17 +53,17 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
         private void setupDefinition()
         {
             onConsole?.Invoke(@"----------------------setupDefinition----------------");
-            serialLogger = new CPLLCIO(ConfigurationControllerArgs, attributes);
-            if (debugging) serialLogger.onConsole = toConsole;
-            serialLogger.onException = onException;
+            configuration = new CPLLCIO(ConfigurationControllerArgs, attributes);
+            if (debugging) configuration.onConsole = toConsole;
+            configuration.onException = onException;
             establishSerial(9600, 8, 1, @"None");
-            serialLogger.addStep(@"ConfigInterface");
-            serialLogger.addLM(vendor.URL);
+            configuration.addStep(@"ConfigInterface");
+            configuration.addLM(vendor.URL);
             for (int i = 1; i <= SOLNOTECFenverel.cChannels; i++)
             {
-                serialLogger.addString(shadeKey(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
+                configuration.addString(shadeKey(i), "Shade " + i, "Enter Name for Shade " + i, string.Empty, false, false);
             }
-            CPLLCIO.fillIn(serialLogger.Args.Definition.Items, onException);
+            CPLLCIO.fillIn(configuration.Args.Definition.Items, onException);
             establishController();
         }
 
@@ -103,7 +103,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT
         private void busLink()
         {
             onConsole?.Invoke("----------------bus_link----------------");
-            var names = Enumerable.Range(1, SOLNOTECFenverel.cChannels).Select(i => serialLogger.getString(shadeKey(i))?.Trim() ?? string.Empty).ToList();
+            var names = Enumerable.Range(1, SOLNOTECFenverel.cChannels).Select(i => configuration.getString(shadeKey(i))?.Trim() ?? string.Empty).ToList();
             if (sdIsValid && names.SequenceEqual(sdNames)) return;
             sdIsValid = true;
             sdNames = names;

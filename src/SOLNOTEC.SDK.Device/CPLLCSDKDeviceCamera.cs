@@ -103,8 +103,8 @@ namespace SOLNOTEC.SDK.Device
 
 				_owner.beginExtension(false, false);
 
-				_owner.nd.addStep("Camera Polling");
-				_owner.nd.addPolling(_device);
+				_owner.Configuration.addStep("Camera Polling");
+				_owner.Configuration.addPolling(_device);
 
 				_owner.endExtension(func);
 			} catch (Exception e)

@@ -200,7 +200,7 @@ namespace SOLNOTEC.SDK.Device
 
                 owner.beginExtension( false, true );
 
-                owner.nd.addStep( $"Specific Attributes" );
+                owner.Configuration.addStep( $"Specific Attributes" );
 
                 // Cover Specific Attributes
                 owner.standardPromptsExtension();

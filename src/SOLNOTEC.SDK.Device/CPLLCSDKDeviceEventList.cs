@@ -286,14 +286,14 @@ namespace SOLNOTEC.SDK.Device
 
                 event_uis.establishAttributes();
 
-                owner.nd.addString    ( "LastText",    "Last Event",  $"The last event that was raised.",                                         settings.iconClose, false, false );
+                owner.Configuration.addString    ( "LastText",    "Last Event",  $"The last event that was raised.",                                         settings.iconClose, false, false );
 
                 for ( int i = 1; i <= Number; i++ )
                 {
-                    owner.nd.addString( eventKey( i ), $"Event {i:00}", $"Event for {i:00} Name = {i:00} Text = {i:00}" + @" Event text", string.Empty, false, false );
+                    owner.Configuration.addString( eventKey( i ), $"Event {i:00}", $"Event for {i:00} Name = {i:00} Text = {i:00}" + @" Event text", string.Empty, false, false );
                 }
 
-                owner.nd.addSaved<string>( "LastEvent", string.Empty );
+                owner.Configuration.addSaved<string>( "LastEvent", string.Empty );
 
                 settings_enabledisable?.establishAttributes();
 
@@ -317,7 +317,7 @@ namespace SOLNOTEC.SDK.Device
 
             event_uis?.retrieveAttributes();
 
-            last_ui = owner.nd.getString( "LastText" );
+            last_ui = owner.Configuration.getString( "LastText" );
 
             if ( string.IsNullOrWhiteSpace( last_ui ) )
             {
@@ -326,10 +326,10 @@ namespace SOLNOTEC.SDK.Device
 
             for ( int i = 1; i <= Number; i++ )
             {
-                events[ i - 1 ] = (owner.nd.getString(eventKey(i)) ?? string.Empty).Trim();
+                events[ i - 1 ] = (owner.Configuration.getString(eventKey(i)) ?? string.Empty).Trim();
             }
 
-            _last_event = owner.nd.getSaved<string>( "LastEvent", string.Empty ) ?? string.Empty;
+            _last_event = owner.Configuration.getSaved<string>( "LastEvent", string.Empty ) ?? string.Empty;
 
             settings_enabledisable?.retrieveAttributes();
 
@@ -462,7 +462,7 @@ namespace SOLNOTEC.SDK.Device
 
                 _last_event = eventFormat( index );
 
-                owner.nd.storeSaved<string>( "LastEvent", Last, null );
+                owner.Configuration.storeSaved<string>( "LastEvent", Last, null );
 
                 updateLast();
 

@@ -363,8 +363,8 @@ namespace SOLNOTEC.SDK.Device
                 onConsole?.Invoke($"{LightStrings.LogPrefix()}[{this.device().Name}] establishAttributes isTesting:{owner().isTesting} Model:{this.device().Model} ID:{this.device().ID} Owner:{owner()}");
 
                 owner().beginExtension(false, false);
-                owner().nd.addStep(LightStrings.PollingStep());
-                owner().nd.addPolling(this.device());
+                owner().Configuration.addStep(LightStrings.PollingStep());
+                owner().Configuration.addPolling(this.device());
                 owner().endExtension(func);
             }
             catch (Exception e)

@@ -313,16 +313,16 @@ namespace SOLNOTEC.SDK.Device
                 addAttributes?.Invoke();
 
                 if (uiList.hasCycle)
-                    Owner.nd.addNumber("cycleSeconds", "Cycle", "Minimum cycle off time (in seconds)", 5, 1, 300, false, false);
+                    Owner.Configuration.addNumber("cycleSeconds", "Cycle", "Minimum cycle off time (in seconds)", 5, 1, 300, false, false);
 
                 uiList.establishAttributes();
 
                 if (uiHVAC != null)
                 {
-                    Owner.nd.addBoolean("modeIsEnabled", "Mode Enabled", "Enables modes to be selectable on the UI", false, false, false);
+                    Owner.Configuration.addBoolean("modeIsEnabled", "Mode Enabled", "Enables modes to be selectable on the UI", false, false, false);
 
-                    Owner.nd.addList("modeLowRelay", "Heat Relay", modeListRelays("modeHeat"), "None", listLabels(), false);
-                    Owner.nd.addList("modeHighRelay", "Cool Relay", modeListRelays("modeCool"), "None", listLabels(), false);
+                    Owner.Configuration.addList("modeLowRelay", "Heat Relay", modeListRelays("modeHeat"), "None", listLabels(), false);
+                    Owner.Configuration.addList("modeHighRelay", "Cool Relay", modeListRelays("modeCool"), "None", listLabels(), false);
 
                     addModeProperty("modeHeatEnabled", "heat", "Modes/Shows the heat mode");
                     addModeProperty("modeCoolEnabled", "cool", "Modes/Shows the cool mode");
@@ -353,12 +353,12 @@ namespace SOLNOTEC.SDK.Device
 
             uiPrompts?.retrieveAttributes();
 
-            int cycle = uiList.hasCycle ? (int)Owner.nd.getLong("cycleSeconds") : 5;
+            int cycle = uiList.hasCycle ? (int)Owner.Configuration.getLong("cycleSeconds") : 5;
             CycleMinimum = cycle < 1 ? 5 : Math.Min(cycle, 300);
 
             if (uiHVAC != null)
             {
-                _hvacEnabled = Owner.nd.getBool("modeIsEnabled");
+                _hvacEnabled = Owner.Configuration.getBool("modeIsEnabled");
 
                 _hvacLowRelay = modeRelayIndex("modeLowRelay");
                 _hvacHighRelay = modeRelayIndex("modeHighRelay");
@@ -420,7 +420,7 @@ namespace SOLNOTEC.SDK.Device
 
             if (modeValue(mode, _hvacModes) == null) return;
 
-            Owner.nd.addBoolean(name, mode + " Enabled", "Enables the '" + mode + "' mode\nAs " + help + " relay", true, false, false);
+            Owner.Configuration.addBoolean(name, mode + " Enabled", "Enables the '" + mode + "' mode\nAs " + help + " relay", true, false, false);
         }
 
         private void hvacResetModes()
@@ -431,9 +431,9 @@ namespace SOLNOTEC.SDK.Device
 
             List<String> exclude = new List<string>();
 
-            if (!Owner.nd.getBool("modeHeatEnabled")) exclude.Add("heat");
-            if (!Owner.nd.getBool("modeCoolEnabled")) exclude.Add("cool");
-            if (!Owner.nd.getBool("modeDualEnabled")) exclude.Add("auto");
+            if (!Owner.Configuration.getBool("modeHeatEnabled")) exclude.Add("heat");
+            if (!Owner.Configuration.getBool("modeCoolEnabled")) exclude.Add("cool");
+            if (!Owner.Configuration.getBool("modeDualEnabled")) exclude.Add("auto");
 
             _hvacSensor.modes.Clear();
             foreach (var m in _hvacModes)
@@ -463,7 +463,7 @@ namespace SOLNOTEC.SDK.Device
         {
             onConsole?.Invoke("SOLNOTEC.SDK.Device.CPLLCSDKListRelays " + Device.Name + " - mode relay index " + name);
 
-            string label = Owner.nd.getString(name).Trim();
+            string label = Owner.Configuration.getString(name).Trim();
 
             for (var i = 0; i < _relay.Length; i++)
                 if (String.Equals(label, uiList.ioLabel(i), StringComparison.OrdinalIgnoreCase))

@@ -179,7 +179,7 @@ namespace SOLNOTEC.SDK.Device
 
                 owner.beginExtension(false, false);
 
-                owner.nd.addStep("Configuring default parameters...");
+                owner.Configuration.addStep("Configuring default parameters...");
                 owner.standardPromptsExtension();
                 
                 owner.endExtension(func);

@@ -127,7 +127,7 @@ namespace SOLNOTEC.SDK.Device
 
                 owner.beginExtension( true, false );
 
-                owner.nd.addStep( $"Specific Attributes" );
+                owner.Configuration.addStep( $"Specific Attributes" );
 
                 owner.standardPromptsExtension();
 

@@ -192,7 +192,7 @@ namespace SOLNOTEC.SDK.Device
                 UIEnableDisable?.establishAttributes();
 
                 if (SOLNOTECSnowMeltDevice.hasMeltGroup)
-                    SOLNOTECOwner.nd.addNumber(ioMeltGroup, AtributeNames.MeltGroup, AtributeNames.MeltGroup, (int)SOLNOTECSnowMeltDevice.meltGroup.value, (int)SOLNOTECSnowMeltDevice.meltGroup.min, (int)SOLNOTECSnowMeltDevice.meltGroup.max, false, false);
+                    SOLNOTECOwner.Configuration.addNumber(ioMeltGroup, AtributeNames.MeltGroup, AtributeNames.MeltGroup, (int)SOLNOTECSnowMeltDevice.meltGroup.value, (int)SOLNOTECSnowMeltDevice.meltGroup.min, (int)SOLNOTECSnowMeltDevice.meltGroup.max, false, false);
 
                 addAttributes?.Invoke();
 
@@ -218,7 +218,7 @@ namespace SOLNOTEC.SDK.Device
             if (!SOLNOTECSnowMeltDevice.hasMeltGroup)
                 return;
 
-            int zMeltGroup_Return = (int)SOLNOTECOwner.nd.getLong(ioMeltGroup);
+            int zMeltGroup_Return = (int)SOLNOTECOwner.Configuration.getLong(ioMeltGroup);
             SOLNOTECRange zMeltGroup_Range = SOLNOTECSnowMeltDevice.meltGroup;
 
             onConsole?.Invoke(string.Format(_localText.on_AttributeRetrieved, _localText.on_Method, SOLNOTECSnowMeltDevice.Name, zMeltGroup_Return, zMeltGroup_Range.value));

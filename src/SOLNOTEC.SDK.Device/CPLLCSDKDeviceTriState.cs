@@ -133,7 +133,7 @@ namespace SOLNOTEC.SDK.Device
 
                 owner.beginExtension( true, true );
 
-                owner.nd.addStep( $"Specific Attributes" );
+                owner.Configuration.addStep( $"Specific Attributes" );
 
                 owner.standardPromptsExtension();
 

@@ -14,7 +14,7 @@ using SOLNOTEC.Support;
 namespace SOLNOTEC.SDK.Extension
 {
 	/// <summary>
-	/// The per-device extension entity: its configuration (nd), entity registries, standard prompts and UI properties,
+	/// The per-device extension entity: its Configuration, entity registries, standard prompts and UI properties,
 	/// polling, and the licence, testing and enable flags. For a paired device only the platform writes isLicensed.
 	/// </summary>
 	public class CPLLCSDKExtensionBase : ReflectedAttributeDriverEntity, ICPLLCOwner
@@ -44,7 +44,7 @@ namespace SOLNOTEC.SDK.Extension
 		public CPLLCSDKDeviceSettings Settings { get; }
 
 		/// <summary>The configuration items and saved values of this device.</summary>
-		public CPLLCIO nd { get; }
+		public CPLLCIO Configuration { get; }
 
 		public DataDrivenConfigurationController ConfigurationController { get; set; }
 
@@ -105,7 +105,7 @@ namespace SOLNOTEC.SDK.Extension
 		protected CPLLCSDKExtensionBase(DriverControllerCreationArgs args, DriverImplementationResources resources, string id) : base(id)
 		{
 			Settings = new CPLLCSDKDeviceSettings { isExtension = true };
-			nd = new CPLLCIO(DataDrivenConfigurationControllerArgs.FromResources(args, resources, ControllerId), null) { onException = this.onException };
+			Configuration = new CPLLCIO(DataDrivenConfigurationControllerArgs.FromResources(args, resources, ControllerId), null) { onException = this.onException };
 			polling = new SOLNOTECPolling { onTimedout = () => Device?.pollingUpdate(), onException = this.onException };
 		}
 
@@ -149,8 +149,8 @@ namespace SOLNOTEC.SDK.Extension
 		public void endExtension(DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc func)
 		{
 			onConsole?.Invoke($"{_module} endExtension()");
-			ConfigurationController = new DelegateDataDrivenConfigurationController(nd.Args, func);
-			nd.ConfigurationController = ConfigurationController;
+			ConfigurationController = new DelegateDataDrivenConfigurationController(Configuration.Args, func);
+			Configuration.ConfigurationController = ConfigurationController;
 		}
 
 		/// <summary>Adds the standard prompts selected by Settings.prompt*, with the def* defaults.</summary>
@@ -160,21 +160,21 @@ namespace SOLNOTEC.SDK.Extension
 			prompted = true;
 			if (uiPrompts && Settings.promptScreen)
 			{
-				nd.addBoolean(keyPrefix + "home", "Home", "Show on the home page", Settings.defHome, false, false);
-				nd.addBoolean(keyPrefix + "room", "Room", "Show in the room", Settings.defRoom, false, false);
+				Configuration.addBoolean(keyPrefix + "home", "Home", "Show on the home page", Settings.defHome, false, false);
+				Configuration.addBoolean(keyPrefix + "room", "Room", "Show in the room", Settings.defRoom, false, false);
 			}
-			if (uiPrompts && Settings.promptClick) nd.addBoolean(keyPrefix + "click", "Click", "Open the page when the tile is pressed", Settings.defClick, false, false);
-			if (uiPrompts && Settings.promptTileOnly) nd.addBoolean(keyPrefix + "tileOnly", "Tile Only", "Show the tile only", Settings.defTileOnly, false, false);
-			if (uiPrompts && Settings.promptPin) nd.addString(keyPrefix + "pin", "PIN", "PIN asked before use, empty for none", Settings.defPin, false, true);
-			if (Settings.promptFeedback) nd.addBoolean(keyPrefix + "feedback", "Feedback Only", "Show only the state the device reports", Settings.defFeedback, false, false);
-			if (Settings.promptAuto) nd.addNumber(keyPrefix + "auto", "Auto", "Time before the automatic return, 0 for never", long.TryParse(Settings.defAuto, out long auto) ? auto : 0, Settings.min, Settings.max, false, false);
-			if (Settings.promptAutoSeconds) nd.addList(keyPrefix + "autoUnit", "Auto Unit", "Unit of the auto time", Settings.hasAutoSeconds ? Settings.uiAutoSeconds : Settings.uiAutoMinutes, new[] { Settings.uiAutoMinutes, Settings.uiAutoSeconds }, false);
+			if (uiPrompts && Settings.promptClick) Configuration.addBoolean(keyPrefix + "click", "Click", "Open the page when the tile is pressed", Settings.defClick, false, false);
+			if (uiPrompts && Settings.promptTileOnly) Configuration.addBoolean(keyPrefix + "tileOnly", "Tile Only", "Show the tile only", Settings.defTileOnly, false, false);
+			if (uiPrompts && Settings.promptPin) Configuration.addString(keyPrefix + "pin", "PIN", "PIN asked before use, empty for none", Settings.defPin, false, true);
+			if (Settings.promptFeedback) Configuration.addBoolean(keyPrefix + "feedback", "Feedback Only", "Show only the state the device reports", Settings.defFeedback, false, false);
+			if (Settings.promptAuto) Configuration.addNumber(keyPrefix + "auto", "Auto", "Time before the automatic return, 0 for never", long.TryParse(Settings.defAuto, out long auto) ? auto : 0, Settings.min, Settings.max, false, false);
+			if (Settings.promptAutoSeconds) Configuration.addList(keyPrefix + "autoUnit", "Auto Unit", "Unit of the auto time", Settings.hasAutoSeconds ? Settings.uiAutoSeconds : Settings.uiAutoMinutes, new[] { Settings.uiAutoMinutes, Settings.uiAutoSeconds }, false);
 			if (Settings.promptIcons)
 			{
-				nd.addString(keyPrefix + "iconOpen", "Open Icon", "Icon shown when open", Settings.iconOpen, false, false);
-				nd.addString(keyPrefix + "iconClose", "Close Icon", "Icon shown when closed", Settings.iconClose, false, false);
+				Configuration.addString(keyPrefix + "iconOpen", "Open Icon", "Icon shown when open", Settings.iconOpen, false, false);
+				Configuration.addString(keyPrefix + "iconClose", "Close Icon", "Icon shown when closed", Settings.iconClose, false, false);
 			}
-			if (Settings.promptPolling && Device != null) nd.addPolling(Device);
+			if (Settings.promptPolling && Device != null) Configuration.addPolling(Device);
 		}
 
 		/// <summary>Stores the values and reads the standard prompts back into Settings; eDict holds the item errors.</summary>
@@ -183,24 +183,24 @@ namespace SOLNOTEC.SDK.Extension
 			onConsole?.Invoke($"{_module} ApplyConfigurationItems({action}, {stepId})");
 			initializing = true;
 			eDict.Clear();
-			nd.Update(values);
+			Configuration.Update(values);
 			if (prompted) { readPrompts(); }
-			if (Device != null && nd.getString(fieldKeys.ff_pollingSeconds) != null) Device.pollingSeconds = (int)nd.getLong(fieldKeys.ff_pollingSeconds);
+			if (Device != null && Configuration.getString(fieldKeys.ff_pollingSeconds) != null) Device.pollingSeconds = (int)Configuration.getLong(fieldKeys.ff_pollingSeconds);
 			return handleApplyConfigurationItemsReturn();
 		}
 
 		// The standard prompts back into Settings.
 		private void readPrompts()
 		{
-			if (uiPrompts && Settings.promptScreen) { Settings.hasHome = nd.getBool(keyPrefix + "home"); Settings.hasRoom = nd.getBool(keyPrefix + "room"); }
-			if (uiPrompts && Settings.promptClick) Settings.hasClick = nd.getBool(keyPrefix + "click");
-			if (uiPrompts && Settings.promptTileOnly) Settings.hasTileOnly = nd.getBool(keyPrefix + "tileOnly");
-			if (uiPrompts && Settings.promptPin) { Settings.initialPin = nd.getString(keyPrefix + "pin") ?? string.Empty; Settings.hasPin = Settings.initialPin != string.Empty; }
-			if (Settings.promptFeedback) Settings.useOnlyFeedback = nd.getBool(keyPrefix + "feedback");
-			if (Settings.promptAuto) Settings.autoClose = nd.getLong(keyPrefix + "auto");
+			if (uiPrompts && Settings.promptScreen) { Settings.hasHome = Configuration.getBool(keyPrefix + "home"); Settings.hasRoom = Configuration.getBool(keyPrefix + "room"); }
+			if (uiPrompts && Settings.promptClick) Settings.hasClick = Configuration.getBool(keyPrefix + "click");
+			if (uiPrompts && Settings.promptTileOnly) Settings.hasTileOnly = Configuration.getBool(keyPrefix + "tileOnly");
+			if (uiPrompts && Settings.promptPin) { Settings.initialPin = Configuration.getString(keyPrefix + "pin") ?? string.Empty; Settings.hasPin = Settings.initialPin != string.Empty; }
+			if (Settings.promptFeedback) Settings.useOnlyFeedback = Configuration.getBool(keyPrefix + "feedback");
+			if (Settings.promptAuto) Settings.autoClose = Configuration.getLong(keyPrefix + "auto");
 			if (Settings.promptAuto && (Settings.autoClose < Settings.min || Settings.autoClose > Settings.max)) eDict[keyPrefix + "auto"] = $"Auto must be between {Settings.min} and {Settings.max}";
-			if (Settings.promptAutoSeconds) Settings.hasAutoSeconds = nd.getString(keyPrefix + "autoUnit") == Settings.uiAutoSeconds;
-			if (Settings.promptIcons) { Settings.iconOpen = nd.getString(keyPrefix + "iconOpen"); Settings.iconClose = nd.getString(keyPrefix + "iconClose"); }
+			if (Settings.promptAutoSeconds) Settings.hasAutoSeconds = Configuration.getString(keyPrefix + "autoUnit") == Settings.uiAutoSeconds;
+			if (Settings.promptIcons) { Settings.iconOpen = Configuration.getString(keyPrefix + "iconOpen"); Settings.iconClose = Configuration.getString(keyPrefix + "iconClose"); }
 		}
 
 		/// <summary>Null when eDict is empty, else its errors.</summary>

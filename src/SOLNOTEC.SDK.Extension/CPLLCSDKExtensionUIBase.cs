@@ -212,11 +212,11 @@ namespace SOLNOTEC.SDK.Extension
 
         #region Saved values
 
-        public void addSaved<T>(string key, T value) => this._owner.nd.addSaved<T>(key, value);
+        public void addSaved<T>(string key, T value) => this._owner.Configuration.addSaved<T>(key, value);
 
-        public T getSaved<T>(string key, T def) => this._owner.nd.getSaved<T>(key, def);
+        public T getSaved<T>(string key, T def) => this._owner.Configuration.getSaved<T>(key, def);
 
-        public void storeSaved<T>(string key, T value) => this._owner.nd.storeSaved<T>(key, value, this.onException);
+        public void storeSaved<T>(string key, T value) => this._owner.Configuration.storeSaved<T>(key, value, this.onException);
 
         #endregion
 

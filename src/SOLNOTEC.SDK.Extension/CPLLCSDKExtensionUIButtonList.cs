@@ -112,10 +112,10 @@ namespace SOLNOTEC.SDK.Extension
             onConsole?.Invoke($"{this.Id} {this.getType()} Establish Attributes {this.getCount()} buttons, parameters {string.Join(",", this.Parameters)}");
             for (int index = 0; index < this.getCount(); index++)
             {
-                this.getOwner().nd.addString(this.ioText(index), this.ioLabel(index), "Device", string.Empty, false, false);
+                this.getOwner().Configuration.addString(this.ioText(index), this.ioLabel(index), "Device", string.Empty, false, false);
                 foreach (string parameter in this.Parameters)
                 {
-                    this.getOwner().nd.addString(this.ioParam(index, parameter), $"{this.ioLabel(index)} {parameter}", this.Example ?? string.Empty, string.Empty, false, false);
+                    this.getOwner().Configuration.addString(this.ioParam(index, parameter), $"{this.ioLabel(index)} {parameter}", this.Example ?? string.Empty, string.Empty, false, false);
                 }
             }
         }
@@ -126,8 +126,8 @@ namespace SOLNOTEC.SDK.Extension
             for (int index = 0; index < this.getCount(); index++)
             {
                 int position = index;
-                this.names[index] = this.getOwner().nd.getString(this.ioText(index))?.Trim() ?? string.Empty;
-                this.values[index] = this.Parameters.Select(p => this.getOwner().nd.getString(this.ioParam(position, p))?.Trim() ?? string.Empty).ToArray();
+                this.names[index] = this.getOwner().Configuration.getString(this.ioText(index))?.Trim() ?? string.Empty;
+                this.values[index] = this.Parameters.Select(p => this.getOwner().Configuration.getString(this.ioParam(position, p))?.Trim() ?? string.Empty).ToArray();
                 if (this.isNamed(index))
                 {
                     this.buttons[index].setButton(this.names[index], this.names[index]);

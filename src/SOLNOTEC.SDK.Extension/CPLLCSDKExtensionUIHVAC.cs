@@ -343,7 +343,7 @@ namespace SOLNOTEC.SDK.Extension
             onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Establish Attributes. Has UI: {this.getBaseDevice().hasUi}, resolve prompts: {this.getBaseDevice().promptTempScale}");
             if (this.getBaseDevice().promptTempScale)
             {
-                this.getOwner().nd.addTempScale(false, null);
+                this.getOwner().Configuration.addTempScale(false, null);
             }
             this.getThermostat()?.establishAttributes();
             this.getMode()?.establishAttributes();
@@ -361,7 +361,7 @@ namespace SOLNOTEC.SDK.Extension
             onConsole?.Invoke($"{this.Id} канvas:{this.getType()} can be synced: {this.canSync()} resolve prompt: {this.getBaseDevice().promptTempScale}");
             if (this.getBaseDevice().promptTempScale)
             {
-                this.getBaseDevice().tempScale = this.getOwner().nd.getString("supported_temps");
+                this.getBaseDevice().tempScale = this.getOwner().Configuration.getString("supported_temps");
             }
             this.handleScale();
             this.queryComponents();

@@ -939,7 +939,7 @@ namespace SOLNOTEC.SDK.Extension
 
             if(!fromDevice)
                 for(var index = 0; index < getCount(); index++)
-                    getOwner().nd.addString(ioText(index),ioLabel(index),"Device",string.Empty,false,false);
+                    getOwner().Configuration.addString(ioText(index),ioLabel(index),"Device",string.Empty,false,false);
 
             if(!hasTimer)
                 return;
@@ -965,7 +965,7 @@ namespace SOLNOTEC.SDK.Extension
             {
                 string name;
                 if(!fromDevice)
-                    name            = getOwner().nd.getString(ioText(index))?.Trim() ?? string.Empty;
+                    name            = getOwner().Configuration.getString(ioText(index))?.Trim() ?? string.Empty;
                 else
                     name            = string.Empty;
 

@@ -67,8 +67,8 @@ namespace SOLNOTEC.SDK.Extension
             onConsole?.Invoke($"{this.Id} {this.getType()} Establish Attributes promptPin {this.getSettings().promptPin}");
             if (this.getSettings().promptPin)
             {
-                this.getOwner().nd.addString(kPin, "PIN Code", "PIN asked before the page can be used, empty for none", this.getSettings().defPin, false, true);
-                this.getOwner().nd.addNumber(kExpire, "PIN Timeout", "Minutes the page stays unlocked, 0 for ever", this.getSettings().pinExpire, 0, 1440, false, false);
+                this.getOwner().Configuration.addString(kPin, "PIN Code", "PIN asked before the page can be used, empty for none", this.getSettings().defPin, false, true);
+                this.getOwner().Configuration.addNumber(kExpire, "PIN Timeout", "Minutes the page stays unlocked, 0 for ever", this.getSettings().pinExpire, 0, 1440, false, false);
             }
         }
 
@@ -78,8 +78,8 @@ namespace SOLNOTEC.SDK.Extension
             CPLLCSDKDeviceSettings s = this.getSettings();
             if (s.promptPin)
             {
-                s.initialPin = this.getOwner().nd.getString(kPin) ?? string.Empty;
-                s.pinExpire = this.getOwner().nd.getLong(kExpire);
+                s.initialPin = this.getOwner().Configuration.getString(kPin) ?? string.Empty;
+                s.pinExpire = this.getOwner().Configuration.getLong(kExpire);
             }
             this._pin = s.initialPin ?? string.Empty;
             this.stopTimer();

@@ -40,72 +40,72 @@ namespace SOLNOTEC.SDK.Extension
         public override void establishAttributes()
         {
             CPLLCSDKDeviceSettings s = this.getSettings();
-            CPLLCIO nd = this.getOwner().nd;
+            CPLLCIO configuration = this.getOwner().Configuration;
             onConsole?.Invoke($"{this.Id} {this.getType()} Establish Attributes feedback {s.promptFeedback} fields {s.promptFields} auto {s.promptAuto} stop {s.promptStop} polling {s.promptPolling} icons {this._icons && s.promptIcons}");
             if (s.promptFeedback)
             {
-                nd.addBoolean(this.key("Feedback"), "Feedback Only", "Show only the state the device reports", s.defFeedback, false, false);
+                configuration.addBoolean(this.key("Feedback"), "Feedback Only", "Show only the state the device reports", s.defFeedback, false, false);
             }
             if (s.promptFields)
             {
-                nd.addBoolean(this.key("Fields"), "Fields", "Show the detail fields", s.hasFields, false, false);
+                configuration.addBoolean(this.key("Fields"), "Fields", "Show the detail fields", s.hasFields, false, false);
             }
             if (s.promptAuto)
             {
-                nd.addNumber(this.key("Auto"), "Auto", "Time before the automatic return, 0 for never", long.TryParse(s.defAuto, out long auto) ? auto : 0, s.min, s.max, false, false);
+                configuration.addNumber(this.key("Auto"), "Auto", "Time before the automatic return, 0 for never", long.TryParse(s.defAuto, out long auto) ? auto : 0, s.min, s.max, false, false);
             }
             if (s.promptAutoSeconds)
             {
-                nd.addList(this.key("AutoUnit"), "Auto Unit", "Unit of the auto time", s.hasAutoSeconds ? s.uiAutoSeconds : s.uiAutoMinutes, new[] { s.uiAutoMinutes, s.uiAutoSeconds }, false);
+                configuration.addList(this.key("AutoUnit"), "Auto Unit", "Unit of the auto time", s.hasAutoSeconds ? s.uiAutoSeconds : s.uiAutoMinutes, new[] { s.uiAutoMinutes, s.uiAutoSeconds }, false);
             }
             if (s.promptStop && this._device is SOLNOTECBaseDeviceOpenCloseStop)
             {
-                nd.addBoolean(this.key("Stop"), "Stop", "Show the stop button", s.defStop, false, false);
+                configuration.addBoolean(this.key("Stop"), "Stop", "Show the stop button", s.defStop, false, false);
             }
             if (s.promptPolling && this._device != null)
             {
-                nd.addPolling(this._device);
+                configuration.addPolling(this._device);
             }
             if (this._icons && s.promptIcons)
             {
-                nd.addString(this.key("IconOpen"), "Open Icon", "Icon shown when open", s.iconOpen, false, false);
-                nd.addString(this.key("IconClose"), "Close Icon", "Icon shown when closed", s.iconClose, false, false);
+                configuration.addString(this.key("IconOpen"), "Open Icon", "Icon shown when open", s.iconOpen, false, false);
+                configuration.addString(this.key("IconClose"), "Close Icon", "Icon shown when closed", s.iconClose, false, false);
             }
         }
 
         public override void retrieveAttributes()
         {
             CPLLCSDKDeviceSettings s = this.getSettings();
-            CPLLCIO nd = this.getOwner().nd;
+            CPLLCIO configuration = this.getOwner().Configuration;
             if (s.promptFeedback)
             {
-                s.useOnlyFeedback = s.forceFeedback || nd.getBool(this.key("Feedback"));
+                s.useOnlyFeedback = s.forceFeedback || configuration.getBool(this.key("Feedback"));
             }
             if (s.promptFields)
             {
-                s.hasFields = nd.getBool(this.key("Fields"));
+                s.hasFields = configuration.getBool(this.key("Fields"));
             }
             if (s.promptAuto)
             {
-                s.autoClose = nd.getLong(this.key("Auto"));
+                s.autoClose = configuration.getLong(this.key("Auto"));
                 s.hasAuto = s.autoClose > 0;
             }
             if (s.promptAutoSeconds)
             {
-                s.hasAutoSeconds = nd.getString(this.key("AutoUnit")) == s.uiAutoSeconds;
+                s.hasAutoSeconds = configuration.getString(this.key("AutoUnit")) == s.uiAutoSeconds;
             }
             if (s.promptStop && this._device is SOLNOTECBaseDeviceOpenCloseStop stop)
             {
-                stop.hasStop = s.forceStop || nd.getBool(this.key("Stop"));
+                stop.hasStop = s.forceStop || configuration.getBool(this.key("Stop"));
             }
             if (s.promptPolling && this._device != null)
             {
-                this._device.pollingSeconds = (int)nd.getLong(fieldKeys.ff_pollingSeconds);
+                this._device.pollingSeconds = (int)configuration.getLong(fieldKeys.ff_pollingSeconds);
             }
             if (this._icons && s.promptIcons)
             {
-                s.iconOpen = nd.getString(this.key("IconOpen"));
-                s.iconClose = nd.getString(this.key("IconClose"));
+                s.iconOpen = configuration.getString(this.key("IconOpen"));
+                s.iconClose = configuration.getString(this.key("IconClose"));
             }
             onConsole?.Invoke($"{this.Id} {this.getType()} Retrieve Attributes feedback {s.useOnlyFeedback} fields {s.hasFields} auto {s.autoClose} seconds {s.hasAutoSeconds}");
         }

@@ -44,50 +44,50 @@ namespace SOLNOTEC.SDK.Extension
         {
             CPLLCSDKDeviceSettings s = this.getSettings();
             onConsole?.Invoke($"{this.Id} {this.getType()} Establish Attributes screen {s.promptScreen} click {s.promptClick} tileOnly {s.promptTileOnly} icons {s.promptIcons}");
-            CPLLCIO nd = this.getOwner().nd;
+            CPLLCIO configuration = this.getOwner().Configuration;
             if (s.promptScreen)
             {
-                nd.addBoolean(this.key("Home"), "Home", "Show on the home page", s.defHome, false, false);
-                nd.addBoolean(this.key("Room"), "Room", "Show in the room", s.defRoom, false, false);
-                nd.addString(this.key("Title"), "Title", "Title shown on the tile", s.uiTitle, false, false);
+                configuration.addBoolean(this.key("Home"), "Home", "Show on the home page", s.defHome, false, false);
+                configuration.addBoolean(this.key("Room"), "Room", "Show in the room", s.defRoom, false, false);
+                configuration.addString(this.key("Title"), "Title", "Title shown on the tile", s.uiTitle, false, false);
             }
             if (s.promptClick)
             {
-                nd.addBoolean(this.key("Click"), "Click", "Open the page when the tile is pressed", s.defClick, false, false);
+                configuration.addBoolean(this.key("Click"), "Click", "Open the page when the tile is pressed", s.defClick, false, false);
             }
             if (s.promptTileOnly)
             {
-                nd.addBoolean(this.key("TileOnly"), "Tile Only", "Show the tile only", s.defTileOnly, false, false);
+                configuration.addBoolean(this.key("TileOnly"), "Tile Only", "Show the tile only", s.defTileOnly, false, false);
             }
             if (s.promptIcons)
             {
-                nd.addString(this.key("IconOpen"), "Open Icon", "Icon shown when open", s.iconOpen, false, false);
-                nd.addString(this.key("IconClose"), "Close Icon", "Icon shown when closed", s.iconClose, false, false);
+                configuration.addString(this.key("IconOpen"), "Open Icon", "Icon shown when open", s.iconOpen, false, false);
+                configuration.addString(this.key("IconClose"), "Close Icon", "Icon shown when closed", s.iconClose, false, false);
             }
         }
 
         public override void retrieveAttributes()
         {
             CPLLCSDKDeviceSettings s = this.getSettings();
-            CPLLCIO nd = this.getOwner().nd;
+            CPLLCIO configuration = this.getOwner().Configuration;
             if (s.promptScreen)
             {
-                s.hasHome = nd.getBool(this.key("Home"));
-                s.hasRoom = nd.getBool(this.key("Room"));
-                s.uiTitle = nd.getString(this.key("Title"));
+                s.hasHome = configuration.getBool(this.key("Home"));
+                s.hasRoom = configuration.getBool(this.key("Room"));
+                s.uiTitle = configuration.getString(this.key("Title"));
             }
             if (s.promptClick)
             {
-                s.hasClick = nd.getBool(this.key("Click"));
+                s.hasClick = configuration.getBool(this.key("Click"));
             }
             if (s.promptTileOnly)
             {
-                s.hasTileOnly = nd.getBool(this.key("TileOnly"));
+                s.hasTileOnly = configuration.getBool(this.key("TileOnly"));
             }
             if (s.promptIcons)
             {
-                s.iconOpen = nd.getString(this.key("IconOpen"));
-                s.iconClose = nd.getString(this.key("IconClose"));
+                s.iconOpen = configuration.getString(this.key("IconOpen"));
+                s.iconClose = configuration.getString(this.key("IconClose"));
             }
             onConsole?.Invoke($"{this.Id} {this.getType()} Retrieve Attributes home {s.hasHome} room {s.hasRoom} click {s.hasClick} tileOnly {s.hasTileOnly} title {s.uiTitle}");
         }

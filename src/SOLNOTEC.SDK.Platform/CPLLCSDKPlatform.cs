@@ -163,12 +163,12 @@ namespace SOLNOTEC.SDK.Platform
 			set { _configurationControllerArgs = value; }
 		}
 
-		private CPLLCIO _serialLogger;
+		private CPLLCIO _configuration;
 
-		internal CPLLCIO serialLogger
+		internal CPLLCIO configuration
 		{
-			get { return _serialLogger; }
-			set { _serialLogger = value; }
+			get { return _configuration; }
+			set { _configuration = value; }
 		}
 
 		private Dictionary<string, string> _errorMessages = new Dictionary<string, string>();
@@ -349,9 +349,9 @@ namespace SOLNOTEC.SDK.Platform
 				}
 			}
 
-			if (serialLogger != null)
+			if (configuration != null)
 			{
-				serialLogger.onConsole = _debugging ? toConsole : null;
+				configuration.onConsole = _debugging ? toConsole : null;
 			}
 
 			onPlatformDebug?.Invoke(_debugging);
@@ -408,18 +408,18 @@ namespace SOLNOTEC.SDK.Platform
 				return null;
 			}
 
-			serialLogger.Update(values);
+			configuration.Update(values);
 
 			if (attributes.ContainsKey(fieldKeys.ff_temperatureScale))
 			{
-				tempScale = serialLogger.getString(fieldKeys.ff_temperatureScale);
+				tempScale = configuration.getString(fieldKeys.ff_temperatureScale);
 			}
 
 			if (attributes.ContainsKey(fieldKeys.lf_licenseKey))
 			{
 				if (attributes[fieldKeys.lf_licenseKey].Changed)
 				{
-					licenseKey = serialLogger.getString(fieldKeys.lf_licenseKey);
+					licenseKey = configuration.getString(fieldKeys.lf_licenseKey);
 					license.Changed(licenseKey);
 				}
 			}
@@ -528,7 +528,7 @@ namespace SOLNOTEC.SDK.Platform
 		{
 			onConsole?.Invoke(string.Format(s.fmt_platformEstablishSerialLogger, baud, databits, stopbits, parity));
 
-			serialLogger.establishSerial(baud, databits, stopbits, parity);
+			configuration.establishSerial(baud, databits, stopbits, parity);
 
 			Transport = new DriverEntityTransportTxChannel();
 		}
@@ -539,14 +539,14 @@ namespace SOLNOTEC.SDK.Platform
 
 			if (Transport != null)
 			{
-				ConfigurationController = new DelegateDataDrivenConfigurationController(serialLogger.Args, ApplyConfigurationItems, Transport.SetTransportImplementation, Transport.UnsetTransportImplementation);
+				ConfigurationController = new DelegateDataDrivenConfigurationController(configuration.Args, ApplyConfigurationItems, Transport.SetTransportImplementation, Transport.UnsetTransportImplementation);
 			}
 			else
 			{
-				ConfigurationController = new DelegateDataDrivenConfigurationController(serialLogger.Args, ApplyConfigurationItems);
+				ConfigurationController = new DelegateDataDrivenConfigurationController(configuration.Args, ApplyConfigurationItems);
 			}
 
-			serialLogger.ConfigurationController = ConfigurationController;
+			configuration.ConfigurationController = ConfigurationController;
 		}
 
 		protected bool isSerialStep(DataDrivenConfigurationController.ApplyConfigurationAction action, string stepId)
@@ -558,7 +558,7 @@ namespace SOLNOTEC.SDK.Platform
 
 		protected bool setSerialChannel()
 		{
-			string _channel = (serialLogger.getString(fieldKeys.lf_serialChannel) ?? string.Empty).Trim();
+			string _channel = (configuration.getString(fieldKeys.lf_serialChannel) ?? string.Empty).Trim();
 
 			onConsole?.Invoke(s.s_platformSetChannel + _channel + s.s_platformFor + _serialChannel);
 

@@ -27,7 +27,7 @@ namespace SOLNOTEC.SDK
         ReflectedAttributeDriverEntity Entity { get; set; }
 
         /// <summary>The configuration items and saved values of this device.</summary>
-        CPLLCIO nd { get; }
+        CPLLCIO Configuration { get; }
 
         void beginExtension(bool ui = false, bool cover = false);
         void endExtension(DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc func);

@@ -22,28 +22,28 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         public void Item_is_Changed_only_when_a_new_value_is_applied()
         {
             var attributes = new Dictionary<string, ICPLLCAttribute>();
-            CPLLCIO nd = io(null, attributes);
-            nd.addStep("ConfigInterface");
-            nd.addLM("www.fenverel.com");
-            nd.addString("ShadeID1", "Shade 1", "Name", "none", false, false);
+            CPLLCIO configuration = io(null, attributes);
+            configuration.addStep("ConfigInterface");
+            configuration.addLM("www.fenverel.com");
+            configuration.addString("ShadeID1", "Shade 1", "Name", "none", false, false);
             ICPLLCAttribute key = attributes[fieldKeys.lf_licenseKey];
-            Assert.Equal("none", nd.getString("ShadeID1"));
+            Assert.Equal("none", configuration.getString("ShadeID1"));
 
-            nd.Update(values(fieldKeys.lf_licenseKey, "ABC"));
+            configuration.Update(values(fieldKeys.lf_licenseKey, "ABC"));
             Assert.True(key.Changed);
             Assert.False(attributes["ShadeID1"].Changed);
-            Assert.Equal("ABC", nd.getString(fieldKeys.lf_licenseKey));
+            Assert.Equal("ABC", configuration.getString(fieldKeys.lf_licenseKey));
 
-            nd.Update(values(fieldKeys.lf_licenseKey, "ABC"));
+            configuration.Update(values(fieldKeys.lf_licenseKey, "ABC"));
             Assert.False(key.Changed);
 
-            nd.Update(values(fieldKeys.lf_licenseKey, "XYZ"));
+            configuration.Update(values(fieldKeys.lf_licenseKey, "XYZ"));
             Assert.True(key.Changed);
-            Assert.Equal("XYZ", nd.getString(fieldKeys.lf_licenseKey));
+            Assert.Equal("XYZ", configuration.getString(fieldKeys.lf_licenseKey));
 
-            nd.Update(values("ShadeID1", "Kitchen"));
+            configuration.Update(values("ShadeID1", "Kitchen"));
             Assert.False(key.Changed);
-            Assert.Equal("XYZ", nd.getString(fieldKeys.lf_licenseKey));
+            Assert.Equal("XYZ", configuration.getString(fieldKeys.lf_licenseKey));
         }
 
         [Fact]

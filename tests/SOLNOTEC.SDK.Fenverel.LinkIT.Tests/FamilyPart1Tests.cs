@@ -198,7 +198,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
         device.establishAttributes(owner.apply);
         device.establishProperties();
         device.Link();
-        Assert.Null(owner.apply(ApplyConfigurationAction.apply, owner.nd.Args.Definition.Steps.Single().Id, values));
+        Assert.Null(owner.apply(ApplyConfigurationAction.apply, owner.Configuration.Args.Definition.Steps.Single().Id, values));
         device.RetrieveAttributes();
         device.establishActions();
         device.establishEvents();

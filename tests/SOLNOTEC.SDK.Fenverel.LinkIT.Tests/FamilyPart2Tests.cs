@@ -26,9 +26,9 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             public Host(string data, bool overview = false, string scale = null) : base(new DriverControllerCreationArgs(data), new DriverImplementationResources(), new SOLNOTECBaseDevice(), "P2", "P2")
             {
                 useHVACOverview = overview;
-                serialLogger = new CPLLCIO(ConfigurationControllerArgs, attributes);
-                serialLogger.addStep("Setup");
-                serialLogger.addTempScale(false);
+                configuration = new CPLLCIO(ConfigurationControllerArgs, attributes);
+                configuration.addStep("Setup");
+                configuration.addTempScale(false);
                 establishController();
                 if (scale != null) ConfigurationController.ApplyValues(ApplyConfigurationAction.apply, "Setup", values((fieldKeys.ff_temperatureScale, scale)));
             }

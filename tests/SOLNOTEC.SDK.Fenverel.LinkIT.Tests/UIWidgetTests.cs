@@ -36,7 +36,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
 
             t.updateDeviceValues();
             Assert.Equal(26.0, value(owner, "$CP%" + t.solnotecName + "$"));
-            Assert.Equal(26.0, owner.nd.getSaved("$HVC%" + t.solnotecName + "$", 0.0));
+            Assert.Equal(26.0, owner.Configuration.getSaved("$HVC%" + t.solnotecName + "$", 0.0));
             Assert.Equal(26.0, hvac.cool.value);
         }
 
