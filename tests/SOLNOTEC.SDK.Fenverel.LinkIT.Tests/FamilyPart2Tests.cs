@@ -245,9 +245,9 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
             run(e, "relayOn", ("relay", "pump"));
             wait(() => calls.Count == 2);                            // and the heat relay: 19 °C is below 20 °C
             run(e, "relayToggle", ("relay", "Fan"));
-            wait(() => calls.Count == 3);
+            wait(() => calls.Count == 3 && events.Contains("cr3"));
             run(e, "settsRelay100.value", ("value", false));         // the page's toggle of the first named relay
-            wait(() => calls.Count == 4);
+            wait(() => calls.Count == 4 && events.Contains("co1"));
             sensor.currentMode = "cool"; sensor.currentTemp = 25;
             update(e);
             Assert.Equal(new[] { "R0 on", "R1 on", "R2 on", "R0 off", "R1 off", "R3 on" }, calls);
