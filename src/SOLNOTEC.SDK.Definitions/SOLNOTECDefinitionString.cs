@@ -2,13 +2,13 @@ using System;
 
 namespace SOLNOTEC.SDK.Definitions
 {
-    // The texts of the paired devices in Platform/. StepVolume is the step they skip, isLicensed the light's licence property.
+    // The texts of the paired devices. setupStepId is the step they skip, isLicensed the light's licence property.
     public static class SOLNOTECCommon
     {
-        public const string StepVolume = SOLNOTECDefinitionString.platformConfigurationStepId;
+        public const string setupStepId = SOLNOTECDefinitionString.platformConfigurationStepId;
         public const string isLicensed = "LicenseState";
 
-        public const string devicePaired = "[CPLLCSDKPairedFirePlace]";
+        public const string fireplacePaired = "[CPLLCSDKPairedFirePlace]";
         public const string thermostatPaired = "[CPLLCSDKPairedHVAC]";
         public const string thermostatPairedOverview = "[CPLLCSDKPairedHVACOverview]";
         public const string inputBooleanPaired = "[CPLLCSDKPairedInputBoolean]";
@@ -17,8 +17,8 @@ namespace SOLNOTEC.SDK.Definitions
         public const string deviceListRelays = "[CPLLCSDKPairedListRelays]";
 
         public const string onOff = "onOff";
-        public const string activeInactive = "Fireplace";
-        public const string pState = "Input";
+        public const string fireplaceType = "Fireplace";
+        public const string inputType = "Input";
         public const string fireplaceTitle = "Fireplace";
         public const string booleanTitle = "Input";
         public const string close = "triangleClosed";
@@ -31,7 +31,7 @@ namespace SOLNOTEC.SDK.Definitions
         public const string home = "home";
     }
 
-    // The step the paired devices in SOLNOTEC/Platform/Paired skip (the platform's own setup page).
+    // The step the paired devices skip (the platform's own setup page).
     public static class SOLNOTECDefinitionString
     {
         public const string platformConfigurationStepId = "SetupPage";
@@ -40,23 +40,23 @@ namespace SOLNOTEC.SDK.Definitions
 
 namespace SOLNOTEC.Definitions
 {
-    // The cover and fan texts of the paired devices in SOLNOTEC/Platform/Paired.
+    // The cover and fan texts of the paired devices.
     public static class SOLNOTECDefinitionString
     {
         public const string coverTextClose = "Close";
         public const string coverTextOpen = "Open";
         public const string coverTextStop = "Stop";
-        public const string uiClose1 = "close";
-        public const string uiClose2 = "close";
-        public const string uiCloseFeedback = "Closing";
+        public const string uiClose = "close";
+        public const string uiCloseFeedback = "close";
+        public const string uiClosing = "Closing";
         public const string uiStop = "stop";
         public const string uiOpening = "Opening";
-        public const string uiOpen1 = "open";
-        public const string uiOpen2 = "open";
+        public const string uiOpen = "open";
+        public const string uiOpenFeedback = "open";
         public const string autoMins = "minutes";
         public const string autoSecs = "seconds";
-        public const string lighting1 = "off";
-        public const string lighting2 = "on";
+        public const string fanOff = "off";
+        public const string fanOn = "on";
     }
 }
 

@@ -33,9 +33,9 @@ namespace SOLNOTEC.SDK.Platform
 
 			Settings.iconClose = SOLNOTECUiIcon.shade_close.ToStringValue();
 			Settings.textClose = SOLNOTEC.Definitions.SOLNOTECDefinitionString.coverTextClose;
-			Settings.uiClose = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiClose1;
-			Settings.uiCloseFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiClose2;
-			Settings.uiClosing = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiCloseFeedback;
+			Settings.uiClose = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiClose;
+			Settings.uiCloseFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiCloseFeedback;
+			Settings.uiClosing = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiClosing;
 			Settings.hasClose = true;
 			Settings.iconStop = SOLNOTECUiIcon.shade_stop.ToStringValue();
 			Settings.textStop = SOLNOTEC.Definitions.SOLNOTECDefinitionString.coverTextStop;
@@ -44,8 +44,8 @@ namespace SOLNOTEC.SDK.Platform
 			Settings.uiOpening = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiOpening;
 			Settings.iconOpen = SOLNOTECUiIcon.shade_open.ToStringValue();
 			Settings.textOpen = SOLNOTEC.Definitions.SOLNOTECDefinitionString.coverTextOpen;
-			Settings.uiOpen = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiOpen1;
-			Settings.uiOpenFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiOpen2;
+			Settings.uiOpen = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiOpen;
+			Settings.uiOpenFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.uiOpenFeedback;
 			Settings.hasOpen = true;
 
 			if ((device as SOLNOTECCoverDevice)?.Category == SOLNOTECCoverCat.curtain)

@@ -33,14 +33,14 @@ namespace SOLNOTEC.SDK.Platform
 
 			Settings.iconClose = SOLNOTECUiIcon.fan_close.ToStringValue();
 			Settings.textClose = SOLNOTEC.Definitions.SOLNOTECDefinitionString.coverTextClose;
-			Settings.uiClose = SOLNOTEC.Definitions.SOLNOTECDefinitionString.lighting1;
-			Settings.uiCloseFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.lighting1;
+			Settings.uiClose = SOLNOTEC.Definitions.SOLNOTECDefinitionString.fanOff;
+			Settings.uiCloseFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.fanOff;
 			Settings.hasClose = true;
 
 			Settings.iconOpen = SOLNOTECUiIcon.fan_open.ToStringValue();
 			Settings.textOpen = "3";
-			Settings.uiOpen = SOLNOTEC.Definitions.SOLNOTECDefinitionString.lighting2;
-			Settings.uiOpenFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.lighting2;
+			Settings.uiOpen = SOLNOTEC.Definitions.SOLNOTECDefinitionString.fanOn;
+			Settings.uiOpenFeedback = SOLNOTEC.Definitions.SOLNOTECDefinitionString.fanOn;
 			Settings.hasOpen = true;
 
 			// Configurations

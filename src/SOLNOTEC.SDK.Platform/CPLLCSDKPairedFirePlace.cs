@@ -42,7 +42,7 @@ namespace SOLNOTEC.SDK.Platform
             Entity = this;
 
             // Set the device module name.
-            _module = SOLNOTECCommon.devicePaired;
+            _module = SOLNOTECCommon.fireplacePaired;
 
             // Set the testing status.
             isTesting = testing;
@@ -53,7 +53,7 @@ namespace SOLNOTEC.SDK.Platform
 
             // Setup the default settings.
             Settings.ui = SOLNOTECCommon.onOff;
-            Settings.coverType = SOLNOTECCommon.activeInactive;
+            Settings.coverType = SOLNOTECCommon.fireplaceType;
             Settings.uiTitle = SOLNOTECCommon.fireplaceTitle;
             Settings.isDevice = true;
 
@@ -121,7 +121,7 @@ namespace SOLNOTEC.SDK.Platform
 
         public override string ToString()
         {
-            return $"{SOLNOTECCommon.devicePaired} - {_device.Name}";
+            return $"{SOLNOTECCommon.fireplacePaired} - {_device.Name}";
         }
 
         #endregion
@@ -131,7 +131,7 @@ namespace SOLNOTEC.SDK.Platform
         // Method called when an update is received from the main platform class.
         public override void updateDevice(SOLNOTECBaseDevice device)
         {
-            onConsole?.Invoke($"{SOLNOTECCommon.devicePaired} - {_device.Name}: Update Device!");
+            onConsole?.Invoke($"{SOLNOTECCommon.fireplacePaired} - {_device.Name}: Update Device!");
 
             _device = (SOLNOTECFirePlaceDevice)device;
         }
@@ -139,7 +139,7 @@ namespace SOLNOTEC.SDK.Platform
         // Method called when we need to establish this device.
         public override void Link()
         {
-            onConsole?.Invoke($"{SOLNOTECCommon.devicePaired} - {_device.Name}: Establishing ... {isTesting}!");
+            onConsole?.Invoke($"{SOLNOTECCommon.fireplacePaired} - {_device.Name}: Establishing ... {isTesting}!");
 
             _name = _device.Name;
 
@@ -156,9 +156,9 @@ namespace SOLNOTEC.SDK.Platform
         // Apply configuration items to library.
         protected override ConfigurationItemErrors ApplyConfigurationItems(DataDrivenConfigurationController.ApplyConfigurationAction action, string stepId, IDictionary<string, DriverEntityValue?> values)
         {
-            onConsole?.Invoke($"{SOLNOTECCommon.devicePaired} - {_device.Name}: {action}, {stepId}");
+            onConsole?.Invoke($"{SOLNOTECCommon.fireplacePaired} - {_device.Name}: {action}, {stepId}");
 
-            if (stepId == SOLNOTECCommon.StepVolume)
+            if (stepId == SOLNOTECCommon.setupStepId)
             {
                 // Skip.
                 return null;

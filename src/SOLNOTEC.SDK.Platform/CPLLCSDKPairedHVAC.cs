@@ -144,7 +144,7 @@ namespace SOLNOTEC.SDK.Platform
         {
             onConsole?.Invoke($"{SOLNOTECCommon.thermostatPaired} - {_device.Name}: {action}, {stepId}");
 
-            if (stepId == SOLNOTECCommon.StepVolume)
+            if (stepId == SOLNOTECCommon.setupStepId)
             {
                 // Skip.
                 return null;

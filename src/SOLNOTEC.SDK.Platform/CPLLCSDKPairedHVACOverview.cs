@@ -166,7 +166,7 @@ namespace SOLNOTEC.SDK.Platform
         {
             onConsole?.Invoke($"{SOLNOTECCommon.thermostatPairedOverview} - {_device.Name}: {action}, {stepId}");
 
-            if (stepId == SOLNOTECCommon.StepVolume)
+            if (stepId == SOLNOTECCommon.setupStepId)
             {
                 // Skip.
                 return null;

@@ -61,7 +61,7 @@ namespace SOLNOTEC.SDK.Platform
             // Setup the default settings.
             Settings.ui = SOLNOTECCommon.onOff;
             Settings.hasAuto = false;
-            Settings.coverType = SOLNOTECCommon.pState;
+            Settings.coverType = SOLNOTECCommon.inputType;
             Settings.uiTitle = SOLNOTECCommon.booleanTitle;
             Settings.isDevice = true;
 
@@ -160,7 +160,7 @@ namespace SOLNOTEC.SDK.Platform
         {
             onConsole?.Invoke($"{SOLNOTECCommon.inputBooleanPaired} - {_device.Name}: {action}, {stepId}");
 
-            if (stepId == SOLNOTECCommon.StepVolume)
+            if (stepId == SOLNOTECCommon.setupStepId)
             {
                 // Skip.
                 return null;

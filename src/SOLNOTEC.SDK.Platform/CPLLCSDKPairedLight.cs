@@ -159,7 +159,7 @@ namespace SOLNOTEC.SDK.Platform
             onConsole?.Invoke($"{SOLNOTECCommon.lightPaired} - {_device.Name}: {action}, {stepId}");
 
             // Skip feedback.
-            if (stepId == SOLNOTECCommon.StepVolume)
+            if (stepId == SOLNOTECCommon.setupStepId)
             {
                 // Skip.
                 return null;

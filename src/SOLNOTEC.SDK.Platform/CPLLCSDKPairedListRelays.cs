@@ -157,7 +157,7 @@ namespace SOLNOTEC.SDK.Platform
         {
             onConsole?.Invoke($"{SOLNOTECCommon.deviceListRelays} - {_device.Name}: {action}, {stepId}");
 
-            if (stepId == SOLNOTECCommon.StepVolume)
+            if (stepId == SOLNOTECCommon.setupStepId)
             {
                 // Skip.
                 return null;

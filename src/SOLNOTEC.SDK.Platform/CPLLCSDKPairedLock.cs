@@ -151,7 +151,7 @@ namespace SOLNOTEC.SDK.Platform
             onConsole?.Invoke($"{SOLNOTECCommon.lockPaired} - {_device.Name}: {action}, {stepId}");
 
             // Skip feedback.
-            if (stepId == SOLNOTECCommon.StepVolume)
+            if (stepId == SOLNOTECCommon.setupStepId)
             {
                 // Skip.
                 return null;
