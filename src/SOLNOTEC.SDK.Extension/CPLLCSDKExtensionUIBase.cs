@@ -35,9 +35,6 @@ namespace SOLNOTEC.SDK.Extension
 
         public CPLLCSDKDeviceSettings getSettings() => this._settings;
 
-        /// <summary>The settings object (callers use settings members through this name).</summary>
-        public CPLLCSDKDeviceSettings getBaseDevice() => this._settings;
-
         public void setBaseDevice(SOLNOTECBaseDevice device) => this._device = device;
 
         public void setDevice(SOLNOTECBaseDevice device) => this._device = device;

@@ -23,7 +23,7 @@ namespace SOLNOTEC.SDK.Extension
             this.setOwner(owner);
             this.setBaseDevice(device);
             this.setSettings(settings);
-            this.setCoverType(this.getBaseDevice().coverType);
+            this.setCoverType(this.getSettings().coverType);
             this.setId(id);
             this.setOn(on);
             this.setOff(off);
@@ -54,15 +54,15 @@ namespace SOLNOTEC.SDK.Extension
 
         public override void establishActions()
         {
-            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Establishing actions hasFeedBackActions: {this.getBaseDevice().hasFeedbackActions}");
-            if (!this.getBaseDevice().hasFeedbackActions)
+            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Establishing actions hasFeedBackActions: {this.getSettings().hasFeedbackActions}");
+            if (!this.getSettings().hasFeedbackActions)
             {
                 this.removeAction(this.caOn);
                 this.removeAction(this.caOff);
                 return;
             }
-            this.addSequenceAction(this.caOn, friendlyName(this.getBaseDevice().coverType, "UI - " + this.getOn().text), this.onFeedbackOn);
-            this.addSequenceAction(this.caOff, friendlyName(this.getBaseDevice().coverType, "UI - " + this.getOff().text), this.onFeedbackOff);
+            this.addSequenceAction(this.caOn, friendlyName(this.getSettings().coverType, "UI - " + this.getOn().text), this.onFeedbackOn);
+            this.addSequenceAction(this.caOff, friendlyName(this.getSettings().coverType, "UI - " + this.getOff().text), this.onFeedbackOff);
         }
 
         protected virtual void handleFeedback(bool state)

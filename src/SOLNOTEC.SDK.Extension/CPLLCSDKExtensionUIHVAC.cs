@@ -268,16 +268,16 @@ namespace SOLNOTEC.SDK.Extension
             this.setUICentigrade(this.getDevice().isCentigrade);
             if (this.getUICentigrade())
             {
-                this.setThermostat(new CPLLCSDKExtensionUIThermostat<double>(this.getOwner(), this.getDevice(), this.getBaseDevice(), this.getThermostatID()));
+                this.setThermostat(new CPLLCSDKExtensionUIThermostat<double>(this.getOwner(), this.getDevice(), this.getSettings(), this.getThermostatID()));
                 return;
             }
-            this.setThermostat(new CPLLCSDKExtensionUIThermostat<long>(this.getOwner(), this.getDevice(), this.getBaseDevice(), this.getThermostatID()));
+            this.setThermostat(new CPLLCSDKExtensionUIThermostat<long>(this.getOwner(), this.getDevice(), this.getSettings(), this.getThermostatID()));
         }
 
         private void handleScale()
         {
-            bool isDeviceCelsius = this.getBaseDevice().isCelsius(this.getOriginalDevice().isCentigrade);
-            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} tempScale: {this.getBaseDevice().tempScale}, isDeviceCelsius: {isDeviceCelsius}, uiScale: {this.getUICentigrade()}, device scale: {this.getDevice().isCentigrade}");
+            bool isDeviceCelsius = this.getSettings().isCelsius(this.getOriginalDevice().isCentigrade);
+            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} tempScale: {this.getSettings().tempScale}, isDeviceCelsius: {isDeviceCelsius}, uiScale: {this.getUICentigrade()}, device scale: {this.getDevice().isCentigrade}");
             if (isDeviceCelsius != this.getDevice().isCentigrade)
             {
                 this.setDevice(this.getDeviceScale(isDeviceCelsius));
@@ -307,7 +307,7 @@ namespace SOLNOTEC.SDK.Extension
 
         private void HandleSync(Action<double> method)
         {
-            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Handling sync, baseDevice isDevice: {this.getBaseDevice().isDevice}");
+            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Handling sync, baseDevice isDevice: {this.getSettings().isDevice}");
             double val = this.getUICentigrade() ? this.getThermostat().getDouble() : this.getThermostat().getLong();
             this.HandleIfDevice(() => method(val));
         }
@@ -316,7 +316,7 @@ namespace SOLNOTEC.SDK.Extension
         {
             try
             {
-                onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Handle Modes method, mode: {mode}, baseDevice isDevice? {this.getBaseDevice().isDevice}");
+                onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Handle Modes method, mode: {mode}, baseDevice isDevice? {this.getSettings().isDevice}");
                 this.getThermostat()?.setMode(mode, false);
                 this.getThermostat()?.updateUI(true, true);
                 this.HandleIfDevice(() => this.getDevice().sendModeCommand(mode));
@@ -332,7 +332,7 @@ namespace SOLNOTEC.SDK.Extension
         private void HandleIfDevice(Action doIt)
         {
             this.onButtonPressed?.Invoke();
-            if (this.getBaseDevice().isDevice)
+            if (this.getSettings().isDevice)
             {
                 doIt();
             }
@@ -340,8 +340,8 @@ namespace SOLNOTEC.SDK.Extension
 
         public override void establishAttributes()
         {
-            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Establish Attributes. Has UI: {this.getBaseDevice().hasUi}, resolve prompts: {this.getBaseDevice().promptTempScale}");
-            if (this.getBaseDevice().promptTempScale)
+            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} Establish Attributes. Has UI: {this.getSettings().hasUi}, resolve prompts: {this.getSettings().promptTempScale}");
+            if (this.getSettings().promptTempScale)
             {
                 this.getOwner().Configuration.addTempScale(false, null);
             }
@@ -358,10 +358,10 @@ namespace SOLNOTEC.SDK.Extension
 
         public override void retrieveAttributes()
         {
-            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} can be synced: {this.canSync()} resolve prompt: {this.getBaseDevice().promptTempScale}");
-            if (this.getBaseDevice().promptTempScale)
+            onConsole?.Invoke($"{this.Id} канvas:{this.getType()} can be synced: {this.canSync()} resolve prompt: {this.getSettings().promptTempScale}");
+            if (this.getSettings().promptTempScale)
             {
-                this.getBaseDevice().tempScale = this.getOwner().Configuration.getString("supported_temps");
+                this.getSettings().tempScale = this.getOwner().Configuration.getString("supported_temps");
             }
             this.handleScale();
             this.queryComponents();
