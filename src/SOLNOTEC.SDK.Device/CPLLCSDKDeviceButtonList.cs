@@ -92,7 +92,7 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         public void press(int index) => _list.press(index);
 
-        protected SOLNOTECListButtonsDevice deviceType() => device;
+        protected SOLNOTECListButtonsDevice getDevice() => device;
 
         protected ICPLLCOwner uiOwner() => owner;
 

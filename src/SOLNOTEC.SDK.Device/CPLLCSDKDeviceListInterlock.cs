@@ -31,7 +31,7 @@ namespace SOLNOTEC.SDK.Device
         /// <returns>CPLLCSDKExtensionUIListInterlock instance.</returns>
         protected override CPLLCSDKExtensionUIButtonList newList(string item, int number)
         {
-            onConsole?.Invoke(string.Format(MP.ListInterlockCreated, deviceType().Name, item, number));
+            onConsole?.Invoke(string.Format(MP.ListInterlockCreated, getDevice().Name, item, number));
             return new CPLLCSDKExtensionUIListInterlock(uiOwner(), deviceSettings().coverType, 100, item, number);
         }
 
@@ -52,7 +52,7 @@ namespace SOLNOTEC.SDK.Device
         /// <param name="mode">Mode identifier.</param>
         public void setMode(string mode)
         {
-            onConsole?.Invoke(MP.SetModeOnListInterlock + deviceType().Name + MP.ListInterlockModeColon + mode);
+            onConsole?.Invoke(MP.SetModeOnListInterlock + getDevice().Name + MP.ListInterlockModeColon + mode);
             (_list as CPLLCSDKExtensionUIListInterlock)?.setMode(mode);
         }
     }

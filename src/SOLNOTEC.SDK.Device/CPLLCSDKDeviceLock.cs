@@ -57,7 +57,7 @@ namespace SOLNOTEC.SDK.Device
 
         private void setOverride()
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: Timer Interval: {250}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: Timer Interval: {250}");
 
             _refreshOverride = true;
 
@@ -71,7 +71,7 @@ namespace SOLNOTEC.SDK.Device
 
         private void userEventUpdate(Boolean b)
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: isOn: {b}, _isOn: {isOn}, _refreshOverride: {refreshOverride}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: isOn: {b}, _isOn: {isOn}, _refreshOverride: {refreshOverride}");
 
             var isOverride = refreshOverride;
 
@@ -88,12 +88,12 @@ namespace SOLNOTEC.SDK.Device
 
             if (b == false) e = isOverride ? LockEventType.UnlockedRemotely : LockEventType.Unlocked;
 
-            ((SOLNOTECProperty<LockEvent>)owner.Properties[LX.propertyNameLockEvent]).Value = new LockEvent(e, null);
+            ((SOLNOTECProperty<LockEvent>)owner.Properties[LockStrings.propertyNameLockEvent]).Value = new LockEvent(e, null);
         }
 
         private Boolean isDoorbellEnabled()
         {
-            return owner.isLicensed && ((SOLNOTECProperty<Boolean>)owner.Properties[LX.propertyNameDoorbell]).Value;
+            return owner.isLicensed && ((SOLNOTECProperty<Boolean>)owner.Properties[LockStrings.propertyNameDoorbell]).Value;
         }
 
         private static DriverEntityValueRange getDriverEntityValueRange(SOLNOTECRange r)
@@ -108,27 +108,27 @@ namespace SOLNOTEC.SDK.Device
 
         private void updateRangeIntegers()
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: autoLockEnabled: {device.autoLockEnabled}, autoLockDelay: {device.autoLockDelay.value}, privacyModeEnabled: {device.privacyModeEnabled}, wrongPinCodeLimit: {device.wrongPinCodeLimit.value}, volume: {device.volume.value}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: autoLockEnabled: {device.autoLockEnabled}, autoLockDelay: {device.autoLockDelay.value}, privacyModeEnabled: {device.privacyModeEnabled}, wrongPinCodeLimit: {device.wrongPinCodeLimit.value}, volume: {device.volume.value}");
 
             if (device.hasAutoLock)
             {
-                ((SOLNOTECProperty<Boolean>)owner.Properties[LX.propertyAutoLockEnable]).Value = device.autoLockEnabled;
-                ((SOLNOTECProperty<Int64>)owner.Properties[LX.propertyAutoLockDelayValue]).Value = (Int64)device.autoLockDelay.value;
+                ((SOLNOTECProperty<Boolean>)owner.Properties[LockStrings.propertyAutoLockEnable]).Value = device.autoLockEnabled;
+                ((SOLNOTECProperty<Int64>)owner.Properties[LockStrings.propertyAutoLockDelayValue]).Value = (Int64)device.autoLockDelay.value;
             }
 
             if (device.hasPrivacyMode)
             {
-                ((SOLNOTECProperty<Boolean>)owner.Properties[LX.propertyPrivacyModeEnable]).Value = device.privacyModeEnabled;
+                ((SOLNOTECProperty<Boolean>)owner.Properties[LockStrings.propertyPrivacyModeEnable]).Value = device.privacyModeEnabled;
             }
 
             if (device.hasPinCodes)
             {
-                ((SOLNOTECProperty<Int64>)owner.Properties[LX.propertyWrongPinCodeDelayValue]).Value = (Int64)device.wrongPinCodeLimit.value;
+                ((SOLNOTECProperty<Int64>)owner.Properties[LockStrings.propertyWrongPinCodeDelayValue]).Value = (Int64)device.wrongPinCodeLimit.value;
             }
 
             if (device.hasVolume)
             {
-                ((SOLNOTECProperty<Int64>)owner.Properties[LX.propertyVolumeValue]).Value = (Int64)device.volume.value;
+                ((SOLNOTECProperty<Int64>)owner.Properties[LockStrings.propertyVolumeValue]).Value = (Int64)device.volume.value;
             }
         }
 
@@ -139,7 +139,7 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         public void Link()
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: Testing: {settings.isTesting}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: Testing: {settings.isTesting}");
 
             try
             {
@@ -158,7 +158,7 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         public void licenseStateChanged(Boolean state)
         {
-            ((SOLNOTECProperty<Boolean>)owner.Properties[LX.propertyNameDoorbell]).Value = state;
+            ((SOLNOTECProperty<Boolean>)owner.Properties[LockStrings.propertyNameDoorbell]).Value = state;
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace SOLNOTEC.SDK.Device
         {
             try
             {
-                onConsole?.Invoke($"{LX.functionName}: {device.Name}: Testing: {owner.isTesting}, device.Model: {device.Model}, device.ID: {device.ID}, owner: {owner}");
+                onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: Testing: {owner.isTesting}, device.Model: {device.Model}, device.ID: {device.ID}, owner: {owner}");
 
                 owner.beginExtension(false, false);
 
@@ -196,39 +196,39 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         public void establishProperties()
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: owner: {owner}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: owner: {owner}");
 
             //! - Define Properties
 
-            owner.Properties[LX.propertyNameDoorbell] = new SOLNOTECProperty<Boolean>(owner, LX.propertyNameDoorbell)
+            owner.Properties[LockStrings.propertyNameDoorbell] = new SOLNOTECProperty<Boolean>(owner, LockStrings.propertyNameDoorbell)
             {
                 Value = true
             };
 
-            owner.Properties[LX.propertyNameOverride] = new SOLNOTECProperty<Boolean>(owner, LX.propertyNameOverride)
+            owner.Properties[LockStrings.propertyNameOverride] = new SOLNOTECProperty<Boolean>(owner, LockStrings.propertyNameOverride)
             {
                 Value = true
             };
 
-            owner.Properties[LX.propertyLockState] = new SOLNOTECProperty<LockState?>(owner, LX.propertyLockState);
+            owner.Properties[LockStrings.propertyLockState] = new SOLNOTECProperty<LockState?>(owner, LockStrings.propertyLockState);
 
             
             if (device.hasAutoLock)
             {
-                owner.Properties[LX.propertyAutoLockEnable] = new SOLNOTECProperty<Boolean>(owner, LX.propertyAutoLockEnable);
+                owner.Properties[LockStrings.propertyAutoLockEnable] = new SOLNOTECProperty<Boolean>(owner, LockStrings.propertyAutoLockEnable);
             }
 
             if (device.hasPrivacyMode)
             {
-                owner.Properties[LX.propertyPrivacyModeEnable] = new SOLNOTECProperty<Boolean>(owner, LX.propertyPrivacyModeEnable);
+                owner.Properties[LockStrings.propertyPrivacyModeEnable] = new SOLNOTECProperty<Boolean>(owner, LockStrings.propertyPrivacyModeEnable);
             }
 
             
             if (device.hasTracking)
             {
-                owner.Properties[LX.propertyNameLockEvent] = new SOLNOTECProperty<LockEvent>(owner, LX.propertyNameLockEvent);
+                owner.Properties[LockStrings.propertyNameLockEvent] = new SOLNOTECProperty<LockEvent>(owner, LockStrings.propertyNameLockEvent);
 
-                owner.Properties[LX.propertyLockEventTypes] = new SOLNOTECProperty<ICollection<LockEventType>>(owner, LX.propertyLockEventTypes)
+                owner.Properties[LockStrings.propertyLockEventTypes] = new SOLNOTECProperty<ICollection<LockEventType>>(owner, LockStrings.propertyLockEventTypes)
                 {
                      Value = new List<LockEventType>() { LockEventType.Locked, LockEventType.LockedRemotely, LockEventType.Unlocked, LockEventType.UnlockedRemotely }
                 };
@@ -237,28 +237,28 @@ namespace SOLNOTEC.SDK.Device
             
             if (device.hasAutoLock)
             {
-                owner.Properties[LX.propertyAutoLockDelay] = new SOLNOTECProperty<DriverEntityValueRange>(owner, LX.propertyAutoLockDelay);
-                ((SOLNOTECProperty<DriverEntityValueRange>)owner.Properties[LX.propertyAutoLockDelay]).Value = getDriverEntityValueRange(device.autoLockDelay);
-                owner.Properties[LX.propertyAutoLockDelayValue] = new SOLNOTECProperty<Int64>(owner, LX.propertyAutoLockDelayValue, LX.propertyAutoLockDelay);
+                owner.Properties[LockStrings.propertyAutoLockDelay] = new SOLNOTECProperty<DriverEntityValueRange>(owner, LockStrings.propertyAutoLockDelay);
+                ((SOLNOTECProperty<DriverEntityValueRange>)owner.Properties[LockStrings.propertyAutoLockDelay]).Value = getDriverEntityValueRange(device.autoLockDelay);
+                owner.Properties[LockStrings.propertyAutoLockDelayValue] = new SOLNOTECProperty<Int64>(owner, LockStrings.propertyAutoLockDelayValue, LockStrings.propertyAutoLockDelay);
             }
 
             if (device.hasPinCodes)
             {
-                owner.Properties[LX.propertyManagePinCodes] = new SOLNOTECProperty<Boolean>(owner, LX.propertyManagePinCodes)
+                owner.Properties[LockStrings.propertyManagePinCodes] = new SOLNOTECProperty<Boolean>(owner, LockStrings.propertyManagePinCodes)
                 {
                      Value = false
                 };
 
-                owner.Properties[LX.propertyWrongPinCodeLimit] = new SOLNOTECProperty<DriverEntityValueRange>(owner, LX.propertyWrongPinCodeLimit);
-                ((SOLNOTECProperty<DriverEntityValueRange>)owner.Properties[LX.propertyWrongPinCodeLimit]).Value = getDriverEntityValueRange(device.wrongPinCodeLimit);
-                owner.Properties[LX.propertyWrongPinCodeDelayValue] = new SOLNOTECProperty<Int64>(owner, LX.propertyWrongPinCodeDelayValue, LX.propertyWrongPinCodeLimit);
+                owner.Properties[LockStrings.propertyWrongPinCodeLimit] = new SOLNOTECProperty<DriverEntityValueRange>(owner, LockStrings.propertyWrongPinCodeLimit);
+                ((SOLNOTECProperty<DriverEntityValueRange>)owner.Properties[LockStrings.propertyWrongPinCodeLimit]).Value = getDriverEntityValueRange(device.wrongPinCodeLimit);
+                owner.Properties[LockStrings.propertyWrongPinCodeDelayValue] = new SOLNOTECProperty<Int64>(owner, LockStrings.propertyWrongPinCodeDelayValue, LockStrings.propertyWrongPinCodeLimit);
             }
 
             if (device.hasVolume)
             {
-                owner.Properties[LX.propertyVolume] = new SOLNOTECProperty<DriverEntityValueRange>(owner, LX.propertyVolume);
-                ((SOLNOTECProperty<DriverEntityValueRange>)owner.Properties[LX.propertyVolume]).Value = getDriverEntityValueRange(device.volume);
-                owner.Properties[LX.propertyVolumeValue] = new SOLNOTECProperty<Int64>(owner, LX.propertyVolumeValue, LX.propertyVolume);
+                owner.Properties[LockStrings.propertyVolume] = new SOLNOTECProperty<DriverEntityValueRange>(owner, LockStrings.propertyVolume);
+                ((SOLNOTECProperty<DriverEntityValueRange>)owner.Properties[LockStrings.propertyVolume]).Value = getDriverEntityValueRange(device.volume);
+                owner.Properties[LockStrings.propertyVolumeValue] = new SOLNOTECProperty<Int64>(owner, LockStrings.propertyVolumeValue, LockStrings.propertyVolume);
             }
         }
 
@@ -268,26 +268,26 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         public void establishActions()
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: owner: {owner}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: owner: {owner}");
 
             //! - Define Actions
 
-            if (owner.Actions.ContainsKey(LX.actionNameLock))
+            if (owner.Actions.ContainsKey(LockStrings.actionNameLock))
                 return;
             
-            owner.Actions[LX.actionNameLock] = new SOLNOTECAction(owner, LX.actionNameLock);
+            owner.Actions[LockStrings.actionNameLock] = new SOLNOTECAction(owner, LockStrings.actionNameLock);
 
-            owner.Actions[LX.actionNameLock].onConsole += _onConsole;
-            owner.Actions[LX.actionNameLock].onException += onException;
+            owner.Actions[LockStrings.actionNameLock].onConsole += _onConsole;
+            owner.Actions[LockStrings.actionNameLock].onException += onException;
 
-            owner.Actions[LX.actionNameLock].AddReturn<LockErrorCode>();
+            owner.Actions[LockStrings.actionNameLock].AddReturn<LockErrorCode>();
 
-            owner.Actions[LX.actionNameLock].Create();
-            owner.Actions[LX.actionNameLock].onExecuted += (name, d) =>
+            owner.Actions[LockStrings.actionNameLock].Create();
+            owner.Actions[LockStrings.actionNameLock].onExecuted += (name, d) =>
             {
                 onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: lock");
 
-                owner.Actions[LX.actionNameLock].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
+                owner.Actions[LockStrings.actionNameLock].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
 
                 if (!isDoorbellEnabled()) return;
                 
@@ -296,19 +296,19 @@ namespace SOLNOTEC.SDK.Device
                 setOverride();
             };
 
-            owner.Actions[LX.actionNameUnlock] = new SOLNOTECAction(owner, LX.actionNameUnlock);
+            owner.Actions[LockStrings.actionNameUnlock] = new SOLNOTECAction(owner, LockStrings.actionNameUnlock);
 
-            owner.Actions[LX.actionNameUnlock].onConsole += _onConsole;
-            owner.Actions[LX.actionNameUnlock].onException += onException;
+            owner.Actions[LockStrings.actionNameUnlock].onConsole += _onConsole;
+            owner.Actions[LockStrings.actionNameUnlock].onException += onException;
 
-            owner.Actions[LX.actionNameUnlock].AddReturn<LockErrorCode>();
+            owner.Actions[LockStrings.actionNameUnlock].AddReturn<LockErrorCode>();
 
-            owner.Actions[LX.actionNameUnlock].Create();
-            owner.Actions[LX.actionNameUnlock].onExecuted += (name, d) =>
+            owner.Actions[LockStrings.actionNameUnlock].Create();
+            owner.Actions[LockStrings.actionNameUnlock].onExecuted += (name, d) =>
             {
                 onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: unlock");
 
-                owner.Actions[LX.actionNameUnlock].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
+                owner.Actions[LockStrings.actionNameUnlock].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
 
                 if (!isDoorbellEnabled()) return;
 
@@ -319,20 +319,20 @@ namespace SOLNOTEC.SDK.Device
 
             if (device.hasAutoLock)
             {
-                owner.Actions[LX.actionSetAutoLockEnable] = new SOLNOTECAction(owner, LX.actionSetAutoLockEnable);
+                owner.Actions[LockStrings.actionSetAutoLockEnable] = new SOLNOTECAction(owner, LockStrings.actionSetAutoLockEnable);
 
-                owner.Actions[LX.actionSetAutoLockEnable].AddParameter<Boolean>(LX.parameterName);
+                owner.Actions[LockStrings.actionSetAutoLockEnable].AddParameter<Boolean>(LockStrings.parameterName);
 
-                owner.Actions[LX.actionSetAutoLockEnable].AddReturn<LockErrorCode>();
+                owner.Actions[LockStrings.actionSetAutoLockEnable].AddReturn<LockErrorCode>();
 
-                owner.Actions[LX.actionSetAutoLockEnable].Create();
-                owner.Actions[LX.actionSetAutoLockEnable].onExecuted += (name, d) =>
+                owner.Actions[LockStrings.actionSetAutoLockEnable].Create();
+                owner.Actions[LockStrings.actionSetAutoLockEnable].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setAutoLockEnable");
 
-                    var v = SOLNOTECAction.getBool(d, LX.parameterName);
+                    var v = SOLNOTECAction.getBool(d, LockStrings.parameterName);
 
-                    owner.Actions[LX.actionSetAutoLockEnable].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
+                    owner.Actions[LockStrings.actionSetAutoLockEnable].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
 
                     if (!isDoorbellEnabled()) return;
 
@@ -342,20 +342,20 @@ namespace SOLNOTEC.SDK.Device
                 };
 
 
-                owner.Actions[LX.actionSetAutoLockDelayValue] = new SOLNOTECAction(owner, LX.actionSetAutoLockDelayValue);
+                owner.Actions[LockStrings.actionSetAutoLockDelayValue] = new SOLNOTECAction(owner, LockStrings.actionSetAutoLockDelayValue);
 
-                owner.Actions[LX.actionSetAutoLockDelayValue].AddParameter<Int64>(LX.valueParameterName, LX.propertyAutoLockDelay, null, null, false, false, LX.autoLockDelayUnits);
+                owner.Actions[LockStrings.actionSetAutoLockDelayValue].AddParameter<Int64>(LockStrings.valueParameterName, LockStrings.propertyAutoLockDelay, null, null, false, false, LockStrings.autoLockDelayUnits);
 
-                owner.Actions[LX.actionSetAutoLockDelayValue].AddReturn<LockErrorCode>();
+                owner.Actions[LockStrings.actionSetAutoLockDelayValue].AddReturn<LockErrorCode>();
 
-                owner.Actions[LX.actionSetAutoLockDelayValue].Create();
-                owner.Actions[LX.actionSetAutoLockDelayValue].onExecuted += (name, d) =>
+                owner.Actions[LockStrings.actionSetAutoLockDelayValue].Create();
+                owner.Actions[LockStrings.actionSetAutoLockDelayValue].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setAutoDelay");
 
-                    var v = valueFromRange(SOLNOTECAction.getLong(d, LX.valueParameterName), device.autoLockDelay);
+                    var v = valueFromRange(SOLNOTECAction.getLong(d, LockStrings.valueParameterName), device.autoLockDelay);
 
-                    owner.Actions[LX.actionSetAutoLockDelayValue].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
+                    owner.Actions[LockStrings.actionSetAutoLockDelayValue].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
 
                     if (!isDoorbellEnabled()) return;
 
@@ -367,20 +367,20 @@ namespace SOLNOTEC.SDK.Device
 
             if (device.hasPrivacyMode)
             {
-                owner.Actions[LX.actionSetPrivacyModeEnable] = new SOLNOTECAction(owner, LX.actionSetPrivacyModeEnable);
+                owner.Actions[LockStrings.actionSetPrivacyModeEnable] = new SOLNOTECAction(owner, LockStrings.actionSetPrivacyModeEnable);
 
-                owner.Actions[LX.actionSetPrivacyModeEnable].AddParameter<Boolean>(LX.parameterName);
+                owner.Actions[LockStrings.actionSetPrivacyModeEnable].AddParameter<Boolean>(LockStrings.parameterName);
 
-                owner.Actions[LX.actionSetPrivacyModeEnable].AddReturn<LockErrorCode>();
+                owner.Actions[LockStrings.actionSetPrivacyModeEnable].AddReturn<LockErrorCode>();
 
-                owner.Actions[LX.actionSetPrivacyModeEnable].Create();
-                owner.Actions[LX.actionSetPrivacyModeEnable].onExecuted += (name, d) =>
+                owner.Actions[LockStrings.actionSetPrivacyModeEnable].Create();
+                owner.Actions[LockStrings.actionSetPrivacyModeEnable].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setPrivacyModeEnable");
 
-                    var v = SOLNOTECAction.getBool(d, LX.parameterName);
+                    var v = SOLNOTECAction.getBool(d, LockStrings.parameterName);
 
-                    owner.Actions[LX.actionSetPrivacyModeEnable].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
+                    owner.Actions[LockStrings.actionSetPrivacyModeEnable].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
 
                     if (!isDoorbellEnabled()) return;
 
@@ -392,20 +392,20 @@ namespace SOLNOTEC.SDK.Device
 
             if (device.hasPinCodes)
             {
-                owner.Actions[LX.actionSetWrongPinCodeLimitValue] = new SOLNOTECAction(owner, LX.actionSetWrongPinCodeLimitValue);
+                owner.Actions[LockStrings.actionSetWrongPinCodeLimitValue] = new SOLNOTECAction(owner, LockStrings.actionSetWrongPinCodeLimitValue);
 
-                owner.Actions[LX.actionSetWrongPinCodeLimitValue].AddParameter<Int64>(LX.pinCountParameterName, LX.propertyWrongPinCodeLimit);
+                owner.Actions[LockStrings.actionSetWrongPinCodeLimitValue].AddParameter<Int64>(LockStrings.pinCountParameterName, LockStrings.propertyWrongPinCodeLimit);
 
-                owner.Actions[LX.actionSetWrongPinCodeLimitValue].AddReturn<LockErrorCode>();
+                owner.Actions[LockStrings.actionSetWrongPinCodeLimitValue].AddReturn<LockErrorCode>();
 
-                owner.Actions[LX.actionSetWrongPinCodeLimitValue].Create();
-                owner.Actions[LX.actionSetWrongPinCodeLimitValue].onExecuted += (name, d) =>
+                owner.Actions[LockStrings.actionSetWrongPinCodeLimitValue].Create();
+                owner.Actions[LockStrings.actionSetWrongPinCodeLimitValue].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setPinCodeLockout");
 
-                    var v = valueFromRange(SOLNOTECAction.getLong(d, LX.pinCountParameterName), device.wrongPinCodeLimit);
+                    var v = valueFromRange(SOLNOTECAction.getLong(d, LockStrings.pinCountParameterName), device.wrongPinCodeLimit);
 
-                    owner.Actions[LX.actionSetWrongPinCodeLimitValue].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
+                    owner.Actions[LockStrings.actionSetWrongPinCodeLimitValue].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
 
                     if (!isDoorbellEnabled()) return;
 
@@ -417,20 +417,20 @@ namespace SOLNOTEC.SDK.Device
             
             if (device.hasVolume)
             {
-                owner.Actions[LX.actionSetVolumeValue] = new SOLNOTECAction(owner, LX.actionSetVolumeValue);
+                owner.Actions[LockStrings.actionSetVolumeValue] = new SOLNOTECAction(owner, LockStrings.actionSetVolumeValue);
 
-                owner.Actions[LX.actionSetVolumeValue].AddParameter<Int64>(LX.volumeParameterName, LX.propertyVolume);
+                owner.Actions[LockStrings.actionSetVolumeValue].AddParameter<Int64>(LockStrings.volumeParameterName, LockStrings.propertyVolume);
 
-                owner.Actions[LX.actionSetVolumeValue].AddReturn<LockErrorCode>();
+                owner.Actions[LockStrings.actionSetVolumeValue].AddReturn<LockErrorCode>();
 
-                owner.Actions[LX.actionSetVolumeValue].Create();
-                owner.Actions[LX.actionSetVolumeValue].onExecuted += (name, d) =>
+                owner.Actions[LockStrings.actionSetVolumeValue].Create();
+                owner.Actions[LockStrings.actionSetVolumeValue].onExecuted += (name, d) =>
                 {
                     onConsole?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: setVolume");
 
-                    var v = valueFromRange(SOLNOTECAction.getLong(d, LX.volumeParameterName), device.volume);
+                    var v = valueFromRange(SOLNOTECAction.getLong(d, LockStrings.volumeParameterName), device.volume);
 
-                    owner.Actions[LX.actionSetVolumeValue].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
+                    owner.Actions[LockStrings.actionSetVolumeValue].returnedValue = isDoorbellEnabled() ? LockErrorCode.Success : LockErrorCode.Failure;
 
                     if (!isDoorbellEnabled()) return;
 
@@ -443,13 +443,13 @@ namespace SOLNOTEC.SDK.Device
 
         private void isOnAction(Boolean b)
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: device.isOn: {device.isOn}, device.isMoving: {device.isMoving}, data: {b}, owner.isLicensed: {owner.isLicensed}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: device.isOn: {device.isOn}, device.isMoving: {device.isMoving}, data: {b}, owner.isLicensed: {owner.isLicensed}");
 
             device.isOn = b;
 
-            ((SOLNOTECProperty<LockState?>)owner.Properties[LX.propertyLockState]).Value = device.isOn ? LockState.Locked : LockState.Unlocked;
+            ((SOLNOTECProperty<LockState?>)owner.Properties[LockStrings.propertyLockState]).Value = device.isOn ? LockState.Locked : LockState.Unlocked;
 
-            onConsole?.Invoke($"Set device onOff callback in setOn() to {device.isOn}, {((SOLNOTECProperty<LockState?>)(owner.Properties[LX.propertyLockState])).Value}");
+            onConsole?.Invoke($"Set device onOff callback in setOn() to {device.isOn}, {((SOLNOTECProperty<LockState?>)(owner.Properties[LockStrings.propertyLockState])).Value}");
         }
 
 
@@ -458,22 +458,22 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         public void establishEvents()
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: owner: {owner}, Device Users: {device.users.Count}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: owner: {owner}, Device Users: {device.users.Count}");
 
             //! - Define Events
 
             if (device.hasDoorbell)
             {
-                SOLNOTECEvent.Remove(owner, LX.eventNameDoorbell);
+                SOLNOTECEvent.Remove(owner, LockStrings.eventNameDoorbell);
 
-                owner.Events[LX.eventNameDoorbell] = new SOLNOTECEvent(owner, LX.eventNameDoorbell, "Request to Exit", repeatable: true);
+                owner.Events[LockStrings.eventNameDoorbell] = new SOLNOTECEvent(owner, LockStrings.eventNameDoorbell, "Request to Exit", repeatable: true);
             }
 
             if (device.hasOverride)
             {
-                SOLNOTECEvent.Remove(owner, LX.eventNameOverride);
+                SOLNOTECEvent.Remove(owner, LockStrings.eventNameOverride);
 
-                owner.Events[LX.eventNameOverride] = new SOLNOTECEvent(owner, LX.eventNameOverride, LX.overrideEventName, repeatable: true);
+                owner.Events[LockStrings.eventNameOverride] = new SOLNOTECEvent(owner, LockStrings.eventNameOverride, LockStrings.overrideEventName, repeatable: true);
             }
 
             foreach (var c in device.users)
@@ -505,7 +505,7 @@ namespace SOLNOTEC.SDK.Device
         {
             try
             {
-                onConsole?.Invoke($"{LX.functionName}: {device.Name}: device.isOn: {device.isOn}");
+                onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: device.isOn: {device.isOn}");
             }
             catch (Exception e) { onException?.Invoke($"CPLLCSDKDeviceLock: {device.Name}: Exception during Update", e); }
         }
@@ -515,34 +515,34 @@ namespace SOLNOTEC.SDK.Device
         /// </summary>
         public void Update()
         {
-            onConsole?.Invoke($"{LX.functionName}: {device.Name}: Updating {device.Name}: owner.isLicensed: {owner.isLicensed}, device.isOn: {device.isOn}, device.isMoving: {device.isMoving}, device.isAvailable: {device.isAvailable}, device.isJammed: {device.isJammed}");
+            onConsole?.Invoke($"{LockStrings.functionName}: {device.Name}: Updating {device.Name}: owner.isLicensed: {owner.isLicensed}, device.isOn: {device.isOn}, device.isMoving: {device.isMoving}, device.isAvailable: {device.isAvailable}, device.isJammed: {device.isJammed}");
 
             if (!owner.isLicensed) return;
 
             try
             {
-                ((SOLNOTECProperty<Boolean>)(owner.Properties[LX.propertyNameDoorbell])).Value = device.isAvailable;
+                ((SOLNOTECProperty<Boolean>)(owner.Properties[LockStrings.propertyNameDoorbell])).Value = device.isAvailable;
 
                 if (!device.isAvailable) return;
 
                 updateRangeIntegers();
 
-                if (device.isJammed) ((SOLNOTECProperty<LockState?>)owner.Properties[LX.propertyLockState]).Value = LockState.Jammed;
+                if (device.isJammed) ((SOLNOTECProperty<LockState?>)owner.Properties[LockStrings.propertyLockState]).Value = LockState.Jammed;
                 else if (device.isMoving)
                 {
                     if (device.isOn)
-                        ((SOLNOTECProperty<LockState?>)owner.Properties[LX.propertyLockState]).Value = LockState.Locking;
+                        ((SOLNOTECProperty<LockState?>)owner.Properties[LockStrings.propertyLockState]).Value = LockState.Locking;
                     else
-                        ((SOLNOTECProperty<LockState?>)owner.Properties[LX.propertyLockState]).Value = LockState.Unlocking;
+                        ((SOLNOTECProperty<LockState?>)owner.Properties[LockStrings.propertyLockState]).Value = LockState.Unlocking;
                 }
                 else if (device.isOn)
                 {
-                    ((SOLNOTECProperty<LockState?>)owner.Properties[LX.propertyLockState]).Value = LockState.Locked;
+                    ((SOLNOTECProperty<LockState?>)owner.Properties[LockStrings.propertyLockState]).Value = LockState.Locked;
                     userEventUpdate(true);
                 }
                 else
                 {
-                    ((SOLNOTECProperty<LockState?>)owner.Properties[LX.propertyLockState]).Value = LockState.Unlocked;
+                    ((SOLNOTECProperty<LockState?>)owner.Properties[LockStrings.propertyLockState]).Value = LockState.Unlocked;
                     userEventUpdate(false);
                 }
             }

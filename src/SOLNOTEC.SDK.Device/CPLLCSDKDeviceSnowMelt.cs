@@ -192,7 +192,7 @@ namespace SOLNOTEC.SDK.Device
                 UIEnableDisable?.establishAttributes();
 
                 if (SOLNOTECSnowMeltDevice.hasMeltGroup)
-                    SOLNOTECOwner.Configuration.addNumber(ioMeltGroup, AtributeNames.MeltGroup, AtributeNames.MeltGroup, (int)SOLNOTECSnowMeltDevice.meltGroup.value, (int)SOLNOTECSnowMeltDevice.meltGroup.min, (int)SOLNOTECSnowMeltDevice.meltGroup.max, false, false);
+                    SOLNOTECOwner.Configuration.addNumber(ioMeltGroup, AttributeNames.MeltGroup, AttributeNames.MeltGroup, (int)SOLNOTECSnowMeltDevice.meltGroup.value, (int)SOLNOTECSnowMeltDevice.meltGroup.min, (int)SOLNOTECSnowMeltDevice.meltGroup.max, false, false);
 
                 addAttributes?.Invoke();
 

@@ -4,7 +4,7 @@ namespace SOLNOTEC.SDK.Device
     // The standard UI property names (p_status*) and the licence flag (LicenseState) are the same in every table.
 
     // Lock (CPLLCSDKDeviceLock).
-    public static class LX
+    public static class LockStrings
     {
         public const string functionName = "CPLLCSDKDeviceLock";
         public const string propertyNameDoorbell = "LicenseState";
@@ -177,7 +177,7 @@ namespace SOLNOTEC.SDK.Device
         public const string le_UpdateUI = "[SnowMelt] updateUI error: ";
     }
 
-    public static class AtributeNames
+    public static class AttributeNames
     {
         public const string MeltGroup = "Melt Group";
     }
