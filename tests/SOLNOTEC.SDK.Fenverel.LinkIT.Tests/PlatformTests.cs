@@ -17,7 +17,7 @@ using C = SOLNOTEC.Devices.FenverelCommand;
 
 namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
 {
-    // Issue 6: Platform driven as example/Program.cs drives it; a link sends 24 packets paced 250 ms.
+    // Platform driven as example/Program.cs drives it; a link sends 24 packets paced 250 ms.
     [Collection("SOLNOTECFile.Root")]
     public class PlatformTests : TempRoot
     {

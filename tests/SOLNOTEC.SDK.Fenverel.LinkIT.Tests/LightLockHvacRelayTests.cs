@@ -17,9 +17,9 @@ using static Crestron.DeviceDrivers.SDK.EntityModel.DataDrivenConfigurationContr
 
 namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
 {
-    /// <summary>Issue 8: light, lock, HVAC and its overview, relay list, each paired by a platform that hands in its own device model.</summary>
+    /// <summary>Light, lock, HVAC and its overview, relay list, each paired by a platform that hands in its own device model.</summary>
     [Collection("SOLNOTECFile.Root")]
-    public class FamilyPart2Tests : TempRoot
+    public class LightLockHvacRelayTests : TempRoot
     {
         sealed class Host : CPLLCSDKPlatform
         {
@@ -43,7 +43,7 @@ namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests
         static readonly List<string> calls = new List<string>();
         readonly List<string> events = new List<string>();
 
-        public FamilyPart2Tests() { calls.Clear(); }
+        public LightLockHvacRelayTests() { calls.Clear(); }
 
         static void log(string s) { lock (calls) calls.Add(s); }
 

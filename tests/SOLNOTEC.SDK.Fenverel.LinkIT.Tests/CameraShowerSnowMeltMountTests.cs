@@ -13,21 +13,21 @@ using Xunit;
 
 namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests;
 
-/// <summary>Camera, shower, snow melt and mount adapters run by a caller's owner (Part3Owner); polling, scheduler, fill-ins.</summary>
+/// <summary>Camera, shower, snow melt and mount adapters run by a caller's owner (SubDeviceOwner); polling, scheduler, fill-ins.</summary>
 [Collection("SOLNOTECFile.Root")]
-public class FamilyPart3Tests : TempRoot
+public class CameraShowerSnowMeltMountTests : TempRoot
 {
-    static string[] seen() => Part3Calls.seen();
+    static string[] seen() => ModelCalls.seen();
     static void wait(Func<bool> done, int ms = 5000) { for (int i = 0; i < ms / 20 && !done(); i++) Thread.Sleep(20); }
     static SOLNOTECRange range(double min, double max, double value) => new SOLNOTECRange { min = min, max = max, step = 1, value = value };
     static Dictionary<string, DriverEntityValue?> config(string key, long value) => new Dictionary<string, DriverEntityValue?> { { key, new DriverEntityValue(value) } };
 
-    Part3Owner start(SOLNOTECBaseDevice model, Func<Part3Owner, ICPLLCDevice> create, string key = "-", long value = 0) => Part3Owner.start(root, model, create, config(key, value));
+    SubDeviceOwner start(SOLNOTECBaseDevice model, Func<SubDeviceOwner, ICPLLCDevice> create, string key = "-", long value = 0) => SubDeviceOwner.start(root, model, create, config(key, value));
 
-    static void unlicensed(Part3Owner o, params string[] commands)
+    static void unlicensed(SubDeviceOwner o, params string[] commands)
     {
         o.isLicensed = false;
-        Part3Calls.clear();
+        ModelCalls.clear();
         foreach (string c in commands) o.run(c, ("value", 50L), ("Command", "moveDirection"));
         Assert.Empty(seen());
     }
@@ -35,10 +35,10 @@ public class FamilyPart3Tests : TempRoot
     [Fact]
     public void Camera_actions_reach_the_model_values_publish_types_convert_and_it_polls()
     {
-        var cam = new Part3Camera { hasPanTilt = true, hasDiagonal = true, hasOrientation = true, hasZoomLevel = true, hasFocusLevel = true, hasBrightness = true,
+        var cam = new RecordingCamera { hasPanTilt = true, hasDiagonal = true, hasOrientation = true, hasZoomLevel = true, hasFocusLevel = true, hasBrightness = true,
             hasPrivacy = true, hasPower = true, presets = 4, hasPresetSave = true, hasPolling = true, pollingMin = 1 };
         cam.streams.Add(new SOLNOTECCameraStream { id = "s1", url = "rtsp://cam/1", width = 1920, height = 1080, bitrate = 4000, audioEncoding = "aac" });
-        Part3Owner o = start(cam, x => new CPLLCSDKDeviceCamera(x, cam), fieldKeys.ff_pollingSeconds, 1);
+        SubDeviceOwner o = start(cam, x => new CPLLCSDKDeviceCamera(x, cam), fieldKeys.ff_pollingSeconds, 1);
         o.run("moveLeft", ("Command", "moveDirection"), ("speed", 0.3));
         o.run("moveLeft", ("Command", "moveStop"));
         o.run("moveUpRight", ("Command", "step"), ("panSpeed", 0.2), ("tiltSpeed", 0.4));
@@ -81,8 +81,8 @@ public class FamilyPart3Tests : TempRoot
     [Fact]
     public void Shower_start_stop_presets_target_in_the_shown_scale_and_mode_events()
     {
-        var sh = new Part3Shower { useFahrenheit = false, currentTemp = 37.5, mode = SOLNOTECShowerMode.ready, targetTemp = range(30, 45, 38), presets = { "Morning", "Evening" } };
-        Part3Owner o = start(sh, x => { x.Settings.tempScale = "fahrenheit"; x.Settings.hasEnableDisable = true; return new CPLLCSDKDeviceShower(x, sh); });
+        var sh = new RecordingShower { useFahrenheit = false, currentTemp = 37.5, mode = SOLNOTECShowerMode.ready, targetTemp = range(30, 45, 38), presets = { "Morning", "Evening" } };
+        SubDeviceOwner o = start(sh, x => { x.Settings.tempScale = "fahrenheit"; x.Settings.hasEnableDisable = true; return new CPLLCSDKDeviceShower(x, sh); });
         Assert.Equal(("eventready", "Ready", 100L, 100L, "Morning", false),
             (o.events.Last(), o["txtinformation30.line0"], o["rgtemperature60.value"], o["slTargetTemperature50.value"], o["btn100.label"], o["btn102.visible"]));
         foreach (string c in new[] { "btn40.press", "btn41.press", "btn101.press" }) o.run(c);
@@ -100,8 +100,8 @@ public class FamilyPart3Tests : TempRoot
     [Fact]
     public void Snow_melt_group_start_stop_status_text_and_started_stopped_event()
     {
-        var m = new Part3SnowMelt { hasMeltGroup = true, hasSlabTemp = true, slabTemp = 28, hasOutdoorTemp = true, outdoorTemp = 20, mode = SOLNOTECSnowMeltMode.idle };
-        Part3Owner o = start(m, x => new CPLLCSDKDeviceSnowMelt(x, m), CPLLCSDKDeviceSnowMelt.ioMeltGroup, 5);
+        var m = new RecordingSnowMelt { hasMeltGroup = true, hasSlabTemp = true, slabTemp = 28, hasOutdoorTemp = true, outdoorTemp = 20, mode = SOLNOTECSnowMeltMode.idle };
+        SubDeviceOwner o = start(m, x => new CPLLCSDKDeviceSnowMelt(x, m), CPLLCSDKDeviceSnowMelt.ioMeltGroup, 5);
         Assert.Equal(("Ready", "Slab 28°F", "Outdoor 20°F"), (o["txtReady30.line0"], o["txtReady30.line1"], o["txtReady30.line2"]));
         o.run("btn40.press");
         o.run("btn41.press");
@@ -120,8 +120,8 @@ public class FamilyPart3Tests : TempRoot
     [Fact]
     public void Mount_jog_stop_home_elevation_azimuth_and_presets()
     {
-        var mt = new Part3Mount { hasJog = true, hasStop = true, hasHome = true, hasPosition = true, presets = 3, hasPresetSave = true, elevation = range(0, 90, 10), azimuth = range(0, 360, 20) };
-        Part3Owner o = start(mt, x => new CPLLCSDKDeviceMount(x, mt));
+        var mt = new RecordingMount { hasJog = true, hasStop = true, hasHome = true, hasPosition = true, presets = 3, hasPresetSave = true, elevation = range(0, 90, 10), azimuth = range(0, 360, 20) };
+        SubDeviceOwner o = start(mt, x => new CPLLCSDKDeviceMount(x, mt));
         foreach (string c in new[] { "dnMountJog30.up", "dnMountJog30.right", "dnMountJog30.home", "btn40.press", "btn41.press", "btn102.press", "btn121.press" }) o.run(c);
         o.run("setslElevation50.value", ("value", 45L));
         o.run("setslAzimuth60.value", ("value", 400L));

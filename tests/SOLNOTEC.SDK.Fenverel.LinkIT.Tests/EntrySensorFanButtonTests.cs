@@ -17,9 +17,9 @@ using Values = System.Collections.Generic.Dictionary<string, Crestron.DeviceDriv
 
 namespace SOLNOTEC.SDK.Fenverel.LinkIT.Tests;
 
-/// <summary>Issue 7 part 1: each family run as a platform (or an owner) drives it.</summary>
+/// <summary>Entry, sensor, input, fan, fireplace, buttons, interlock and event list: each family run as a platform (or an owner) drives it.</summary>
 [Collection("SOLNOTECFile.Root")]
-public class FamilyPart1Tests : TempRoot, IDisposable
+public class EntrySensorFanButtonTests : TempRoot, IDisposable
 {
     class Host : CPLLCSDKPlatform
     {
@@ -45,7 +45,7 @@ public class FamilyPart1Tests : TempRoot, IDisposable
     readonly Host host;
     readonly List<string> raised = new();
 
-    public FamilyPart1Tests() { calls.Clear(); host = new Host(root); }
+    public EntrySensorFanButtonTests() { calls.Clear(); host = new Host(root); }
 
     void IDisposable.Dispose() { host.Dispose(); Dispose(); }
 
