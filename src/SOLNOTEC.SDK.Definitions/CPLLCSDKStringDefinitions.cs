@@ -48,11 +48,3 @@ namespace SOLNOTEC.SDK.Definitions
         public const string s_apiURL = "Enter a valid URL.";
     }
 }
-
-namespace SOLNOTEC.SDK.Errors
-{
-    // Imported by the platform files; nothing in it is used yet.
-    internal static class SOLNOTECErrors
-    {
-    }
-}

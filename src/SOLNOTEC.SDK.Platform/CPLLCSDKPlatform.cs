@@ -4,11 +4,7 @@ using SOLNOTEC.SDK.Definitions;
 using SOLNOTEC.SDK.Extension;
 using SOLNOTEC.SDK.Platform.Interfaces;
 using SOLNOTEC.Support;
-using SOLNOTEC.SDK.Errors;
-using p = SOLNOTEC.Support.SOLNOTECCrypto;
-using d = SOLNOTEC.BaseClass.SOLNOTECStringDefinitions;
 using s = SOLNOTEC.SDK.Definitions.CPLLCSDKStringDefinitions;
-using u = SOLNOTEC.Support.SOLNOTECUtilityMethods;
 
 using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.EntityModel.Configuration.Data;

@@ -3,7 +3,6 @@ using System;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK.Definitions;
 using SOLNOTEC.SDK.Extension;
-using SOLNOTEC.SDK.Errors;
 using SOLNOTEC.SDK.Platform.Interfaces;
 using d = SOLNOTEC.BaseClass.SOLNOTECStringDefinitions;
 using s = SOLNOTEC.SDK.Definitions.CPLLCSDKStringDefinitions;

@@ -91,11 +91,6 @@ namespace SOLNOTEC.Support
             { 51322646, "{0}: updateCount ({1})" },
         };
     }
-
-    // Imported by the platform (alias u); nothing in it is used yet.
-    public static class SOLNOTECUtilityMethods
-    {
-    }
 }
 
 namespace SOLNOTEC.SDK
