@@ -265,7 +265,7 @@ namespace SOLNOTEC.SDK.Device
         #region ATTRIBUTES
 
         /// <summary>
-        /// The eventKey.
+        /// The configuration key and event id of the event at <paramref name="index"/>.
         /// </summary>
         /// <param name="index"> The index. </param>
         /// <returns> The <see cref="string"/>. </returns>
