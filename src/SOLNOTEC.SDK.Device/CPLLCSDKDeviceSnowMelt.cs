@@ -371,7 +371,7 @@ namespace SOLNOTEC.SDK.Device
         {
             string zMode = LogicDeviceMode();
             if (SOLNOTECSnowMeltDevice.isAvailable && SOLNOTECSnowMeltDevice.hasSlabTemp)
-                return string.Format(_localText.DeviceDeatch1, zMode, SOLNOTECSnowMeltDevice.slabTemp, varTemperatureUnitString());
+                return string.Format(_localText.DeviceStatusSlab, zMode, SOLNOTECSnowMeltDevice.slabTemp, varTemperatureUnitString());
 
             return zMode;
         }

@@ -156,7 +156,7 @@ namespace SOLNOTEC.SDK.Device
         public const string UIActions = "LicenseState";
         public const string DeviceDisabled = "Disabled";
         public const string DeviceNotAvailable = "Not Available";
-        public const string DeviceDeatch1 = "{0}, slab {1}{2}";
+        public const string DeviceStatusSlab = "{0}, slab {1}{2}";
         public const string slabTemp = "Slab {0}{1}";
         public const string outdoorTemp = "Outdoor {0}{1}";
         public const string on_AttributeRetrieved = "{0}RetrieveAttributes() {1} melt group {2} (was {3})";

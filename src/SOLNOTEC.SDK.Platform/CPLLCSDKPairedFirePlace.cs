@@ -8,7 +8,7 @@ using Crestron.DeviceDrivers.Sdk.Digital.Button;
 using SOLNOTEC.SDK.Definitions;
 
 /*
-** Configure a fireplace DD3.
+** Configure a fireplace.
 */
 namespace SOLNOTEC.SDK.Platform
 {

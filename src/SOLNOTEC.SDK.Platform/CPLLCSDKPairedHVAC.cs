@@ -15,7 +15,7 @@ using Crestron.DeviceDrivers.SDK.Generic.Property;
 using SOLNOTEC.SDK.Definitions;
 
 /*
-** Configure a hvac device DD3.
+** Configure a hvac device.
 */
 namespace SOLNOTEC.SDK.Platform
 {

@@ -15,7 +15,7 @@ using Crestron.DeviceDrivers.SDK.Generic.Property;
 using SOLNOTEC.SDK.Definitions;
 
 /*
-** Configure a hvac overview device DD3.
+** Configure a hvac overview device.
 */
 namespace SOLNOTEC.SDK.Platform
 {

@@ -15,7 +15,7 @@ using Crestron.DeviceDrivers.SDK.Generic.Property;
 using SOLNOTEC.SDK.Definitions;
 
 /*
-** Configure a relay input boolean device DD3.
+** Configure a relay input boolean device.
 */
 namespace SOLNOTEC.SDK.Platform
 {

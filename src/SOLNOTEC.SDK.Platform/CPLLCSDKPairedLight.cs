@@ -15,7 +15,7 @@ using Crestron.DeviceDrivers.SDK.Generic.Property;
 using SOLNOTEC.SDK.Definitions;
 
 /*
-** Configure a light DD3.
+** Configure a light.
 */
 namespace SOLNOTEC.SDK.Platform
 {

@@ -16,7 +16,7 @@ using Crestron.DeviceDrivers.SDK.Generic.Property;
 using SOLNOTEC.SDK.Definitions;
 
 /*
-** Configure a match relays device DD3.
+** Configure a match relays device.
 */
 namespace SOLNOTEC.SDK.Platform
 {

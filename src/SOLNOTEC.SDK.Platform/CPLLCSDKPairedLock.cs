@@ -15,7 +15,7 @@ using Crestron.DeviceDrivers.SDK.Generic.Property;
 using SOLNOTEC.SDK.Definitions;
 
 /*
-** Configure a lock DD3.
+** Configure a lock.
 */
 namespace SOLNOTEC.SDK.Platform
 {
