@@ -174,7 +174,7 @@ namespace SOLNOTEC.SDK.Device
         }
         private void eventMoveListener(long elevation, long azimuth)
         {
-            onConsole?.Invoke(string.Format(CPLLCSDKDriverResources.txtLabelErrorDeviceEvent1, CPLLCSDKDriverResources.txtLabelErrorDeviceConsole, hDevice.Name, elevation, azimuth, hSettings.isDevice));
+            onConsole?.Invoke(string.Format(CPLLCSDKDriverResources.txtLabelErrorDevicePosition, CPLLCSDKDriverResources.txtLabelErrorDeviceConsole, hDevice.Name, elevation, azimuth, hSettings.isDevice));
             hPinCode?.timerExtend();
             if (!hSettings.isDevice) { return; }
             hDevice.setPosition(elevation, azimuth);

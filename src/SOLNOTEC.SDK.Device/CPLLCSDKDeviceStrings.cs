@@ -129,7 +129,7 @@ namespace SOLNOTEC.SDK.Device
         public const string txtLabelErrorPinUnlock = " pin unlocked";
         public const string txtLabelErrorLink = "{0}: {1} Link (testing {2})";
         public const string txtLabelErrorDeviceEvent = "{0}: {1} jog {2} (device {3})";
-        public const string txtLabelErrorDeviceEvent1 = "{0}: {1} position {2}, {3} (device {4})";
+        public const string txtLabelErrorDevicePosition = "{0}: {1} position {2}, {3} (device {4})";
         public const string txtLabelLicensed = "{0}: {1} licensed {2}";
         public const string txtLabelErrorConfiguration = "{0}: {1} establishAttributes (testing {2})";
         public const string txtLabelErrorEnableDisable = "{0}: {1} enableDisableUI ({2})";
